@@ -1,0 +1,22 @@
+namespace BattleSystem
+{
+    using System.Collections.Generic;
+    using System.Security;
+
+    public class Focus : BulletConfig.BulletConfigs
+    {
+        public Focus(HashSet<string> assets) : base(assets)
+        {
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+        }
+
+        public override object CreateInstance(BulletConfig bulletC, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var instance = new FocusBullet(level, passiveLevel, extraLv, bulletC, skillDB);
+            return instance;
+        }
+    }
+}

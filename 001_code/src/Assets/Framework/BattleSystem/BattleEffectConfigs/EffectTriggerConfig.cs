@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+using System.Linq;
+
+namespace BattleSystem
+{
+    public class EffectTrigger : BattleEffectConfig.EffectConfigs
+    {
+
+        public List<Condition> OrConditions
+        {
+            get { return this.eu; }
+            private set { this.eu = value; }
+        }
+        private List<Condition> eu;
+
+        public List<Condition> AndConditions
+        {
+            get { return this.ev; }
+            private set { this.ev = value; }
+        }
+        private List<Condition> ev;
+
+        public BattleEffectConfig[] AddEffects
+        {
+            get { return this.ew; }
+            private set { this.ew = value; }
+        }
+        private BattleEffectConfig[] ew;
+
+        public EffectTrigger(HashSet<string> assets)
+            : base(assets)
+        {
+            OrConditions = new List<Condition>();
+            AndConditions = new List<Condition>();
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                switch (ele.Tag)
+                {
+                    case "全部条件":
+                        foreach (SecurityElement node in ele.Children)
+                        {
+                            if (MonoXmlUtils.ReadBool(node, "类型"))
+                            {
+                                AndConditions.Add(new Condition
+                                {
+                                    ScriptName = MonoXmlUtils.ReadString(node, "效果脚本名"),
+                                    id = MonoXmlUtils.ReadUint(node, "效果ID")
+                                });
+                            }
+                            else
+                            {
+                                OrConditions.Add(new Condition
+                                {
+                                    ScriptName = MonoXmlUtils.ReadString(node, "效果脚本名"),
+                                    id = MonoXmlUtils.ReadUint(node, "效果ID"),
+                                    roleState = MonoXmlUtils.ReadEnumMask(node, "角色状态", typeof(BattleRole.eRoleStatus))
+                                });
+                            }
+                        }
+                        break;
+                    case "添加":
+                        AddEffects = new BattleEffectConfig[ele.Children.Count];
+                        var index = 0;
+                        foreach (SecurityElement addnode in ele.Children)
+                        {
+                            bool back;
+                            bool isLevel;
+                            var id = MonoXmlUtils.ReadID(addnode, "id", out back, out isLevel);
+                            AddEffects[index] = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back?true: passive) as BattleEffectConfig;
+                            index++;
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new EffectTriggerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            {
+                AndConditions = this.AndConditions.ToArray(),
+                OrConditions = this.OrConditions.ToArray(),
+                AddEffects = this.AddEffects
+            };
+            return inst;
+        }
+
+        public struct Condition
+        {
+            public string ScriptName; //效果类型名
+            public uint id; //效果ID
+            public uint roleState;//角色状态
+        }
+    }
+
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+namespace BattleSystem
+{
+    public class Fascinate : BattleEffectConfig.EffectConfigs
+
+    {
+        public Fascinate(HashSet<string> assets)
+            : base(assets)
+        {
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv,ConfigurableBehavior skillDB)
+        {
+            var inst = new FascinateEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            return inst;
+        }
+
+    }	
+
+}

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+
+namespace BattleSystem
+{
+    public class HpCheck : BattleEffectConfig.EffectConfigs
+    {
+
+        /// <summary>
+        /// 只能检查自己
+        /// </summary>
+        public bool NySelf
+        {
+            get { return _nySelf; }
+        }
+
+        /// <summary>
+        /// 需要检查的效果
+        /// </summary>
+        public List<BattleEffectConfig> Effects
+        {
+            get { return _effects; }
+        }
+
+        /// <summary>
+        /// 是否大于
+        /// </summary>
+        public bool More
+        {
+            get { return _more; }
+        }
+
+        /// <summary>
+        /// 包含等于
+        /// </summary>
+        public bool Equal
+        {
+            get { return _isEqual; }
+        }
+
+        /// <summary>
+        /// 生命系数
+        /// </summary>
+        public LevelVar<double> HpFactor
+        {
+            get { return _hpFactor; }
+        }
+
+        private readonly List<BattleEffectConfig> _effects = new List<BattleEffectConfig>();
+
+        private bool _more = false;
+
+        private LevelVar<double> _hpFactor = LevelVar<double>.ZERO;
+
+        private bool _nySelf = false;
+
+        private bool _isEqual = false;
+
+        public HpCheck(HashSet<string> assets)
+            : base(assets)
+        {
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                switch (ele.Tag)
+                {
+                    case "生命系数":
+                        _hpFactor = MonoXmlUtils.ReadDoubleLevel(ele, "value",passive);
+                        break;
+                    case "是否大于":
+                        _more = MonoXmlUtils.ReadBool(ele, "value");
+                        break;
+                    case "包含等于":
+                        _isEqual = MonoXmlUtils.ReadBool(ele, "value");
+                        break;
+                    case "效果对象":
+                        _nySelf = MonoXmlUtils.ReadBool(ele, "value");
+                        break;
+                    case "指定ID":
+                        foreach (SecurityElement node in ele.Children)
+                        {
+                            bool back;
+                            bool isLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new HpCheckEffect(effect.ID, level, passiveLevel, extraLv , effect ,skillDB);
+            inst.More = More;
+            inst.IsEqual = Equal;
+            inst.HpFactor = inst.HpFactor.Add(_hpFactor);
+            inst.Cover = false;
+            inst.NYSelf = NySelf;
+            foreach (var effe in Effects)
+            {
+                inst.Effects.Add(effe);
+            }
+            return inst;
+        }
+    }	
+}

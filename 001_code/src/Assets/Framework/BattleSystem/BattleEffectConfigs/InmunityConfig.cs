@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+namespace BattleSystem
+{
+    public class Inmunity : BattleEffectConfig.EffectConfigs
+    {
+
+        public Inmunity.EffectInfo[] Effects
+        {
+            get { return this.es; }
+            private set { this.es = value; }
+        }
+        private Inmunity.EffectInfo[] es;
+
+        public BattleEffectConfig[] AddEffects
+        {
+            get { return this.et; }
+            private set { this.et = value; }
+        } 
+        private BattleEffectConfig[] et;
+
+        public Inmunity(HashSet<string> assets)
+            : base(assets)
+        {
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                var inde = 0;
+                switch (ele.Tag)
+                {
+                    case "全部效果":
+                        Effects = new EffectInfo[ele.Children.Count];
+                        foreach (SecurityElement node in ele.Children)
+                        {
+                            Effects[inde] = new EffectInfo()
+                            {
+                                ScriptName = MonoXmlUtils.ReadString(node, "效果脚本名"),
+                                id = MonoXmlUtils.ReadUint(node, "效果ID"),
+                                roleState= MonoXmlUtils.ReadEnumMask(node, "角色状态", typeof(BattleRole.eRoleStatus))
+                            };
+                            inde++;
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new InmunityEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            {
+                Effects = Effects
+            };
+            return inst;
+        }
+
+        public struct EffectInfo
+        {
+            public string ScriptName; //效果类型名
+            public uint id; //效果ID
+            public uint roleState;//角色状态
+        }
+
+    }
+ 
+}

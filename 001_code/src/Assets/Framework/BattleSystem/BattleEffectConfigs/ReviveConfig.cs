@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+
+namespace BattleSystem
+{
+    public class Revive : BattleEffectConfig.EffectConfigs
+    {
+
+        public List<LevelVar<double>> HpFactor
+        {
+            get { return this.fb; }
+            private set { this.fb = value; }
+        }
+        private List<LevelVar<double>> fb;
+
+        public List<LevelVar<double>> XpFactor
+        {
+            get { return this.fc; }
+            private set { this.fc = value; }
+        } 
+        private List<LevelVar<double>> fc;
+
+        public bool UseOldXp
+        {
+            get { return this.fd; }
+            private set { this.fd = value; }
+        } 
+        private bool fd;
+
+        public Revive(HashSet<string> assets)
+            : base(assets)
+        {
+            HpFactor = new List<LevelVar<double>>();
+            XpFactor = new List<LevelVar<double>>();
+            UseOldXp = false;
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                switch (ele.Tag)
+                {
+                    case "怒气":
+                        XpFactor.Add(MonoXmlUtils.ReadDoubleLevel(ele, "value",passive));
+                        break;
+                    case "血量":
+                        HpFactor.Add(MonoXmlUtils.ReadDoubleLevel(ele, "value", passive));
+                        break;
+                    case "怒气保留":
+                        UseOldXp = MonoXmlUtils.ReadBool(ele, "value");
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new ReviveEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            inst.XpFactor.AddRange(XpFactor);
+            inst.HpFactor.AddRange(HpFactor);
+            inst.UseOldXp = UseOldXp;
+            return inst;
+        }	
+    }	
+}

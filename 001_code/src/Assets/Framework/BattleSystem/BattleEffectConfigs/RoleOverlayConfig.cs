@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+
+namespace BattleSystem
+{
+    public class RoleOverlay : BattleEffectConfig.EffectConfigs
+    {
+
+        public LevelVar<int> MaxCount
+        {
+            get { return this.fe; }
+            private set { this.fe = value; }
+        }
+        private LevelVar<int> fe;
+
+        public BattleRoleDef.eRoleRelationType RelationType
+        {
+            get { return this.ff; }
+            protected set { this.ff = value; }
+        }
+        private BattleRoleDef.eRoleRelationType ff;
+
+        public LevelVar<double> Radius
+        {
+            get { return this.fg; }
+            protected set { this.fg = value; }
+        }
+        private LevelVar<double> fg;
+
+        public uint PosMask
+        {
+            get { return this.fh; }
+            protected set { this.fh = value; }
+        }
+        private uint fh;
+
+
+
+        private readonly List<BattleEffectConfig> effects = new List<BattleEffectConfig>();
+
+        public List<BattleEffectConfig> Effects
+        {
+            get { return effects; }
+        }
+
+        public RoleOverlay(HashSet<string> assets)
+            : base(assets)
+        {
+            RelationType = BattleRoleDef.eRoleRelationType.All;
+            Radius = LevelVar<double>.ZERO;
+            MaxCount = new ConstantLevelVar<int>(100);
+            PosMask = uint.MaxValue;
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                switch (ele.Tag)
+                {
+                    case "指定ID":
+                        foreach (SecurityElement node in ele.Children)
+                        {
+                            bool back;
+                            bool isLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                        }
+                        break;
+                    case "半径范围":
+                        Radius = MonoXmlUtils.ReadDoubleLevel(ele, "value", passive);
+                        break;
+                    case "阵营类型":
+                        RelationType = (BattleRoleDef.eRoleRelationType)ele.ReadEnum("value",typeof(BattleRoleDef.eRoleRelationType));
+                        break;
+                    case "最大层数":
+                        MaxCount = MonoXmlUtils.ReadIntLevel(ele, "value", passive);
+                        break;
+                    case "站位限定":
+                        PosMask = ele.ReadEnumMask("value", typeof(BattleRoleDef.eRolePosType));
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new RoleOverlayEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            inst.Effects.AddRange(Effects);
+            inst.RelationType = RelationType;
+            inst.Radius = Radius.Get(level, passiveLevel, extraLv);
+            inst.MaxCount = inst.MaxCount.Add(MaxCount);
+            inst.PosMask = PosMask;
+            return inst;
+        }	
+    }	
+}

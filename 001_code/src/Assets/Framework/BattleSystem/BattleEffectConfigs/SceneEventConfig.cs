@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using FFramework;
+using System.Security;
+using Mono.Xml;
+
+namespace BattleSystem
+{
+    public class SceneEvent : BattleEffectConfig.EffectConfigs
+    {
+
+        public LevelVar<uint> MaxTriggerCount
+        {
+            get { return this.fj; }
+            protected set { this.fj = value; }
+        }
+        private LevelVar<uint> fj;
+
+        public SceneEventEffect.eEventType EventType
+        {
+            get { return this.fk; }
+            protected set { this.fk = value; }
+        }
+        private SceneEventEffect.eEventType fk;
+
+        public string Param
+        {
+            get { return this.fl; }
+            private set { this.fl = value; }
+        }
+        private string fl;
+
+        public LevelVar<double> ParamValue
+        {
+            get { return this._paramValue; }
+        }
+        private LevelVar<double> _paramValue = LevelVar<double>.ZERO;
+
+        protected List<BattleEffectConfig> Effects = new List<BattleEffectConfig>();
+
+        public SceneEvent(HashSet<string> assets)
+            : base(assets)
+        {
+            MaxTriggerCount = new ConstantLevelVar<uint>(0);
+            EventType = SceneEventEffect.eEventType.Dead;
+        }
+
+        public override void FromScript_mono(object script, bool passive)
+        {
+            var se = (SecurityElement)script;
+            var effect = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in effect.Children)
+            {
+                switch (ele.Tag)
+                {
+                    case "事件类型":
+                        EventType = MonoXmlUtils.ReadEnum<SceneEventEffect.eEventType>(ele, "value");
+                        Param = MonoXmlUtils.ReadString(ele, "param");
+                        _paramValue = MonoXmlUtils.ReadDoubleLevel(ele, "factor", passive);
+                        break;
+                    case "最大触发":
+                        MaxTriggerCount = MonoXmlUtils.ReadUintLevel(ele, "value", passive);
+                        break;
+                    case "触发效果":
+                        foreach (SecurityElement node in ele.Children)
+                        {
+                            bool back;
+                            bool isLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            var inst = new SceneEventEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            inst.EventType = EventType;
+            inst.MaxTriggerCount = inst.MaxTriggerCount.Add(MaxTriggerCount);
+            inst.Effects.AddRange(Effects);
+            inst.Param = Param;
+            inst.HpScale = inst.HpScale.Add(ParamValue);
+            return inst;
+        }
+
+    }	
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// 有标记目标选择
+    /// </summary>
+    public class MarkTargetSkill : TargetSkill
+    {
+        public uint EffectMask = 0;
+
+        public MarkTargetSkill(uint level, uint passiveLevel,uint extraLv, ISkillData config)
+            : base(level, passiveLevel,extraLv,config)
+        {
+        }
+
+
+        protected override void TargetCheck(BattleAvatar caster, List<BattleAvatar> targets)
+        {
+            // 带有对应标志的目标
+            targets.BubbleSort((a1,a2)=> {
+                bool isHave1 = (a1 as BattleRole).CheckEffectMark(EffectMask);
+                bool isHave2 = (a2 as BattleRole).CheckEffectMark(EffectMask);
+                int ret = Math.Sign((isHave1?0:1) - (isHave2 ? 0 : 1));
+                return ret;
+            });    
+        }
+    }
+}

@@ -1,0 +1,35 @@
+namespace BattleSystem
+{
+	#region Using
+	// ReSharper disable RedundantUsingDirective
+	using System;
+	// ReSharper restore RedundantUsingDirective
+	#endregion
+
+	public class ConsecrationEffect : ConfigurableEffect
+	{
+		private double hpFactor;
+		public LevelVar<double> HpFactor = LevelVar<double>.ZERO;
+		private double Hp = 0;
+
+		public ConsecrationEffect(UInt32 id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
+			: base(id, level, passiveLevel,extraLv, config, skillDB)
+		{
+		}
+
+		public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
+		{
+			hpFactor = HpFactor.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
+			base.OnEffectStart(target, data);
+			Hp = target.Data[BattleRoleDef.eRoleProp.Hp] * hpFactor;
+			var hps = target.Data[BattleRoleDef.eRoleProp.Hp] - Hp;
+			target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hps);
+			data.ConsecrationHp = Hp;
+		}
+
+		public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
+		{
+			return false;
+		}
+	}
+}

@@ -1,0 +1,61 @@
+namespace BattleSystem
+{
+	#region Using
+	using System;
+	using System.Collections.Generic;
+	#endregion
+
+	public class HpCheckEffect : ConfigurableEffect
+	{
+		private double hpFactor;
+		public bool NYSelf = false;
+		public LevelVar<double> HpFactor = LevelVar<double>.ZERO;
+		public bool More = false;
+		public bool IsEqual = false;
+
+		public List<BattleEffectConfig> Effects = new List<BattleEffectConfig>();
+
+		public HpCheckEffect(UInt32 id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
+			: base(id, level, passiveLevel,extraLv, config, skillDB)
+		{
+		}
+
+		public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
+		{
+			base.OnEffectStart(target, data);
+
+			hpFactor = HpFactor.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
+			double hp = target.Data[BattleRoleDef.eRoleProp.Hp];
+			var maxHp = target.Data[BattleRoleDef.eRoleProp.MaxHp];
+			var deadlien = hp / maxHp;
+			if (More)
+			{
+				if (IsEqual == false && deadlien > hpFactor || IsEqual == true && deadlien >= hpFactor)
+				{} else
+					return ;
+			}
+			else
+			{
+				if (IsEqual == false && deadlien < hpFactor || IsEqual == true && deadlien <= hpFactor)
+				{} else
+					return ;
+			}
+
+			foreach (var unit in Effects)
+			{
+				var ins = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB);
+				var bue = (ins as BattleEffect);
+				bue.Init(caster);
+				if (NYSelf)
+					caster.AddEffects(bue);
+				else
+					target.AddEffects(bue);
+			}
+		}
+	
+		public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
+		{
+			return false;
+		}
+	}
+}

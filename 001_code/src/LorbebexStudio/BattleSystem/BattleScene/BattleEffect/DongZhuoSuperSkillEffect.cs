@@ -1,0 +1,98 @@
+using System;
+using FFramework;
+using LorbebexDataPack;
+
+namespace BattleSystem
+{
+    public class DongZhuoSuperSkillEffect : ConfigurableEffect
+    {
+        public BattleRoleDef.eRoleAtkType AtkType;
+        public LevelVar<double> AtkFactor = LevelVar<double>.ZERO;
+        public LevelVar<double> FixDamage = LevelVar<double>.ZERO;
+        public LevelVar<double> TargetArmorRate = LevelVar<double>.ZERO;
+        public BattleRoleDef.eRoleProp ExtraProp = BattleRoleDef.eRoleProp.Null;
+        public LevelVar<double> ExtraPropFactor = LevelVar<double>.ZERO;
+        public uint IgnorMask = 1u;
+        public bool IgnoreDef = false;
+        public LevelVar<double> HealFactor = LevelVar<double>.ZERO;
+        double atkFactor, fixDamage, targetArmorRate, extraPropFactor, healFactor;
+
+        public DongZhuoSuperSkillEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB) : base(id, level, passiveLevel, extraLv, config, skillDB)
+        {
+
+        }
+
+        public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
+        {
+            base.OnEffectStart(target, data);
+            this.atkFactor = this.AtkFactor.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this.fixDamage = this.FixDamage.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this.targetArmorRate = this.TargetArmorRate.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this.extraPropFactor = this.ExtraPropFactor.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this.healFactor = this.HealFactor.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+        }
+
+        public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
+        {
+            uint corrections;
+            double value = BattleUtils.CalculateDamage(caster.Data, target.Data, 
+                AtkType, atkFactor, ExtraProp, extraPropFactor, fixDamage, targetArmorRate, IgnoreDef, null, Level, PassiveLevel, ExtraEffectLevel);
+            value = BattleUtils.CorrectionDamage(caster.Data, target.Data, value, caster.Scene.Random, out corrections, IgnorMask);
+
+            value = Math.Max(value, 1);
+            BattleRoleDef.BattleRoleHurtData hurt = new BattleRoleDef.BattleRoleHurtData();
+            if ((corrections & 4u) != 0)
+            {
+                hurt.IsBlock = true;
+            }
+
+            if ((corrections & 2u) != 0)
+            {
+                hurt.IsCrit = true;
+            }
+            value = BattleUtils.ApplyShield(target, value);
+
+            hurt.Value = (int)value;
+            hurt.Attacker = this.Caster is DummyRole ? (this.Caster as DummyRole).RootCaster : this.Caster;
+            hurt.HurtEffect = this;
+
+            target.Data.receiveHarm += hurt.Value;
+            target.DispatchEvent(BattleDef.eEvent.RoleBeHit, target, hurt);
+
+            bool isDead = target.Data[BattleRoleDef.eRoleProp.Hp] > 0;
+
+            double renew = target.Data[BattleRoleDef.eRoleProp.Hp] - value;
+            renew = Math.Max(0, Math.Min(renew, target.Data[BattleRoleDef.eRoleProp.MaxHp]));
+            target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)renew);
+
+            isDead &= renew == 0;
+            if (isDead)
+            {
+                BattleAvatar anotherCaster;
+                if (caster is DummyRole)
+                    anotherCaster = (caster as DummyRole).RootCaster;
+                else
+                    anotherCaster = caster;
+                if (!anotherCaster.IsDispose)
+                {
+                    double renewHp = target.Data[BattleRoleDef.eRoleProp.MaxHp] * healFactor;
+                    double renewHp1 = anotherCaster.Data[BattleRoleDef.eRoleProp.Hp] + renewHp;
+                    renewHp1 = Math.Min(renewHp1, anotherCaster.Data[BattleRoleDef.eRoleProp.MaxHp]);
+                    anotherCaster.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)renewHp1);
+
+                    anotherCaster.DispatchEvent(BattleDef.eEvent.RoleRecover, anotherCaster, (int)renewHp, 0);
+                    RageEffect rageeffect = new RageEffect(0, 0, 0, 0, null, null);
+                    rageeffect.Init(target);
+                    rageeffect.DirectAdd = 100;
+                    rageeffect.DurationL = LevelVar<double>.ZERO;
+                    anotherCaster.AddEffects(rageeffect);
+
+                    (target as BattleRole).KilledBy = anotherCaster;
+                }
+
+            }
+
+            return Duration != 0;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+
+namespace BattleSystem
+{
+    public class Buff : BattleEffectConfig.EffectConfigs
+    {
+        private List<BuffEffect.Propertys> allPropertys = new List<BuffEffect.Propertys>();
+        public List<BuffEffect.Propertys> AllPropertys { get { return allPropertys; } }
+
+        public Buff(HashSet<string> assets) : base(assets) { }
+        public override void FromScript_mono(object script, bool passive)
+        {
+            System.Security.SecurityElement mono = (System.Security.SecurityElement)script;
+            System.Security.SecurityElement argObject = mono.SearchForChildByTag("脚本参数");
+            BuffEffect.Propertys temp;
+            temp = new BuffEffect.Propertys();
+            foreach (System.Security.SecurityElement scriptObj in argObject.Children)
+            {
+                switch (scriptObj.Tag)
+                {
+                    case "属性名称":
+                        temp.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(
+                            scriptObj, "value", typeof(BattleRoleDef.eRoleProp));
+                        break;
+
+                    case "属性值":
+                        temp.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "value", passive);
+                        break;
+
+                    case "乘法加成":
+                        temp.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "value");
+                        break;
+                    case "buff":
+                        BuffEffect.Propertys propertys = new BuffEffect.Propertys();
+                        propertys.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(scriptObj, "propName",
+                                                typeof(BattleRoleDef.eRoleProp));
+                        propertys.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "propValue", passive);
+                        propertys.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "mult");
+                        propertys.IsSet = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "isSet");
+                        AllPropertys.Add(propertys);
+                        break;
+                }
+            }
+            if (temp.Property != BattleRoleDef.eRoleProp.Null)
+            {
+                AllPropertys.Add(temp);
+            }
+        }
+
+        public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        {
+            BuffEffect newEffect = new BuffEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            newEffect.AllPropertys.AddRange(AllPropertys);
+            newEffect.EffectStatusMask = effect.EffectStatusMask;
+            return newEffect;
+        }
+
+    }
+}

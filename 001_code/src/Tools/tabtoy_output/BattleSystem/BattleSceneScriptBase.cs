@@ -1,0 +1,832 @@
+namespace BattleSystem
+{
+
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using FFramework;
+    using GameFramework;
+
+
+    public class BattleSceneScriptBase
+    {
+        public int SuperSkillNum;
+        public int SkillNum;
+        private ICondition SurvivalTime;
+
+        public BattleTeam getTeamtt()
+        {
+            return team;
+        }
+
+        private int myHitNum;
+        private int enemyHitNum;
+        public int CompanyIndex;
+        public int TeamIndex;
+
+        public BattleScene Scene;
+
+        public List<BattleCondition> BattleConditions;
+        public BattleTeam team;
+
+        Queue<string> usedBenchQueue = new Queue<string>();
+
+        public BattleSceneScriptBase()
+        {
+        }
+
+        void onHitEnemyGlaxy(object[] args)
+        {
+            if (CompanyIndex != 2)
+            {
+                return;
+            }
+
+            BattleRoleDef.BattleRoleHurtData data = args[1] as BattleRoleDef.BattleRoleHurtData;
+            BattleAvatar attacker = data.Attacker;
+            if (attacker.Faction == 0)
+            {
+                this.myHitNum += data.Value;
+            }
+            if (attacker.Faction == 1)
+            {
+                this.enemyHitNum += data.Value;
+            }
+
+        }
+
+        public virtual void Init(BattleScene scene, string args)
+        {
+            Scene = scene;
+            scene.AddEvent(BattleDef.eEvent.RoleDispose, new GameEventHandler(this.onRoleDispose));
+            scene.AddEvent(BattleDef.eEvent.RoleAdd, new GameEventHandler(this.onRoleAdd));
+            scene.AddEvent(BattleDef.eEvent.BOSSDeath, new GameEventHandler(onBossDie));
+
+            if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT | scene.DB.type == eSceneType.FighterEx)
+            {
+                scene.AddEvent(BattleDef.eEvent.RoleSkillUse, new GameEventHandler(CacheSkillUseNum));
+            }
+            this.initMyRoles();
+
+            scene.MyRolesCount = Scene.MyRoles[0][0].Length;
+            if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT | scene.DB.type == eSceneType.FighterEx)
+            {
+                
+                BattleConditions = ConditionFactory.CreateCondition(Scene);
+                SurvivalTime = null;
+                if (BattleConditions != null)
+                {
+                    foreach (BattleCondition item in BattleConditions)
+                    {
+                        if (item is SurvivalTime)
+                        {
+                            SurvivalTime = item;
+                        }
+                    }
+                }
+                
+            }
+            else
+            {
+                BattleConditions = null;
+                SurvivalTime = null;
+                
+            }
+            this.fire(true);
+            int i;
+            if (Scene.MyRoles[0][0].Length < 5 && Scene.MyBenchRoles[0][0].Length > 0)
+            {
+                for (i = Scene.MyRoles[0][0].Length; i < 5; i++)
+                {
+                    this.AddBenchRole(0);
+                    scene.MyRolesCount++;
+                }
+            }
+            if (Scene.EnemyBenchRoles.Length > CompanyIndex && Scene.EnemyRoles[CompanyIndex][0].Length < 5 && Scene.EnemyBenchRoles[CompanyIndex][0].Length > 0)
+            {
+                for (i = Scene.EnemyRoles[CompanyIndex][0].Length; i < 5; i++)
+                {
+                    this.AddBenchRole(1);
+                    Scene.EnemyRolesCOunt++;
+                }
+            }
+        }
+
+        protected virtual void initMyRoles()
+        {
+            BattleRoleData role;
+            team = new BattleTeam(false);
+            team.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex], 0d);
+
+            for(int i =0;i<Scene.MyRoles[0][0].Length;i++)
+            {
+                role = Scene.MyRoles[0][0][i];
+                team.AddToTeam(role.Uid, role.DB);
+                
+            }
+            team.Update();
+
+            BattleRole tmprole;
+            for (int i = 0; i < Scene.MyRoles[0][0].Length;i++ )
+            {
+                role = Scene.MyRoles[0][0][i];
+                tmprole = Scene.AddRole(role, 0, this.team.GetTeamPos(role.Uid));
+
+                tmprole.AddEvent(BattleDef.eEvent.RoleDeath, onRoleDeath);
+            }
+        
+            foreach (BattleRole item2 in Scene.RolesDic[0].Values)
+            {
+                tmprole = item2;
+                Vector2f teamPos = team.GetTeamPos(tmprole.Data.Uid);
+                tmprole.Dir = new Vector2f(1d, 0d);
+                tmprole.Pos = teamPos;
+            }
+
+            team.Pos = new Vector2f((double)Scene.DB.birthPoint[Scene.EnemyRoles.Length], 0d);
+            team.Update();
+            foreach (BattleRole item2 in Scene.RolesDic[0].Values)
+            {
+                tmprole = item2;
+                Vector2f teamPos = team.GetTeamPos(tmprole.Data.Uid);
+                ((BattleAI)tmprole.AI).SetDestination(new Vector2f(teamPos.x - 8d, teamPos.y));
+            }
+        }
+
+        protected virtual void ResetMyRoles()
+        {
+            foreach (BattleRole item in Scene.RolesDic[0].Values)
+            {
+                HealEffect item2 = new HealEffect(0u, 0u, 0u, 0u, null, null)
+                {
+                    DirectAdd = item.Data[BattleRoleDef.eRoleProp.RecoverHp],
+                    IgnoreRejuvenate = true
+                };
+                RageEffect item3 = new RageEffect(0u, 0u, 0u, 0u, null, null)
+                {
+                    ShowTips = true,
+                    DirectAdd = item.Data[BattleRoleDef.eRoleProp.RecoverXp]
+                };
+                item2.Init(item);
+                item3.Init(item);
+                item.AddEffects(new BattleEffect[] { item2 });
+                item.AddEffects(new BattleEffect[] { item3 });
+            }
+        }
+
+        protected virtual void fire(bool newCompany)
+        {
+            this.Scene.EnemyRolesCOunt = 0;
+            BattleTeam team = new BattleTeam(true);
+            team.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex + 1], 0d);
+            int num = 0;
+            BattleRoleData role;
+            for (; num < Scene.EnemyRoles[CompanyIndex][TeamIndex].Length; num++)
+            {
+                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][num];
+                team.AddToTeam(role.Uid, role.DB);
+            }
+
+            team.Update();
+            num = 0;
+            for (; num < this.Scene.EnemyRoles[this.CompanyIndex][this.TeamIndex].Length; num++)
+            {
+                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][num];
+                BattleRole battleRole  = this.Scene.AddRole(role, 1, team.GetTeamPos(role.Uid));
+                this.Scene.EnemyRolesCOunt++;
+                battleRole.AddEvent(BattleDef.eEvent.RoleDeath, onRoleDeath);
+            }
+
+            BattleRole tmprole;
+            foreach (BattleRole item2 in Scene.RolesDic[1].Values)
+            {
+                tmprole = item2;
+                Vector2f teamPos = team.GetTeamPos(tmprole.Data.Uid);
+                tmprole.Pos = teamPos;
+                tmprole.Dir = new Vector2f(-1d, 0d);
+                ((BattleAI)tmprole.AI).SetDestination(new Vector2f(teamPos.x, teamPos.y));
+            }
+
+            if (newCompany)
+            {
+                Scene.DispatchEvent(BattleDef.eEvent.SceneCompanyStart, new object[] { this.CompanyIndex });
+            }
+            Scene.DispatchEvent(BattleDef.eEvent.SceneTeamStart, new object[] { this.TeamIndex });
+            Scene.DispatchEvent(BattleDef.eEvent.Log, new object[] { "[Scene fire]", CompanyIndex, TeamIndex });
+            if (0 == this.CompanyIndex)
+            {
+                this.SetStartCd();
+            }
+            this.SetPassiveSkill();
+        }
+
+        protected virtual void onRoleAdd(object[] args)
+        {
+            BattleRole role = args[0] as BattleRole;
+
+        }
+        protected virtual bool onBenchCheck(BattleRole role, long xp = 0)
+        {
+            this.AddBenchRole(role.Faction, role, xp);
+            return this.Scene.BenchRoleQueue.Count > 0;
+        }
+
+        private bool AddBenchRole(int faction, BattleRole deathRole = null, long xp = 0)
+        {
+            double xpRatio = 0.0;
+            BattleRoleDef.eRolePosType posType = BattleRoleDef.eRolePosType.Near;
+            if (deathRole != null)
+            {
+                xpRatio = (1.0 * xp) / deathRole.Data[BattleRoleDef.eRoleProp.MaxXp];//这次伤害将情绪值熬成替补情绪值的比例 8.20
+                posType = deathRole.Data.DB.RolePosType;
+            }
+            int q = 0;
+            int w = 0;
+            int e = 0;
+
+            foreach (KeyValuePair<string, BattleRole> item in this.Scene.RolesDic[faction])
+            {
+                if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Near
+                    || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
+                {
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) q++;
+                }
+                else if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Middle
+                    || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
+                {
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) w++;
+                }
+                else if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Far
+                    || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
+                {
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) e++;
+                }
+            }
+
+            foreach (BenchRole item in this.Scene.BenchRoleQueue)
+            {
+                if (faction == item.faction)
+                {
+                    if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Near
+                        || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
+                    {
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) q++;
+                    }
+                    else if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Middle
+                        || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
+                    {
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) w++;
+                    }
+                    else if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Far
+                        || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
+                    {
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) e++;
+                    }
+                }
+            }
+
+            for (int i = 0; i < 3; ++i)
+            {
+                if (posType == BattleRoleDef.eRolePosType.Near
+                    || posType == BattleRoleDef.eRolePosType.NearNpc)
+                {
+                    if (q < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][0] > 0)
+                    {
+                        return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Near, xpRatio);
+                    }
+
+                    posType = BattleRoleDef.eRolePosType.Middle;
+                }
+                else if (posType == BattleRoleDef.eRolePosType.Middle
+                         || posType == BattleRoleDef.eRolePosType.MiddleNpc)
+                {
+                    if (w < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][1] > 0)
+                    {
+                        return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Middle, xpRatio);
+                    }
+
+                    posType = BattleRoleDef.eRolePosType.Far;
+                }
+                else if (posType == BattleRoleDef.eRolePosType.Far
+                         || posType == BattleRoleDef.eRolePosType.FarNpc)
+                {
+                    if (e < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][2] > 0)
+                    {
+                        return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Far, xpRatio);
+                    }
+
+                    posType = BattleRoleDef.eRolePosType.Near;
+                }
+            }
+            return false;
+        }
+
+        bool AddBenchRole(int faction, BattleRole deathRole, BattleRoleDef.eRolePosType posType, double xpRatio = 0)
+        {
+            BattleRoleDef.eRolePosType tmpPostype = BattleRoleDef.eRolePosType.None;
+            BattleRoleData[][] benchRoleData = faction == 0 ? this.Scene.MyBenchRoles[0] : this.Scene.EnemyBenchRoles[CompanyIndex];
+            for (int i = 0; i < benchRoleData[0].Length; i++)
+            {
+                if (this.usedBenchQueue.Contains(benchRoleData[0][i].Uid))
+                {
+                    continue;
+                }
+
+                if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Near
+                    || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
+                    tmpPostype = BattleRoleDef.eRolePosType.Near;
+                else if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Middle
+                         || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
+                    tmpPostype = BattleRoleDef.eRolePosType.Middle;
+                else if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Far
+                         || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
+                    tmpPostype = BattleRoleDef.eRolePosType.Far;
+                if (tmpPostype == posType)
+                {
+                    benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.Xp] +=
+                        (int)(benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.MaxXp] * xpRatio * 0.8f);
+                    benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.Xp] = Math.Min(benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.Xp],
+                        benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.MaxXp]);
+
+                    BattleTeam tmpTeam = new BattleTeam(!(faction == 0));
+                    tmpTeam.Pos = new Vector2f((double)Scene.DB.birthPoint[faction == 0 ? CompanyIndex : CompanyIndex + 1], 0d);
+                    tmpTeam.AddToTeam(benchRoleData[0][i].DB.id, benchRoleData[0][i].DB);
+                    tmpTeam.Update();
+                    Vector2f pos = tmpTeam.GetTeamPos(benchRoleData[0][i].DB.id);
+                    if (deathRole != null && deathRole.Faction == 0)
+                    {
+                        pos.x = deathRole.Pos.x
+                            - (GetBenchPosOffset(deathRole.Data.DB.RolePosType) - GetBenchPosOffset(benchRoleData[0][i].DB.RolePosType));
+                    }
+                    else if (deathRole != null && deathRole.Faction == 1)
+                    {
+                        pos.x = deathRole.Pos.x
+                            + GetBenchPosOffset(deathRole.Data.DB.RolePosType) - GetBenchPosOffset(benchRoleData[0][i].DB.RolePosType);
+                    }
+                    this.Scene.BenchRoleQueue.Enqueue(new BenchRole { data = benchRoleData[0][i], faction = faction, pos = pos, deathRoleId = deathRole == null ? string.Empty : deathRole.Data.Sid, deathCallback = this.onRoleDeath });
+                    int ipos = 0;   //查看是那个位置    0 近战 1 中间  2 远程
+                    if (posType == BattleRoleDef.eRolePosType.Middle)
+                    {
+                        ipos = 1;
+                    }
+                    else if (posType == BattleRoleDef.eRolePosType.Far)
+                    {
+                        ipos = 2;
+                    }
+                    this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][ipos]--;//替补口计数 （替补上场的对应归类减去一人）8.20
+                    usedBenchQueue.Enqueue(benchRoleData[0][i].Uid);
+                    tmpTeam.Dispose();
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        protected virtual void onRoleDeath(object[] args)
+        {
+            if (Scene.GameOverDefeatCamp != -1)
+            {
+                return;
+            }
+            BattleRole deathRole = args[0] as BattleRole;
+            deathRole.RemoveEvent(BattleDef.eEvent.RoleDeath, onRoleDeath);
+            //死亡后，是否引发替补角色
+            if (onBenchCheck(deathRole, (long)args[1]))
+            {
+                return;
+            }
+            if (deathRole.Faction != 0 && Scene.EnemyRoles.Length > CompanyIndex + 1)
+            {
+                return;
+            }
+            List<BattleAvatar> tmprolelist = Scene.Query(deathRole.Faction, null, null);
+            bool flag = true;
+            for (int i = 0; i < tmprolelist.Count; i++)
+            {
+                if (tmprolelist[i].Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                {
+                    flag = false;
+                    break;
+                }
+            }
+            if (flag)
+            {
+                for (int j = 0; j < Scene.RolesDic.Length; j++)
+                {
+                    foreach (BattleRole item in Scene.RolesDic[j].Values)
+                    {
+                        BattleRole tmpRole = item;
+                        tmpRole.Data.Set(BattleRoleDef.eRoleProp.God, 15L, false);
+                    }
+                }
+
+                for (int k = 0; k < Scene.RolesDic.Length; k++)
+                {
+                    foreach (BattleRole item in Scene.RolesDic[k].Values)
+                    {
+                        BattleRole tmpRole = item;
+                        tmpRole.SetAIEnable(false);
+                        IdleBehavior tmpbev = new IdleBehavior();
+                        tmpRole.DoBehavior(tmpbev, false);
+                    }
+                }
+            }
+        }
+        private void onBossDie(params object[] args)
+        {
+            if (Scene.DB.type == eSceneType.BOSSFIGHT)
+            {
+                BattleRole deathRole = args[0] as BattleRole;
+                for (int i = 0; i < Scene.EnemyRoles.Length; i++)
+                {
+                    for (int j = 0; j < Scene.EnemyRoles[i].Length; j++)
+                    {
+                        for (int k = 0; k < Scene.EnemyRoles[i][j].Length; k++)
+                        {
+                            BattleRole role = Scene.EnemyRoles[i][j][k].Role;
+                            DeathEffect effect = new DeathEffect();
+                            effect.Init(role);
+                            role.AddEffects(new BattleEffect[] { effect });
+                        }
+                    }
+                }
+            }
+        }
+        protected virtual void onRoleDispose(object[] args)
+        {
+            if (Scene.GameOverDefeatCamp != -1)
+            {
+                return;
+            }
+            BattleRole DisposeRole = args[0] as BattleRole;
+            foreach (var item in Scene.RolesDic[DisposeRole.Faction].Values)
+            {
+                //特殊角色白骑士
+                if (!item.Data.Sid.Equals("2000001") && item.Active)
+                {
+                    return;
+                }
+            }
+            if (Scene.DB.type == eSceneType.MultiArena)
+            {
+                if (Scene.BenchRoleQueue.Count > 0)
+                {
+                    return;
+                }
+                BattleRoleData[][] tmprole = DisposeRole.Faction == 0 ? Scene.MyBenchRoles[0] : Scene.EnemyBenchRoles[CompanyIndex];
+                for (int i = 0; i < tmprole[0].Length; i++)
+                {
+                    if (!usedBenchQueue.Contains(tmprole[0][i].Uid))
+                    {
+                        return;
+                    }
+                }
+            }
+            if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT || Scene.DB.type == eSceneType.FighterEx)
+            {
+               
+                if (DisposeRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1)
+                {
+                    int rst = checkWin(DisposeRole.Faction);
+                    Scene.GameOver(rst);
+
+                    return;
+                }
+            }
+            if (DisposeRole.Faction == 0)
+            {
+                Scene.GameOver(DisposeRole.Faction);
+
+            }
+            else
+            {
+                if (Scene.EnemyRoles.Length > CompanyIndex + 1)
+                {
+                    Scene.DispatchEvent(BattleDef.eEvent.SceneTeamEnd, new object[] { TeamIndex });
+                    TeamIndex++;
+                    nextEnemy(new object[0]);
+                    return;
+                }
+                Scene.GameOver(DisposeRole.Faction);
+            }
+        }
+        /// <summary>
+        /// 存活时间判断
+        /// </summary>
+        public void checkAliveTime()
+        {
+            if (SurvivalTime != null)
+            {
+                if (SurvivalTime.checkCondition(Scene))
+                {
+                        Dictionary<string, BattleRole> roles = Scene.RolesDic[1];
+                        foreach (BattleRole battleRole in roles.Values)
+                        {
+                            battleRole.Data.Set(BattleRoleDef.eRoleProp.Hp, 0L, false);
+                        }
+                }
+
+            }
+
+        }
+
+        /// <summary>
+        /// 胜利条件判断
+        /// </summary>
+        /// <param name="faction"></param>
+        /// <returns></returns>
+        private int checkWin(int faction)
+        {
+            BattleConditions = ConditionFactory.CreateCondition(Scene);
+            if (BattleConditions != null)
+            {
+                bool tmpre = true;
+                foreach (ICondition item in BattleConditions)
+                {
+
+                    tmpre = item.checkCondition(Scene);
+                    if (!tmpre)
+                    {
+                        return 0;
+                    }
+                }
+                return faction;
+            }
+            else
+            {
+                return faction;
+            }
+        }
+
+        private void nextEnemy(params object[] args)
+        {
+            if (Scene.EnemyRoles[CompanyIndex].Length <= TeamIndex)
+            {
+                Scene.DispatchEvent(BattleDef.eEvent.SceneCompanyEnd, new object[] { CompanyIndex });
+                CompanyIndex++;
+                TeamIndex = 0;
+                Scene.DelayFrameRun.AddSeconds(0.1f, delegate
+                {
+                    ResetMyRoles();
+                    fire(true);
+                });
+
+            }
+            else
+            {
+                Scene.DelayFrameRun.AddSeconds(0.3f, delegate
+                {
+                    fire(false);
+                });
+            }
+
+        }
+
+        public virtual void Update()
+        {
+        }
+        /// <summary>
+        /// 时间到，判断剩余血量玩家胜利
+        /// </summary>
+        public void timeLoser()
+        {
+            int MyCount = 0, enemyCount = 0, winer = 0;
+
+            foreach (BattleRole item in Scene.RolesDic[0].Values)
+            {
+                BattleRole role = item;
+
+                if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                {
+                    MyCount++;
+                }
+            }
+            foreach (BattleRole item in Scene.RolesDic[1].Values)
+            {
+                BattleRole role = item;
+                if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                {
+                    enemyCount++;
+                }
+            }
+
+            winer = 0;
+            if (MyCount > enemyCount) winer = 1;
+            if (MyCount < enemyCount) winer = 0;
+            if (MyCount == enemyCount)
+            {
+                winer = 1;
+            }
+            Scene.GameOver(winer);
+        }
+
+
+        private void SetStartCd()
+        {
+            for (int i = 0; i < Scene.RolesDic.Length; i++)
+            {
+                foreach (var item in Scene.RolesDic[i].Values)
+                {
+                    if (item.Data.Sid == "1000001" || item.Data.Sid == "2000001")
+                    {
+                        item.CdManager.SetCd((item.Data.Skills[0] as SkillBehaviorConfig).ID, 99999);
+                    }
+                    else
+                    {
+                        if (item.Data.Skills.Length > 3 && item.Data.Skills[2] != null)
+                        {
+                            double tmpBjbz = item.Scene.Random.NextDouble();
+                            switch (item.Data.DB.PosTypeMask())
+                            {
+                                case 1:
+                                    tmpBjbz *= 2;
+                                    break;
+                                case 2:
+                                    tmpBjbz = tmpBjbz * 1.5f + 2.5f;
+                                    break;
+                                case 4:
+                                    tmpBjbz = tmpBjbz * 1.5f + 4.5f;
+                                    break;
+                                default:
+                                    tmpBjbz = 0;
+                                    break;
+                            }
+                            var tmpTime = tmpBjbz * item.Data.cdRatio[1][0] * item.CdFactor * item.Data.cdRatio[1][1];
+                            item.CdManager.SetCd((item.Data.Skills[2] as SkillBehaviorConfig).ID, tmpTime);
+                        }
+                    }
+                }
+            }
+        }
+
+        private void SetPassiveSkill()
+        {
+            for (int i = 0; i < Scene.RolesDic.Length; i++)
+            {
+                foreach (var role in Scene.RolesDic[i].Values)
+                {
+                    SetPassiveSkill(role);
+                }
+            }
+        }
+
+        public void SetPassiveSkill(BattleRole item)
+        {
+            List<BattleBehavior> skills = new List<BattleBehavior>();
+            item.DisposableSkills.Clear();
+            for (int j = 4; j < item.Data.Skills.Length; j++)
+            {
+                if (item.Data.Skills[j] != null)
+                {
+                    BattleBehavior taskill = item.Data.Skills[j].CreateInstance(item.Data.SkillLevels[j],0, item.Data.ExtraEffectLevels[j], null) as BattleBehavior;
+                    if (taskill is PassiveBehavior)
+                    {
+                        item.DoBehavior(taskill, false);
+                        continue;
+                    }
+                    else
+                    {
+                        if (item.Data.Sid == "1000001")
+                        {
+                            continue;
+                        }
+                        skills.Add(taskill);
+                    }
+                }
+            }
+            ClassStaticEx.BubbleSort(skills, CompareByAIDistance);
+            foreach (BattleBehavior tmpskill in skills)
+            {
+                item.DisposableSkills.Enqueue(tmpskill);
+            }
+            if (item.DisposableSkills.Count > 0)
+            {
+                var useskill = ((SkillConfigBehavior)item.DisposableSkills.Peek());
+                ((BattleAI)item.AI).SetOpenSkillRange(useskill.Config.AIUseDistance.Get(useskill.Level));
+            }
+        }
+
+        static int CompareByAIDistance(BattleBehavior x, BattleBehavior y)
+        {
+            SkillConfigBehavior X = x as SkillConfigBehavior;
+            SkillConfigBehavior Y = y as SkillConfigBehavior;
+            if (X.Config.AIUseDistance.Get(X.Level) > Y.Config.AIUseDistance.Get(Y.Level))
+            {
+                return 1;
+            }
+            else
+                if (X.Config.AIUseDistance.Get(X.Level) == Y.Config.AIUseDistance.Get(Y.Level))
+                {
+                    return 0;
+                }
+                else
+                    return -1;
+        }
+
+        int GetBenchPosOffset(BattleRoleDef.eRolePosType typpe)
+        {
+            if (typpe == BattleRoleDef.eRolePosType.Near || typpe == BattleRoleDef.eRolePosType.NearNpc)
+                return 2 * 2;
+            else if (typpe == BattleRoleDef.eRolePosType.Middle || typpe == BattleRoleDef.eRolePosType.MiddleNpc)
+                return 1 * 2;
+            else if (typpe == BattleRoleDef.eRolePosType.Far || typpe == BattleRoleDef.eRolePosType.FarNpc)
+                return 0;
+            return 0;
+        }
+
+        private void CacheSkillUseNum(params object[] args)
+        {
+            BattleRole role = args[0] as BattleRole;
+            BattleBehavior skill = args[1] as BattleBehavior;
+            BattleBehavior normalSkill = role.BattleBehaviors[BattleRole.eBehaviorType.Skill];
+            BattleBehavior superSkill = role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill];
+            if (role.Faction == 1)
+            {
+                if (normalSkill != null && skill.ID == normalSkill.ID)
+                {
+                    SkillNum++;
+                }
+                if (superSkill != null && skill.ID == superSkill.ID)
+                {
+                    SuperSkillNum++;
+                }
+            }
+        }
+        protected virtual void UpdateRemainingTime()
+        {
+            if (Scene.RemainingTime > 0.0)
+            {
+                Scene.RemainingTime = Scene.DB.time - Scene.Time;
+                if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT )
+                {
+                    checkAliveTime();
+                }
+                int num = 0;
+                if (Scene.RemainingTime <= 0.0)
+                {
+                    if (Scene.DB.type == eSceneType.MultiArena)
+                    {
+                        int num2 = 0;
+                        int num3 = 0;
+                        double num4 = 0.0;
+                        double num5 = 0.0;
+                        for (int i = 0; i < 2; i++)
+                        {
+                            int num6 = 0;
+                            double num7 = 0.0;
+                            BattleRoleData[][][] battleRoleDataArr;
+                            foreach (BattleRole item in Scene.RolesDic[i].Values)
+                            {
+                                BattleRole battleRole = item;
+                                if (!battleRole.Data.Sid.Equals("2000001") && battleRole.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                {
+                                    num6++;
+                                    num7 += (float)battleRole.Data[BattleRoleDef.eRoleProp.Hp] / (float)battleRole.Data[BattleRoleDef.eRoleProp.MaxHp];
+                                }
+                            }
+                            battleRoleDataArr = i == 0 ? Scene.MyBenchRoles : Scene.EnemyBenchRoles;
+                            foreach (BattleRoleData item2 in battleRoleDataArr[0][0])
+                            {
+                                if (item2 != null && !item2.Sid.Equals("2000001") && item2[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                {
+                                    num6++;
+                                    num7++;
+                                }
+                            }
+
+                            if (i == 0) num2 = num6;
+                            else if (i == 1) num3 = num6;
+                        }
+
+                        foreach (BenchRole benchRole in Scene.BenchRoleQueue)
+                        {
+                            if (benchRole.faction == 0)
+                            {
+                                num2++;
+                                num4 += 1.0;
+                            }
+                            else if (benchRole.faction == 1)
+                            {
+                                num3++;
+                                num5 += 1.0;
+                            }
+                        }
+
+                        if (num2 < num3) num = 0;
+                        else if (num3 < num2) num = 1;
+                        else if (num4 < num5) num = 0;
+                        else if (num5 < num4) num = 1;
+                        else num = 0;
+                    }
+
+                    foreach (BattleRole item in Scene.RolesDic[num].Values)
+                    {
+                        BattleRole battleRole = item;
+                        battleRole.ClearEffects(true, false, 0u);
+                        battleRole.Data.Set(BattleRoleDef.eRoleProp.Hp, 0L, false);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Xml.Serialization;
+using AliveLib.Tools;
+using LorbebexDataPackage;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// 环形技能的数据。
+    /// </summary>
+    public class CircularSkillData : BattleEffectSkillData
+    {
+        public override IBattleSkill GetInstance(uint level, uint passiveLevel, uint extraLv)
+        {
+            CircularSkill skill = new CircularSkill(level, passiveLevel, extraLv, this);
+            Init(skill, level, passiveLevel, extraLv);
+            return skill;
+        }
+    }
+}

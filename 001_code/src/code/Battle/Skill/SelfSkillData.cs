@@ -1,0 +1,19 @@
+using System.Xml.Serialization;
+using AliveLib.Tools;
+using LorbebexDataPackage;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// 检查自身状态的技能数据。
+    /// </summary>
+    public class SelfSkillData : BattleEffectSkillData
+    {
+        public override IBattleSkill GetInstance(uint level, uint passiveLevel, uint extraLv)
+        {
+            SelfSkill skill = new SelfSkill(level, passiveLevel, extraLv, this);
+            Init(skill, level, passiveLevel, extraLv);
+            return skill;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace BattleSystem {
+    class FrozenBehavior : BattleBehavior {
+
+        public FrozenBehavior() : base(6) {
+
+        }
+
+        public override bool OnBehaviorInterrupt(BattleBehavior incomingBehavior)
+        {
+            return false;
+        }
+    }
+}

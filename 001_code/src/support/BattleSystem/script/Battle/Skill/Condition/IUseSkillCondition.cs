@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public interface IUseSkillCondition
+    {
+        bool checkCondition(BattleScene battleScene,string skillId,int camp);
+    }
+}

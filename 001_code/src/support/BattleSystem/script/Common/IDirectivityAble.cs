@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public interface IDirectivityAble
+    {
+        BattleAvatar DirectivityTarget { get; set; } 
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+namespace BattleSystem
+{
+    // 场景类型
+    public enum eSceneType
+    {
+        PVE = 1	// PVE
+        ,GuardAthena = 3//守护雅典娜
+        ,PVP
+        ,Stroy //剧情
+        ,SHARASOJYU //沙罗双树
+        ,BOSSFIGHT
+        ,JIBAN//羁绊
+        ,CLOTHTRIAL //圣衣试练
+        ,GUIDE//新手关卡
+        ,CLOTHFIGHT //圣衣活动
+        ,MAZE = 13   //迷宫活动
+        ,MultiArena//多人竞技场
+        ,ARMY_BOSS//军团boss
+        ,GALAXY_FIGHT = 17 //银河战场
+        ,ARTIFACT_FIGHT //神器战场
+        ,ACTIVITY_BATTLE //通用活动战场
+        ,ARMY_FIGHT //军团战
+        ,HONOURWAR_FIGHT //荣耀战场
+        ,HONOURWAR_FIGHT_FINAL //荣耀战场复盘
+        ,GodTrial//神位试炼
+        ,THREE_WORLD_FIGHT //三界战场
+        , GUILDDEFINITELY //公会战 
+        , FighterEx //竞技场
+        , HadesInvasion = 28//冥界入侵
+        , ServerWar,  //区域争霸
+        SLG,
+    }
+
+    public enum eBattleSkillUseType
+    {
+        AtkSkill = 1,
+
+        AutoSkill = 10,
+        KillSkill = 20,
+
+        StartSkill = 30,
+        SuperSkill=40,
+        CooperationSkill=50
+    }
+
+    public enum eBattleSkillType
+    {
+        Null = 0,
+        Range = 1,
+        PassiveSkill = 2,
+        PassivePropSkill = 3,
+    }
+
+    public enum eBattleSkillBulletType
+    {
+        None = 0,
+        MoveToTarget = 21,               //作用于目标
+        HitOnce = 11,               //作用于自身
+        LineMoveToMax=31,            //直线运动
+        MoveToTargetExplode = 22,    //作用于目标-爆炸
+        HitOnceExplode = 12          //作用于自身-爆炸
+    }
+
+    /// <summary>
+    /// buff添加方式
+    /// </summary>
+    public enum eBuffAddType
+    {
+        Add,		//增加Buff不管是否会增加
+        Override,	//增加Buff
+        SameNoAdd,	//不时增加
+        Superposition//叠加
+    }
+
+    /// <summary>
+    /// Buff互斥类别
+    /// </summary>
+    public enum eBuffMutexType
+    {
+        None	  // 无任何互斥
+        , Resist  // 抵抗增益
+        , Subdue  // 抑制减益
+        , Dispel  // 驱散
+    }
+
+    public enum eBuffPropChangeType
+    {
+        Temp = 1,		//临时属性的改变，回合结束自动归复
+        Permanent		//永久属性的改变，不会归复
+    }
+
+    public enum eBattleSkillHurtType
+    {
+        None,
+        Physical,
+        Magic,
+        Heal
+
+    }
+    /// <summary>
+    /// 技能伤害方向
+    /// </summary>
+    public enum eBattleSkillHurtDir
+    {
+        Forward	//向前攻击
+        , Back		//向后攻击
+        , ForwardAndBack  //来回攻击
+    }
+
+    public enum eStarConditionType
+    {
+        SurviveRole = 1,  //存活武将数量
+        RoleHpRate, //角色血量
+        HaveRole, //拥有武将
+        RoleCount, //武将个数
+        BatterCount, //回合数
+        PassTime,//战斗时间
+        NotUsedKillSkill,//未开绝技
+        NotUsedSuperSkill,//未开超技
+        RoleNotDeath,        
+        DeadNumber,         //死亡数量
+
+    }
+
+    public enum eBattleLevelCondtionType
+    {
+        FightEndRoleNum=1           //战斗结束的时候存活角色
+        , UseRoleNum                //出战角色数目
+        , SurvivalRoleHP            //存活角色血量
+        , SpeciallyRole             //出战特定角色 需要配置key值
+        , PassTime                  //战斗耗时
+        , RoleOverplusHp            //剩余生命值
+        , UserSkillNum              //释放技能数量
+        , UserSuperSkillNum         //释放超技数量
+        , UsePhysicsRoleNum         //使用物种职业数量
+        , UseMagicRoleNum           //使用魔种职业数量
+        , UsePosRoleNum             //使用特定站位的数量
+        , SurvivalTime            //存活天数
+        ,
+    }
+
+    public enum eUseSkillCondtionType
+    {           
+        eEnemyPerHp=1           //目标血量<=v1
+    }
+}

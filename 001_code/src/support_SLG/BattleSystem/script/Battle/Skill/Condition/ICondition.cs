@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public interface ICondition
+    {
+        bool checkCondition(BattleScene battleScene);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public interface IBattleSkill
+    {
+        void Cast(BattleAvatar caster, ConfigurableBehavior skillDB);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleSystem
+{
+    public interface ISkillData
+    {
+        IBattleSkill GetInstance(uint level, uint passiveLevel,uint extraLv);
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+
+namespace BattleSystem
+{
+	public abstract class SkillCondition : IUseSkillCondition
+    {
+        public SkillConditionConfig  config;
+        public virtual bool checkCondition(BattleScene battleScene,string skillId,int camp)
+        {
+            return false;
+        }
+    }
+
+	public class EnemyRoleHP : SkillCondition
+    {
+        public string conditin;
+        public override bool checkCondition(BattleScene battleScene,string skillId,int camp)
+        {
+            float maxHpSum = 0; float hpSum = 0; float ret = 0;
+          
+            string[] conditions = conditin.Split('%');
+            float conditionNum = int.Parse (conditions [0])*1.0f/100.0f;
+            BattleRoleData[] roles = camp.Equals(0) ? battleScene.EnemyRoles[0][0]: battleScene.MyRoles[0][0];
+            for (int i = 0; i < roles.Length; i++)
+            {
+                maxHpSum += roles[i].Role.Data[BattleRoleDef.eRoleProp.MaxHp];
+                hpSum += roles[i].Role.Data[BattleRoleDef.eRoleProp.Hp];
+            }
+
+            BattleRoleData[] benchRoles = camp.Equals(0) ? battleScene.EnemyBenchRoles[0][0]: battleScene.MyBenchRoles[0][0];
+            for (int i = 0; i < benchRoles.Length; i++)
+            {
+                maxHpSum += benchRoles[i].Role.Data[BattleRoleDef.eRoleProp.MaxHp];
+                hpSum += benchRoles[i].Role.Data[BattleRoleDef.eRoleProp.Hp];
+            }
+
+            ret = hpSum / maxHpSum;
+            return ret <= conditionNum;
+        }
+    }
+
+    public static class SkillConditionFactory
+    {
+        public static List<SkillCondition> CreateCondition(BattleScene scene, string skillId)
+        {
+            SkillConditionConfig config = Config.get<SkillConditionConfig>(skillId);
+            if (config != null)
+            {
+                List<SkillCondition> condtions = new List<SkillCondition>();
+                for(int i = 0;i < config.skillConditions.Length; i++)
+                {
+                    eUseSkillCondtionType atcionType = (eUseSkillCondtionType)int.Parse(config.skillConditions[i][0]);
+                    switch (atcionType)
+                    {
+                        case eUseSkillCondtionType.eEnemyPerHp:
+                            condtions.Add(new EnemyRoleHP { config = config, conditin = config.skillConditions[i][1]});
+                            break;
+                        default:
+                            break;
+                    }
+                }
+
+                return condtions;
+            }
+            else
+                return null;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class FUISound : MonoBehaviour {
+    public string BtnClickSound = SOUND.BUTTON_CLICK;
+}

@@ -1,4 +1,3 @@
-using LorbebexDataPack;
 
 namespace BattleSystem
 {

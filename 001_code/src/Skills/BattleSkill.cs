@@ -51,8 +51,8 @@ namespace BattleSystem
                 hurtData.IsCrit = true;
             }
             damage = BattleUtils.ApplyShield(target, damage);
-            hurtData.Attacker = this.Caster is ConfigurableBehavior.DummyRole ?
-                                        (this.Caster as ConfigurableBehavior.DummyRole).RootCaster : this.Caster;
+            hurtData.Attacker = this.Caster is DummyRole ?
+                                        (this.Caster as DummyRole).RootCaster : this.Caster;
             hurtData.HurtEffect = this;
             bool hpAlive = target.Data[BattleRoleDef.eRoleProp.Hp] > 0;
             hurtData.Value = (int)damage;
@@ -71,9 +71,9 @@ namespace BattleSystem
             if (hpAlive)
             {
                 BattleAvatar root;
-                if (caster is ConfigurableBehavior.DummyRole)
+                if (caster is DummyRole)
                 {
-                    root = (caster as ConfigurableBehavior.DummyRole).RootCaster;
+                    root = (caster as DummyRole).RootCaster;
                 }
                 else
                 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using FFramework.Kernel;
-using FFramework.Config;
 namespace BattleSystem
 {
     public abstract class BattleEffectSkillData : ISkillData

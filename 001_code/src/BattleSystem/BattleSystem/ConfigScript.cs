@@ -32,6 +32,7 @@ namespace BattleSystem
         /// extraEffectLevel 赋给技能的外功等级
         /// </summary>
         public abstract object CreateInstance(uint initiativeLevel, uint passiveLevel, uint extraEffectLevel, ConfigurableBehavior skillDB);
+        public object CreateInstance(uint initiativeLevel = 0, uint passiveLevel = 0, uint extraEffectLevel = 0) { return CreateInstance(initiativeLevel, passiveLevel, extraEffectLevel, null); }
 
         public HashSet<string> Assets
         {
@@ -247,6 +248,8 @@ namespace BattleSystem
        
         public bool ForceUse { get; private set; }
         public Dictionary<double, string> SoundPro { get; private set; }
+        public class SkillUseCondition { public List<SkillCondition> Conditions; }
+        public SkillUseCondition UseCondition { get { var c = SkillConditionFactory.CreateCondition(null, ID.ToString()); return c == null ? null : new SkillUseCondition { Conditions = c }; } }
 
         public class DirectivityCondition
         {

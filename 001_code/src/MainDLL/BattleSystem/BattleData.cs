@@ -25,6 +25,8 @@ namespace BattleSystem
             public abstract double GetDataValue(double[] dependencyValues);
         }
 
+        public class ModifyOperation { }
+
         private double[] values;
         private Type eType;
 

@@ -300,5 +300,11 @@ namespace BattleSystem
         {
             return Config.ForceInterrupt;
         }
+
+        //施放者存活且技能不在CD
+        public bool CheckCastCondition(BattleRole role)
+        {
+            return !role.StatusCheck((uint)BattleRole.eRoleStatus.Death) && role.CdManager.GetCd(ID, role.Scene.Pause) <= 0;
+        }
     }
 }

@@ -4,8 +4,6 @@ namespace BattleSystem
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using FFramework;
-    using GameFramework;
 
 
     public class BattleSceneScriptBase

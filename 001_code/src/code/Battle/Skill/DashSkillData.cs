@@ -1,6 +1,4 @@
 using System.Xml.Serialization;
-using AliveLib.Tools;
-using LorbebexDataPackage;
 
 namespace BattleSystem
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Text;
-using AliveLib.Tools;
 using System.Security;
 using Mono.Xml;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AliveLib.Tools;
 using System.Security;
-using LorbebexDataPackage;
 using Mono.Xml;
 
 namespace BattleSystem

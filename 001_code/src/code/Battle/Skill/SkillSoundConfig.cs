@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using AliveLib.Tools;
 using System.Security;
 using Mono.Xml;
 

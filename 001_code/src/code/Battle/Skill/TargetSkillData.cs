@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
 
-using AliveLib.Tools;
-using LorbebexDataPackage;
 
 namespace BattleSystem
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FFramework;
 using System.Security;
 using Mono.Xml;
 
@@ -50,7 +49,7 @@ namespace BattleSystem
             var inst = new BackDamageEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
             inst.BackDamageRateL = inst.BackDamageRateL.Add(_backDamageRate);
             inst.BearDamageRateL = inst.BearDamageRateL.Add(_bearDamageRate);
-            inst.EffectStatusMask |= (uint)BattleRole.eRoleStatus.Backdamage;
+            inst.EffectStatusMask |= (uint)BattleRole.eRoleStatus.BackDamage;
             return inst;
         }
 

@@ -1,7 +1,6 @@
 namespace BattleSystem
 {
     using System;
-    using LorbebexDataPack;
 
     public class CDEffect : ConfigurableEffect
     {

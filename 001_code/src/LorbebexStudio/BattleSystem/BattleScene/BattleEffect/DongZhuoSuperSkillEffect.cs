@@ -1,6 +1,4 @@
 using System;
-using FFramework;
-using LorbebexDataPack;
 
 namespace BattleSystem
 {

@@ -2,7 +2,6 @@ namespace BattleSystem
 {
     using System;
     using System.Collections.Generic;
-    using LorbebexDataPack;
 
     public class SceneEventEffect : ConfigurableEffect
     {

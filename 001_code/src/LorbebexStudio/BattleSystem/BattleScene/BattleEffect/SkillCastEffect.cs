@@ -1,7 +1,6 @@
 namespace BattleSystem
 {
     using System.Collections.Generic;
-    using LorbebexDataPack;
 
     public class SkillCastEffect : ConfigurableEffect
     {

@@ -1,6 +1,5 @@
 namespace BattleSystem
 {
-    using LorbebexDataPack;
 
     public class SpecialPropEffect : ConfigurableEffect
     {

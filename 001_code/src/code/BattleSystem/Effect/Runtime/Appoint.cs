@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Security;
-using System.Security.Permissions;
 
 namespace BattleSystem
 {

@@ -10,11 +10,11 @@ namespace BattleSystem
     /// </summary>
     public class BulletSkill:ConfigurableSkill
     {
-        public List<ConfigData.BulletConfig> Bullets = new List<ConfigData.BulletConfig>();
+        public List<BulletConfig> Bullets = new List<BulletConfig>();
 
         public BattleRoleDef.eRoleRelationType targetType = BattleRoleDef.eRoleRelationType.Enemy;
 
-        public BulletSkill(uint level, uint passiveLevel, uint extraLv, ConfigData.ISkillData config)
+        public BulletSkill(uint level, uint passiveLevel, uint extraLv, ISkillData config)
             : base(level, passiveLevel, extraLv, config)
         {
 

@@ -70,6 +70,10 @@ namespace BattleSystem
 
         public long receiveHarm = 0;
 
+        private Dictionary<string, uint> userData = new Dictionary<string, uint>();
+        public uint GetUserData(string key) { uint v; userData.TryGetValue(key, out v); return v; }
+        public void SetUserData(string key, uint value) { userData[key] = value; }
+
         /// <summary>
         /// see BattleRoleDef.eRoleHitBackType for more information.
         /// double[0] 执行Beat前套用的倍率(并不会覆盖)

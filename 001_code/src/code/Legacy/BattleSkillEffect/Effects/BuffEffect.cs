@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ConfigData;
-using FDllExport;
 
 namespace BattleSystem
 {

@@ -6,7 +6,7 @@ namespace BattleSystem
 
         public bool BeenInterrupted = true;
 
-        public StiffEffect(uint id, uint level, uint passiveLevel, uint extraLv, ConfigData.BattleEffectConfig config, ConfigurableBehavior skillDB)
+        public StiffEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
             : base(id, level, passiveLevel, extraLv, config, skillDB)
         {
             Duration = 0.6f;
@@ -31,7 +31,7 @@ namespace BattleSystem
             StiffBehavior behavior = new StiffBehavior();
             behavior.Duration = Duration;
             behavior.BeenInterrupted = BeenInterrupted;
-            target.DoBehavior(behavior, ForceInterrupt || target.CurrentBehavior.ID == (uint)ConfigData.BattleRoleActionConfig.ActionID.STAND);
+            target.DoBehavior(behavior, ForceInterrupt || target.CurrentBehavior.ID == (uint)BattleRoleActionConfig.ActionID.STAND);
         }
     }
 }

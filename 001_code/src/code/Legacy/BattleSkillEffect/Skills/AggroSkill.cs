@@ -4,7 +4,7 @@ namespace BattleSystem
 {
     public class AggroSkill : BattleEffectSkill
     {
-        public AggroSkill(uint level, uint passiveLevel, uint extraLv, ConfigData.ISkillData config)
+        public AggroSkill(uint level, uint passiveLevel, uint extraLv, ISkillData config)
             : base(level, passiveLevel, extraLv, config)
         {
         }

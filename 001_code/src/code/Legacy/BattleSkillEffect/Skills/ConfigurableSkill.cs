@@ -56,12 +56,12 @@ namespace BattleSystem
             _config = config;
             _passiveLevel = passiveLevel;
             _extraLevel = extraLv;
-            if (config is global::ConfigData.BattleEffectSkillData)
+            if (config is BattleEffectSkillData)
             {
-                RefreshPosMask = (config as global::ConfigData.BattleEffectSkillData).RefreshPosMask;
-                HideOtherRole = (config as global::ConfigData.BattleEffectSkillData).HideOtherRole;
-                HideTime = (config as global::ConfigData.BattleEffectSkillData).HideTime;
-                IgnoreType = (config as global::ConfigData.BattleEffectSkillData).IgnoreType;
+                RefreshPosMask = (config as BattleEffectSkillData).RefreshPosMask;
+                HideOtherRole = (config as BattleEffectSkillData).HideOtherRole;
+                HideTime = (config as BattleEffectSkillData).HideTime;
+                IgnoreType = (config as BattleEffectSkillData).IgnoreType;
             }
             else
             {
@@ -74,5 +74,7 @@ namespace BattleSystem
             if (RefreshPosMask)
                 (caster as BattleRole).SkillPosMask = (caster as BattleRole).GetScenePosMask();
         }
+
+        public void Cast(BattleAvatar caster) { Cast(caster, null); }
     }
 }

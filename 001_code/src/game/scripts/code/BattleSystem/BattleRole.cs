@@ -265,7 +265,7 @@ namespace BattleSystem
 
         private void CheckDragonSkillUse()
         {
-            if (Data.FuseSkill > 0)
+            if (Data.FuseSkill != null && Data.FuseSkill.Count > 0)
                 return;
 
             if (HulaoOffSceneSkill != null)
@@ -299,7 +299,7 @@ namespace BattleSystem
                             if (subCondition == null)
                                 continue;
 
-                            canUse = subCondition.Check(this);
+                            canUse = subCondition.checkCondition(Scene, kv.Value.Skill.ID.ToString(), role.Faction);
                             if (canUse)
                                 break;
                         }
@@ -361,7 +361,7 @@ namespace BattleSystem
                             if (subCondition == null)
                                 continue;
 
-                            canUse = subCondition.Check(this);
+                            canUse = subCondition.checkCondition(Scene, kv.Value.Skill.ID.ToString(), role.Faction);
                             if (canUse)
                                 break;
                         }
@@ -650,7 +650,7 @@ namespace BattleSystem
             {
                 for (int i = 0; i < buffer.Count; i++)
                 {
-                    if ((buffer[i].Data.DB.RoleUnitType & ignorType) != 0)
+                    if (((uint)buffer[i].Data.DB.RoleUnitType & ignorType) != 0)
                     {
                         buffer.Remove(buffer[i]);
                         i--;
@@ -661,7 +661,7 @@ namespace BattleSystem
             return buffer;
         }
 
-        public override bool DoBehavior(BattleBehavior behavior, bool forceInterrupt)
+        public override bool DoBehavior(BattleBehavior behavior, bool forceInterrupt = false)
         {
             BattleBehavior ability, skill, superSkill;
             BattleRole trole = null;

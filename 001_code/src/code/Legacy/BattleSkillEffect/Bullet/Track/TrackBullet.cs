@@ -20,7 +20,7 @@ namespace BattleSystem
 
         #endregion
 
-        public TrackBullet(uint level, uint passiveLevel, uint extraLv, ConfigData.BulletConfig config, ConfigurableBehavior skillDB)
+        public TrackBullet(uint level, uint passiveLevel, uint extraLv, BulletConfig config, ConfigurableBehavior skillDB)
             : base(level, passiveLevel, extraLv, config, skillDB)
         {
         }

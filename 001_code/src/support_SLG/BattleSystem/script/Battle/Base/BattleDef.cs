@@ -144,4 +144,153 @@ namespace BattleSystem
     {           
         eEnemyPerHp=1           //目标血量<=v1
     }
+
+    public class BattleDef
+    {
+        // 逻辑帧时长 (30帧/秒)
+        public const double SecondsPerFrame = 1.0 / 30;
+
+        // 角色状态位 (BattleAvatar.StatusCheck / EffectStatusMask), 与 BattleRole.eRoleStatus 同值
+        public enum eEffectStatus : uint
+        {
+            ShieldChange = (uint)BattleRole.eRoleStatus.Shield,
+            ANGRY = (uint)BattleRole.eRoleStatus.Revive,                // ReviveEffect's bit: BattleRole revives only with Revive
+            FASCINATE = (uint)BattleRole.eRoleStatus.Fascinate,
+            FitPhyloParam = (uint)BattleRole.eRoleStatus.Reserved,      // DamageEffect flag, not a state: the spare bit (角色状态 Reserved)
+            Burn = (uint)BattleRole.eRoleStatus.Burn,
+            Poison = (uint)BattleRole.eRoleStatus.Poison,
+            Bleed = (uint)BattleRole.eRoleStatus.Bleed,
+            Palsy = (uint)BattleRole.eRoleStatus.Palsy,
+            Dizzy = (uint)BattleRole.eRoleStatus.Stun,                  // 眩晕
+            PreventDeath = (uint)BattleRole.eRoleStatus.ShallowGrave,   // 假死: Hp is kept at 1
+            // control states without an eRoleStatus name: free bits
+            Sleep = 0x00000008U,
+            Confine = 0x00000010U,
+            Impacted = 0x00000020U,
+            Whoosh = 0x00000040U,
+            Flyup = 0x02000000U,
+            Steady = 0x04000000U,
+        }
+
+        // 状态位常量, 直接传给 StatusCheck(uint)
+        public static class BattleStatus
+        {
+            public const uint Rejuvenate = (uint)BattleRole.eRoleStatus.Rejuvenate;
+        }
+
+        // 阵营, 下标 Scene.RolesDic
+        public static class eAvatarCamp
+        {
+            public const int Self = 0;
+            public const int Enemy = 1;
+        }
+
+        // BattleUtils.CorrectionDamage 的判定结果位, 与伤害配置的判定忽略位相同
+        public enum eDamageCollisionType : uint
+        {
+            Dodge = 0x01,
+            Crit = 0x02,
+            Block = 0x04,
+        }
+
+        // 伤害配置 判定忽略 (IgnorMask) 的位
+        public enum eDamageIgnorType : uint
+        {
+            IgnoreReflex = 0x08,    // BackDamage
+            IgnoreShield = 0x10,    // Shield
+        }
+
+        public enum eEvent
+        {
+            Log,
+            RoleAdd,
+            RoleDispose,
+            RoleDeath,
+            BOSSDeath,
+            Revive,
+            RoleChangeProp,
+            HpChange,
+            XpChange,
+            ResistCritChange,
+            RoleSkillUse,
+            RoleHitEnemy,
+            RoleKillTarget,
+            RoleBeHit,
+            BeHit,
+            RoleBeHitDodge,
+            AtkBeDodge,
+            RoleBlock,
+            AtkBeBlock,
+            RoleBeCrit,
+            AtkBeCrit,
+            RoleAbsorb,
+            RoleRecover,
+            RoleFascinate,
+            RoleVisible,
+            RoleViewMove,
+            RoleViewBack,
+            ShieldAdd,
+            ShieldRemove,
+            BulletAdd,
+            BulletDispose,
+            SummonedBirth,
+            SummonedDeath,
+            IntervalGo,
+            SceneCompanyStart,
+            SceneCompanyEnd,
+            SceneTeamStart,
+            SceneTeamEnd,
+        }
+
+        public enum eBattleAvatarEvent
+        {
+            BehaviorStart,
+            BehaviorEnd,
+            EffectStart,
+            EffectCountChange,
+            ShowEffectChange,
+            RgbChanged,
+        }
+
+        public enum eBattleCmdHead
+        {
+            Role,
+        }
+
+        public enum eBattleCmdBody
+        {
+            RoleSkillUse,
+            RoleAIAutoBattle,
+            KillEmemy,
+            Hp99999999, // 秒杀当回合所有敌方
+            damage1E,   // 秒杀敌方1人
+        }
+
+        // 战斗指令
+        public class BattleCmdData
+        {
+            public eBattleCmdHead CmdHead;
+            public eBattleCmdBody CmdBody;
+            public string RoleUid;
+            public string Args;
+
+            // 场景技能 (龙/虎牢关) 指令
+            public int casterFaction;
+            public int casterType;
+            public string casterUid;
+            public uint skillId;
+            public int comboIndex;
+            public string sid;
+            public int targetFaction;
+            public uint skillLevel;
+            public int selectPos;
+        }
+
+        // 预设指令: 在 ExecuteFrame 帧执行
+        public class BattleCmdRecordData
+        {
+            public int ExecuteFrame;
+            public BattleCmdData CmdData;
+        }
+    }
 }

@@ -1,0 +1,14 @@
+using System.Globalization;
+
+public class ErlInt : ErlType {
+
+	private int value;
+
+	public ErlInt (int i) {
+		value = i;
+	}
+
+	public override string getValueString () {
+		return value.ToString(CultureInfo.InvariantCulture);
+	}
+}

@@ -1,0 +1,12 @@
+public class ErlString : ErlType {
+
+	private string value;
+
+	public ErlString (string s) {
+		value = s;
+	}
+
+	public override string getValueString () {
+		return value;
+	}
+}

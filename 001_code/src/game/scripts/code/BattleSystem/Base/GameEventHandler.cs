@@ -1,0 +1,3 @@
+namespace BattleSystem {
+    public delegate void GameEventHandler(object[] args);
+}

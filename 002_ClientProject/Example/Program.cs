@@ -1,0 +1,89 @@
+// Plays the Unity host's part for the client components: creates the game objects, adds the components,
+// sends their messages, steps frames, and prints what a player would see.
+using System;
+using System.Globalization;
+using FFramework;
+using UnityEngine;
+
+Application.isPlaying = true;
+
+// 进度条: a Filled foreground sprite and a label, max 100, text template {V}/{MaxV}
+GameObject barObj = new GameObject("bar");
+FUIProgressLong bar = barObj.AddComponent<FUIProgressLong>();
+bar.UI_Foreground = new UISprite { type = UIBasicSprite.Type.Filled };
+bar.UI_Text = new UILabel();
+bar.UI_Foregrounds = new UISprite[0];
+string events = "";
+bar.AddEvent(eFUIProgressEvent.ToValueComplete, args => events += ", event ToValueComplete");
+bar.AddEvent(eFUIProgressEvent.TweenCountComplete, args => events += ", event TweenCountComplete");
+barObj.SendMessage("Start");
+Show("Start");
+bar.SetValue(30);
+Show("SetValue(30)");
+
+bar.TweenTime = 1;
+Time.deltaTime = 0.25f;
+bar.SetValue(80);
+Console.WriteLine("SetValue(80) with TweenTime 1 s, frames of 0.25 s:");
+RunTween();
+
+Time.deltaTime = 0.5f;
+bar.SetValue(40f, 2f);
+Console.WriteLine("SetValue(40, count 2) (battle result), frames of 0.5 s:");
+RunTween();
+
+// 多管血条: three stacked Filled bars, max 300
+GameObject hpObj = new GameObject("hp");
+FUIProgressLong hp = hpObj.AddComponent<FUIProgressLong>();
+hp.UI_Text = new UILabel();
+hp.UI_Foregrounds = new[] { new UISprite { type = UIBasicSprite.Type.Filled }, new UISprite { type = UIBasicSprite.Type.Filled }, new UISprite { type = UIBasicSprite.Type.Filled } };
+hpObj.SendMessage("Start");
+foreach (long v in new long[] { 250, 150, 0 })
+{
+    hp.SetNHpValue(300, v, 3);
+    string bars = "";
+    foreach (UISprite s in hp.UI_Foregrounds)
+        bars += s.enabled ? " [" + F(s.fillAmount) + "]" : " [off]";
+    Console.WriteLine($"SetNHpValue(300, {v}, 3): text \"{hp.UI_Text.text}\", bars (bottom to top):{bars}");
+}
+
+// 按钮音效
+Console.WriteLine("button click sound: " + new GameObject("button").AddComponent<FUISound>().BtnClickSound);
+
+// 动态添加脚本
+GameObject scriptObj = new GameObject("obj");
+scriptObj.AddComponent<InspectorAddScriptArgs>().ScriptName = "FUISound";
+scriptObj.SendMessage("Awake");
+Console.WriteLine("InspectorAddScriptArgs \"FUISound\" on Awake: FUISound added = " + (scriptObj.GetComponent<FUISound>() != null));
+
+// 场景编辑数据
+SceneEditorData data = new GameObject("scene").AddComponent<SceneEditorData>();
+data.ArgsNumber = new[] { new SceneDataFloat { Name = eSceneDataFloatName.None, Values = new[] { 1.5f, 3f } } };
+data.ArgsVector = new[] { new SceneDataVector { Name = eSceneDataVectorName.None, Values = new[] { new Vector3(1, 0, 2) } } };
+data.ArgsString = new[] { new SceneDataString { Name = eSceneDataStringName.None, Values = new[] { "boss", "wave2" } } };
+data.ArgsGameObj = new[] { new SceneDataGameObj { Name = eSceneDataGameObjName.None, Values = new[] { new GameObject("spawn point") } } };
+Vector3 pos = data.GetVector(eSceneDataVectorName.None);
+Console.WriteLine($"SceneEditorData (Type {data.Type}, BattleMode {data.BattleMode}) by name None: number {F(data.GetNumber(eSceneDataFloatName.None))}, "
+    + $"numbers {data.GetNumbers(eSceneDataFloatName.None).Length}, vector ({F(pos.x)}, {F(pos.y)}, {F(pos.z)}), "
+    + $"strings \"{string.Join("\", \"", data.GetStrings(eSceneDataStringName.None))}\", game object \"{data.GetGameObj(eSceneDataGameObjName.None).name}\"");
+
+void Show(string call)
+{
+    Console.WriteLine($"{call}: text \"{bar.UI_Text.text}\", fill {F(bar.UI_Foreground.fillAmount)}{(bar.UI_Foreground.enabled ? "" : " (hidden)")}{events}");
+    events = "";
+}
+
+// 宿主逐帧推进, 直到缓动结束
+void RunTween()
+{
+    for (int frame = 1; barObj.GetComponent<iTween>() != null; frame++)
+    {
+        barObj.SendMessage("Update");
+        Show("  frame " + frame);
+    }
+}
+
+string F(float f)
+{
+    return f.ToString(CultureInfo.InvariantCulture);
+}

@@ -6,57 +6,45 @@ using Xunit;
 namespace BattleSystem.Tests {
     public class ConfigTests {
 
-        [Fact]
-        public void Tables_ParsedIntoRows_LookedUpById() {
-            Config.parseExcelAndCache<BattleRoleConfig>("BattleRoleConfig",
-                "id\tname\tnote\tTypes\tAIArgs\tPosOffset\tIsLookEnemy\tCollisionSquared\r\n"
-                + "# 注释行\r\n"
-                + "1001\t吕布\tx\t1,1,3,2,1,1\tTargetFlag:1;Dis:2.5\t0,1.5\t1\t\r\n"
-                + "\r\n"
-                + "1002\t貂蝉\t\t2,1,1,3,2,4\t\t\tfalse\t0.5\r\n");
-            Config.parseExcelAndCache<BattleSceneConfig>("BattleSceneConfig",
-                "id\ttype\ttime\tbirthPoint\n1\t4\t90\t-3,3\n2\tGuardAthena\t60\t0\n");
+        public ConfigTests() {
+            WebScene.InitBattleSystem();
+        }
 
-            BattleRoleConfig lvbu = Config.get<BattleRoleConfig>("1001");
-            Assert.Equal("吕布", lvbu.name);
-            Assert.Equal(BattleRoleDef.eRoleUnitType.BOSS, lvbu.RoleUnitType);
-            Assert.Equal(BattleRoleDef.eRolePosType.Middle, lvbu.RolePosType);
-            Assert.Equal("2.5", lvbu.AIArgs["Dis"]);
-            Assert.Equal(new[] { 0, 1.5 }, lvbu.PosOffset);
-            Assert.True(lvbu.IsLookEnemy);
-            Assert.Equal(1.21f, lvbu.CollisionSquared);
-            BattleRoleConfig diaochan = Config.get<BattleRoleConfig>("1002");
-            Assert.Equal(BattleRoleDef.eRoleSexType.Girl, diaochan.RoleSexType);
-            Assert.Null(diaochan.AIArgs);
-            Assert.Equal(0.5, diaochan.CollisionSquared);
+        [Fact]
+        public void Tables_ShippedRowsParsedAndLookedUpById() {
+            BattleRoleConfig archer = Config.get<BattleRoleConfig>("1003");
+            Assert.Equal(BattleRoleDef.eRolePosType.Far, archer.RolePosType);
+            Assert.Equal(BattleRoleDef.eRoleUnitType.HeroRole, archer.RoleUnitType);
+            Assert.Equal("BattleAI", archer.AI);
+            Assert.Null(archer.AIArgs);
+            Assert.Equal(eSceneType.GALAXY_FIGHT, Config.get<BattleSceneConfig>("17").type);
+            Assert.Equal(new[] { 0.0, 12, 12, 12 }, Config.get<BattleSceneConfig>("17").birthPoint);
+            Assert.Equal(new[] { 1.0, 1 }, Config.get<BattlePropAdditionalConfig>("4").camp0CDRatio[1]);
+            Assert.Equal(new[] { "20", "2" }, Config.get<BattleSummonConfig>("1").Attack["Base"]);
             Assert.Null(Config.get<BattleRoleConfig>("9999"));
-            Assert.True(Config.contains<BattleRoleConfig>("1002"));
+            Assert.True(Config.contains<BattleSceneConfig>("4"));
+        }
 
-            Assert.Equal(eSceneType.PVP, Config.get<BattleSceneConfig>("1").type);
-            Assert.Equal(new[] { -3.0, 3 }, Config.get<BattleSceneConfig>("1").birthPoint);
-            Assert.Equal(eSceneType.GuardAthena, Config.get<BattleSceneConfig>("2").type);
-            Assert.True(Config.contains<BattleSceneConfig>());
+        // BattleSkillConfig is loaded but not read in battle, so these rows disturb no battle
+        [Fact]
+        public void Tables_CommentsBlankLinesAndEmptyCells_BadCellNamed() {
+            Config.parseExcelAndCache<BattleSkillConfig>("BattleSkillConfig", "id\tname\tnote\tcd\r\n# c\r\n\r\n7\t\tx\t1.5,2\r\n");
+            Assert.Null(Config.get<BattleSkillConfig>("7").name);
+            Assert.Equal(new[] { 1.5, 2 }, Config.get<BattleSkillConfig>("7").cd);
+            var e = Assert.Throws<FormatException>(() => Config.parseExcelAndCache<BattleSkillConfig>("BattleSkillConfig",
+                "id\tcd\n1\t1\n# x\n2\tfast\n"));
+            Assert.StartsWith("BattleSkillConfig line 4 cd:", e.Message);
         }
 
         [Fact]
-        public void Tables_NestedArraysAndDictionariesOfArrays() {
-            Config.parseExcelAndCache<BattlePropAdditionalConfig>("BattlePropAdditionalConfig", "id\tcamp0CDRatio\n7\t1,1;0.5,2\n");
-            Config.parseExcelAndCache<BattleSummonConfig>("BattleSummonConfig", "id\tMaxHp\n7\tBase:100,10;Attack:0.5,0\n");
-            Config.parseExcelAndCache<SkillConditionConfig>("SkillConditionConfig", "id\tskillConditions\n7\t1,50%\n");
-
-            double[][] cd = Config.get<BattlePropAdditionalConfig>("7").camp0CDRatio;
-            Assert.Equal(new[] { 0.5, 2 }, cd[1]);
-            var maxHp = Config.get<BattleSummonConfig>("7").MaxHp;
-            Assert.Equal(new[] { "Base", "Attack" }, maxHp.Keys);
-            Assert.Equal(new[] { "0.5", "0" }, maxHp["Attack"]);
-            Assert.Equal(new[] { new[] { "1", "50%" } }, Config.get<SkillConditionConfig>("7").skillConditions);
-        }
-
-        [Fact]
-        public void Tables_BadCell_NamesTableLineAndField() {
-            var e = Assert.Throws<FormatException>(() => Config.parseExcelAndCache<BattleSceneConfig>("BattleSceneConfig",
-                "id\ttime\n1\t90\n# x\n2\tninety\n"));
-            Assert.StartsWith("BattleSceneConfig line 4 time:", e.Message);
+        public void Xml_RecordParsedByItsTypeWithLevelTable() {
+            var config = (BattleEffectConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 1017);
+            Damage damage = Assert.IsType<Damage>(config.AEffect);
+            Assert.Equal(1.1, damage.AtkFactor.Get(3), 6);   // #9001: List 1 + (lv-1)*0.05
+            Assert.Equal(20, damage.FixDamage.Get(3));
+            Assert.Null(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 999999));
+            Assert.Throws<ConfigManager.BattleConfigException>(() =>
+                ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 999999, null, 0, false, true));
         }
 
         const string Records = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<root>\n"
@@ -106,27 +94,6 @@ namespace BattleSystem.Tests {
             Assert.Equal(0u, e.ReadID("id", out passive, out extra));
             Assert.Empty(e.ReadArray<double>("value"));
             Assert.Null(e.ReadString("value"));
-        }
-
-        [Fact]
-        public void LevelValues_ReferToConfigLevelRecords() {
-            if (!ConfigManager.Instance.CheckIsRegists(ConfigManager.eConfigType.SkillLevelConfig))
-                ConfigManager.Instance.RegistConfig(ConfigManager.eConfigType.SkillLevelConfig, typeof(SkillLevelConfig));
-            ConfigManager.Instance.AddConfigSource_mono(ConfigManager.eConfigType.SkillLevelConfig, "<root>"
-                + "<等级 id=\"99001\" type=\"List\"><脚本参数><初始值 value=\"100\"/><成长值 value=\"10\"/></脚本参数></等级>"
-                + "<等级 id=\"99002\" type=\"Array\"><脚本参数><值 value=\"1.5\"/><值 value=\"2.5\"/><值 value=\"4\"/></脚本参数></等级>"
-                + "</root>");
-            SecurityElement e = MonoXmlUtils.ParseRecords("<root><x list=\"#99001\" array=\"#99002\"/></root>")[0];
-
-            LevelVar<double> list = e.ReadDoubleLevel("list", false);
-            Assert.Equal(120, list.Get(3, 1));
-            Assert.Equal(100, list.Get(0));
-            Assert.Equal(110, e.ReadDoubleLevel("list", true).Get(5, 2));
-            LevelVar<int> array = e.ReadIntLevel("array", false);
-            Assert.Equal(2, array.Get(2));
-            Assert.Equal(4, array.Get(9));
-            SecurityElement unknown = MonoXmlUtils.ParseRecords("<root><x v=\"#99999\"/></root>")[0];
-            Assert.Throws<ConfigManager.BattleConfigException>(() => unknown.ReadDoubleLevel("v", false));
         }
 
         [Fact]

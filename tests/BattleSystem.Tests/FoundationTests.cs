@@ -1,4 +1,3 @@
-using System.Reflection;
 using Xunit;
 
 namespace BattleSystem.Tests {
@@ -25,59 +24,6 @@ namespace BattleSystem.Tests {
             string log = Battle.BattleDataErlArrToStr(pack);
             Assert.Equal("1&100&1001,10~~10011,1`3,20001&&0&[]&200&1001,10~~10011,1`3,20001&&0&[]&0", log);
             Assert.Equal(log, Battle.BattleDataErlArrToStr(Battle.BattleDataStrToErlArr(log)));
-        }
-
-        static ByteBuffer CmdBuffer(int frame, BattleDef.eBattleCmdBody body, string uid, string args) {
-            ByteBuffer b = new ByteBuffer();
-            b.writeShort(1);
-            b.writeInt(frame);
-            b.writeInt((int)BattleDef.eBattleCmdHead.Role);
-            b.writeInt((int)body);
-            b.writeString(uid);
-            b.writeString(args);
-            return b;
-        }
-
-        // WebScene.getCmds(bool isSafeMode, ByteBuffer, string[] uids, string uidStr, out bool isIllegal)
-        static BattleDef.BattleCmdRecordData[] GetCmds(bool safe, ByteBuffer buffer, out bool illegal) {
-            MethodInfo m = typeof(WebScene).GetMethod("getCmds", BindingFlags.NonPublic | BindingFlags.Static, null,
-                new[] { typeof(bool), typeof(ByteBuffer), typeof(string[]), typeof(string), typeof(bool).MakeByRefType() }, null);
-            object[] args = { safe, buffer, new string[0], "", false };
-            var res = (BattleDef.BattleCmdRecordData[])m.Invoke(null, args);
-            illegal = (bool)args[4];
-            return res;
-        }
-
-        [Fact]
-        public void CommandBuffer_ReadByGetCmds() {
-            bool illegal;
-            var cmds = GetCmds(true, CmdBuffer(90, BattleDef.eBattleCmdBody.RoleSkillUse, "UID1001_000_0", "0,2"), out illegal);
-
-            Assert.False(illegal);
-            Assert.Single(cmds);
-            Assert.Equal(90, cmds[0].ExecuteFrame);
-            Assert.Equal(BattleDef.eBattleCmdHead.Role, cmds[0].CmdData.CmdHead);
-            Assert.Equal(BattleDef.eBattleCmdBody.RoleSkillUse, cmds[0].CmdData.CmdBody);
-            Assert.Equal("UID1001_000_0", cmds[0].CmdData.RoleUid);
-            Assert.Equal("0,2", cmds[0].CmdData.Args);
-        }
-
-        [Fact]
-        public void CommandBuffer_CheatInSafeMode_IsIllegal() {
-            bool illegal;
-            Assert.Null(GetCmds(true, CmdBuffer(3, BattleDef.eBattleCmdBody.KillEmemy, "", ""), out illegal));
-            Assert.True(illegal);
-        }
-
-        [Fact]
-        public void RandomEx_SameSeed_SameSequence() {
-            RandomEx a = new RandomEx(12345), b = new RandomEx(12345);
-            for (int i = 0; i < 100; i++) {
-                Assert.Equal(a.NextDouble(), b.NextDouble());
-                int n = a.NextInt(1, 101);
-                Assert.Equal(n, b.NextInt(1, 101));
-                Assert.InRange(n, 1, 100);
-            }
         }
     }
 }

@@ -18,6 +18,7 @@ namespace BattleSystem
             }
             else
             {
+                Duration = 0;
                 long rage = avatar.Data[BattleRoleDef.eRoleProp.Xp];
 
                 avatar.Data.Set(BattleRoleDef.eRoleProp.Xp, 0);

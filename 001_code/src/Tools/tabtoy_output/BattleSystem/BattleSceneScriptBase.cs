@@ -543,6 +543,7 @@ namespace BattleSystem
                 {
 
                     tmpre = item.checkCondition(Scene);
+                    Scene.DispatchEvent(BattleDef.eEvent.Log, "[Condition]", item.GetType().Name, tmpre);
                     if (!tmpre)
                     {
                         return 0;
@@ -582,6 +583,7 @@ namespace BattleSystem
 
         public virtual void Update()
         {
+            UpdateRemainingTime();
         }
         /// <summary>
         /// 时间到，判断剩余血量玩家胜利

@@ -103,12 +103,13 @@ namespace BattleSystem
                 ++i;
                 if (caster.Scene.Random.NextDouble() < EffectProbability)
                 {
+                    caster.Scene.log("TARGET", caster.Data.Uid, GetType().Name, target.Data.Uid, Math.Round(caster.Pos.Distance(target.Pos), 2));
                     if (EffectInterval != 0.0)
                     {
                         DelayEffect eff = new DelayEffect(0, Level, PassiveLevel, ExtraEffectLevel, null, skillDB);
                         eff.Init(caster);
                         eff.Effects.AddRange(SkillEffects);
-                        eff.Duration = EffectInterval * i;
+                        eff.DelayTime = new ConstantLevelVar<double>(EffectInterval * i);
                         target.AddEffects(eff);
                     }
                     else

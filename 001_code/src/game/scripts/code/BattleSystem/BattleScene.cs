@@ -129,6 +129,11 @@ namespace BattleSystem
             Random = new RandomEx(Convert.ToInt32(FUtils.GetMD5(LogData ?? "").Substring(0, 7), 16));
             Type type = DB.script.IsNullOrEmpty() ? typeof(BattleSceneScriptBase) : Type.GetType("BattleSystem." + DB.script);
             SceneScript = (BattleSceneScriptBase)Activator.CreateInstance(type);
+            // 场景脚本的日志(波次出场, 过关条件结果)写入战斗记录
+            AddEvent(BattleDef.eEvent.Log, args => log("LOG", args));
+            // 子弹发射与结束: 发射者, 子弹 ID, 位置, 命中数
+            AddEvent(BattleDef.eEvent.BulletAdd, args => logBullet("SHOT", (Bullet)args[0]));
+            AddEvent(BattleDef.eEvent.BulletDispose, args => logBullet("BEND", (Bullet)args[0]));
             SceneScript.Init(this, DB.scriptArgs);
         }
 
@@ -148,6 +153,7 @@ namespace BattleSystem
             {
                 BenchRole bench = BenchRoleQueue.Dequeue();
                 BattleRole role = AddRole(bench.data, bench.faction, bench.pos);
+                log("BENCH", bench.data.Uid, bench.deathRoleId == "" ? "-" : bench.deathRoleId);
                 if (bench.deathCallback != null)
                 {
                     // 与脚本里 RemoveEvent(RoleDeath, onRoleDeath) 的监听相等
@@ -182,22 +188,23 @@ namespace BattleSystem
 
             Frame++;
             Time += dt;
-            if (DB.time > 0 && RemainingTime > 0)
+            // 剩余时间由场景脚本的 UpdateRemainingTime 更新(时间到时击杀败方); GalaxySceneScript.Update 不调用它, 由场景更新
+            if (SceneScript is GalaxySceneScript && RemainingTime > 0)
             {
                 RemainingTime = DB.time - Time;
-                if (RemainingTime <= 0 && GameOverDefeatCamp == -1)
+            }
+            if (DB.time > 0 && RemainingTime <= 0 && GameOverDefeatCamp == -1)
+            {
+                if (SceneScript is GalaxySceneScript)
                 {
-                    if (SceneScript is GalaxySceneScript)
-                    {
-                        ((GalaxySceneScript)SceneScript).timeLoser();
-                    }
-                    else
-                    {
-                        SceneScript.timeLoser();
-                    }
-                    // 时间到战斗结束: GalaxySceneScript 在前两局只记下己方输掉余下各局
-                    GameOver(0);
+                    ((GalaxySceneScript)SceneScript).timeLoser();
                 }
+                else
+                {
+                    SceneScript.timeLoser();
+                }
+                // 时间到战斗结束: GalaxySceneScript 在前两局只记下己方输掉余下各局
+                GameOver(0);
             }
         }
 
@@ -245,6 +252,7 @@ namespace BattleSystem
         public void AddSummon(BattleSummonedUnit unit)
         {
             join(unit);
+            log("SUMMON", unit.Data.Uid, unit.Master.Data.Uid, unit.LifeTime);
         }
 
         public void RemoveRoleByUid(string uid)
@@ -418,12 +426,31 @@ namespace BattleSystem
                     log("SKILL", role.Data.Uid, behavior.ID);
                     DispatchEvent(BattleDef.eEvent.RoleSkillUse, role, behavior);
                 }
+                else if (behavior.ID >= (uint)BattleRoleDef.eBehaviorType.Stiff)
+                {
+                    // 受控/死亡行为: 硬直, 死亡, 眩晕, 冰冻, 魅惑
+                    log("STATE", role.Data.Uid, behavior.GetType().Name);
+                }
+            });
+            // 一段移动结束: 停下的位置, 与仇恨目标的距离
+            role.AddEvent(BattleDef.eBattleAvatarEvent.BehaviorEnd, args =>
+            {
+                if (args[1] is MoveBehavior)
+                {
+                    log("MOVE", role.Data.Uid, Math.Round(role.Pos.x, 2), Math.Round(role.Pos.y, 2),
+                        role.Aggro.Target == null ? "-" : (object)Math.Round(role.Pos.Distance(role.Aggro.Target.Pos), 2));
+                }
             });
             role.AddEvent(BattleDef.eEvent.RoleBeHit, args =>
             {
                 BattleRoleDef.BattleRoleHurtData hurt = (BattleRoleDef.BattleRoleHurtData)args[1];
                 log("HIT", hurt.Attacker.Data.Uid, role.Data.Uid, hurt.Value, hurt.IsCrit ? 1 : 0, hurt.IsBlock ? 1 : 0);
                 DispatchEvent(BattleDef.eEvent.RoleHitEnemy, hurt.Attacker, role, hurt);
+            });
+            // 效果开始/结束: 效果 ID, 同 ID 层数, 角色状态位, 生命, 怒气
+            role.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, args =>
+            {
+                log("EFFECT", role.Data.Uid, args[1], args[2], role.StatusMask.ToString("X"), role.Data[BattleRoleDef.eRoleProp.Hp], role.Data[BattleRoleDef.eRoleProp.Xp]);
             });
             role.AddEvent(BattleDef.eEvent.RoleRecover, args =>
             {
@@ -443,6 +470,10 @@ namespace BattleSystem
                     DispatchEvent(BattleDef.eEvent.BOSSDeath, role);
                 }
             });
+            role.AddEvent(BattleDef.eEvent.SummonedDeath, args => log("GONE", role.Data.Uid));
+            // 冲刺/后撤只通知表现: 目标点与时间
+            role.AddEvent(BattleDef.eEvent.RoleViewMove, args => log("DASH", role.Data.Uid, Math.Round(((Vector2f)args[0]).x, 2), Math.Round(((Vector2f)args[0]).y, 2), args[1]));
+            role.AddEvent(BattleDef.eEvent.RoleViewBack, args => log("BACK", role.Data.Uid, args[0]));
             role.AddEvent(BattleDef.eEvent.XpChange, args =>
             {
                 bool full = role.Data[BattleRoleDef.eRoleProp.Xp] >= role.Data[BattleRoleDef.eRoleProp.MaxXp]
@@ -525,9 +556,11 @@ namespace BattleSystem
             {
                 BattleRole role = getRole(cmd.casterUid);
                 BattleRole.SceneSkillInfo info;
-                if (role != null && (role.HulaoOffSceneSkill.TryGetValue(cmd.skillId, out info) || role.DragonSceneSkill.TryGetValue(cmd.skillId, out info)))
+                if (role != null && (role.HulaoOffSceneSkill.TryGetValue(cmd.skillId, out info) || role.DragonSceneSkill.TryGetValue(cmd.skillId, out info))
+                    && role.DoBehavior(info.Skill, true))
                 {
-                    role.DoBehavior(info.Skill, true);
+                    // 施放条件(CheckCastCondition)要求不在 CD
+                    role.CdManager.SetCd(info.Skill.ID, info.Skill.Config.CD.Get(info.Skill.Level));
                 }
             }
             DragonCmdQueue.Clear();
@@ -541,6 +574,11 @@ namespace BattleSystem
                 RolesDic[f].TryGetValue(uid ?? "", out role);
             }
             return role;
+        }
+
+        private void logBullet(string kind, Bullet bullet)
+        {
+            log(kind, bullet.Data.Uid, ((ConfigurableBullet)bullet).Config.ID, Math.Round(bullet.Pos.x, 2), Math.Round(bullet.Pos.y, 2), bullet.HitCount);
         }
 
         private static int benchPosIndex(BattleRoleDef.eRolePosType type)
@@ -560,7 +598,7 @@ namespace BattleSystem
             return -1;
         }
 
-        private void log(string kind, params object[] fields)
+        public void log(string kind, params object[] fields)
         {
             if (!BattleRecordEnable)
             {

@@ -1,0 +1,128 @@
+using System.Linq;
+using Xunit;
+
+namespace BattleSystem.Tests
+{
+    // 行为, AI, 战斗流程与条件: 经校验程序的路径 (SampleBattle.Run) 运行样例, 看结果与战斗记录 ("帧 类型 字段...")
+    public class FlowTests
+    {
+        static int Frame(string line) => int.Parse(line.Split(' ')[0]);
+        static string[] Fields(string line) => line.Split(' ');
+        static string Kind(string line) => Fields(line).ElementAtOrDefault(1);
+        static int FirstFrame(string[] log, string text) => Frame(log.First(l => l.Contains(text)));
+
+        [Fact]
+        public void RolesWalkIntoRangeThenUseSkillsAndTheSuperSkillPausesTheOthers()
+        {
+            var (_, log) = SampleBattle.Run("PVP");
+            Assert.Contains("0 SKILL UID1001_000_0 104", log); // 被动在开场施放
+            // 近战从 x=2 走到离目标 AI发动距离(4) x 1.25 之内才放第一个技能
+            int first = log.ToList().FindIndex(l => l.Contains("SKILL UID1001_000_0 10") && !l.EndsWith(" 104"));
+            string[] move = Fields(log.Take(first).Last(l => l.Contains("MOVE UID1001_000_0")));
+            Assert.True(double.Parse(move[3]) > 2 && double.Parse(move[5]) <= 5);
+            // 大招 103 (1.5 秒) 期间无人开始新技能
+            int super = FirstFrame(log, "SKILL UID1001_000_0 103");
+            Assert.DoesNotContain(log, l => Kind(l) == "SKILL" && Frame(l) > super && Frame(l) < super + 45);
+        }
+
+        [Fact]
+        public void SuperSkillCommandWaitsForFullRage()
+        {
+            // 开场怒气 200/1000: 指令不能施放大招, 技能指令可以
+            var (_, log) = SampleBattle.Run("PVP", "40`0`0`UID1001_000_0`103");
+            Assert.Contains("40 CMD Role`RoleSkillUse`UID1001_000_0`103", log);
+            Assert.DoesNotContain("40 SKILL UID1001_000_0 103", log);
+        }
+
+        class FixedAI : AI
+        {
+            public double Roll;
+            protected override double randomNum => Roll;
+        }
+
+        class Flag : AI.IStatusChecker
+        {
+            public bool On = true;
+            public bool Check() => On;
+        }
+
+        [Fact]
+        public void DecisionsNeedTheirConditionsAndAreDrawnByWeight()
+        {
+            var enemy = new Flag();
+            var ai = new FixedAI();
+            ai.SetStatusChecker("enemy", enemy);
+            var seen = new AI.AICondition();
+            seen.Positive.Add("enemy");
+            var unseen = new AI.AICondition();
+            unseen.Negative.Add("enemy");
+            ai.AddDecisions("attack", 1, 0, seen);
+            ai.AddDecisions("skill", 3, 0, seen);
+            ai.AddDecisions("advance", 1, 0, unseen);
+            ai.Update();
+            ai.Roll = 0.2; // 0.8 of 1 + 3
+            Assert.Equal("attack", ai.DoDecision());
+            ai.Roll = 0.5;
+            Assert.Equal("skill", ai.DoDecision());
+            enemy.On = false;
+            ai.Update();
+            Assert.Equal("advance", ai.DoDecision());
+        }
+
+        [Fact]
+        public void SweeperHitsOnlyTheBuildingAndLeavesAndTheBossChargesItsSuperSkill()
+        {
+            var (_, log) = SampleBattle.Run("h10_Sweeper");
+            var hits = log.Where(l => l.Contains(" HIT UID6001_001_0 ")).ToArray();
+            Assert.NotEmpty(hits);
+            Assert.All(hits, l => Assert.Equal("UID6002_001_1", Fields(l)[3]));
+            Assert.Contains(log, l => l.EndsWith("REMOVE UID6001_001_0"));
+            Assert.DoesNotContain(log, l => l.Contains("DEATH UID6001_001_0"));
+
+            var (_, boss) = SampleBattle.Run("ARMY_BOSS");
+            Assert.True(FirstFrame(boss, "EFFECT UID3001_000_1 1 1") < FirstFrame(boss, "SKILL UID3001_000_1 503"));
+        }
+
+        [Fact]
+        public void WavesComeInTurnBenchesReplaceTheDeadAndGalaxyPlaysThreeRounds()
+        {
+            var (_, pve) = SampleBattle.Run("PVE");
+            int second = FirstFrame(pve, "LOG [Scene fire] 1 0");
+            Assert.True(second > FirstFrame(pve, "REMOVE UID2002_011_1"));
+            Assert.Contains((second + 1) + " RECOVER UID1001_000_0 500 0", pve); // RecoverHp 在连队之间
+
+            var (_, bench) = SampleBattle.Run("h10_Bench");
+            Assert.Contains((FirstFrame(bench, "DEATH UID2005_1_1") + 1) + " BENCH UID2004_2_1 2005", bench);
+
+            var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
+            Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());
+            Assert.Contains(log, l => l.EndsWith("LOG [Scene fire] 2 0"));
+            Assert.Equal(log, SampleBattle.Run("GALAXY_FIGHT").log);
+
+            var (timeOut, end) = SampleBattle.Run("h10_TimeOut123"); // 10 秒到: 己方被判负
+            Assert.Equal(0, timeOut.GetProperty("winner").GetInt32());
+            Assert.InRange(Frame(end.Last(l => Kind(l) == "OVER")), 300, 301);
+        }
+
+        [Fact]
+        public void LevelConditionsDecideTheWinnerAndTheSceneSkillWaitsForEnemyHp()
+        {
+            var (lost, log) = SampleBattle.Run("h10_Level120");
+            Assert.Equal(0, lost.GetProperty("winner").GetInt32());
+            Assert.Contains(log, l => l.EndsWith("LOG [Condition] FightEndRoleNum True"));
+            Assert.Contains(log, l => l.EndsWith("LOG [Condition] PassTime False"));
+
+            var (won, survival) = SampleBattle.Run("h10_Survival121"); // 坚持 15 秒后敌方全部阵亡
+            Assert.Equal(1, won.GetProperty("winner").GetInt32());
+            Assert.InRange(Frame(survival.First(l => l.Contains(" DEATH ") && l.EndsWith("_1 -"))), 450, 453);
+
+            // 虎牢关技能在敌方总血量 (4 x 4000) 不高于 50% 时施放, CD 5 秒
+            var (_, hulao) = SampleBattle.Run("h10_Hulao");
+            var casts = hulao.Where(l => l.Contains("SKILL UID1000001_004_0 9101")).Select(Frame).ToArray();
+            Assert.True(casts.Length > 1);
+            Assert.True(hulao.Where(l => Kind(l) == "HIT" && Fields(l)[3].EndsWith("_1") && Frame(l) < casts[0])
+                .Sum(l => int.Parse(Fields(l)[4])) >= 8000);
+            Assert.All(casts.Skip(1).Zip(casts), p => Assert.True(p.First - p.Second >= 150));
+        }
+    }
+}

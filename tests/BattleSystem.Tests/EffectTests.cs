@@ -6,7 +6,7 @@ using Xunit;
 namespace BattleSystem.Tests {
     /// <summary>
     /// 效果: 校验程序跑样例战斗, 看战斗记录 ("帧 EFFECT uid 效果ID 层数 状态位 生命 怒气", HIT, RECOVER, STATE, SKILL, DEATH)。
-    /// h9_Effects: 1001 (毒刃 18001/18006, 冰冻沉默 18002/18003, 变形 18004, 回春 18005) 对 2001 (免疫 18007) 与 2002
+    /// Effects: 1001 (毒刃 18001/18006, 冰冻沉默 18002/18003, 变形 18004, 回春 18005) 对 2001 (免疫 18007) 与 2002
     /// </summary>
     public class EffectTests {
         const uint Death = 0x1, Stun = 0x100, Freeze = 0x200, Shield = 0x20000, Silence = 0x10000, Polymorph = 0x400000, Revive = 0x1000000;
@@ -14,7 +14,7 @@ namespace BattleSystem.Tests {
         record Fx(int Frame, string Uid, uint Id, int Count, uint Status, long Hp, bool Start);
 
         static readonly Lazy<string[]> pvp = new Lazy<string[]>(() => SampleBattle.Run("PVP").log);
-        static readonly Lazy<string[]> focus = new Lazy<string[]>(() => SampleBattle.Run("h9_Effects").log);
+        static readonly Lazy<string[]> focus = new Lazy<string[]>(() => SampleBattle.Run("Effects").log);
 
         static List<Fx> Effects(string[] log) {
             var counts = new Dictionary<(string, uint), int>();

@@ -72,7 +72,7 @@ namespace BattleSystem.Tests
         [Fact]
         public void SweeperHitsOnlyTheBuildingAndLeavesAndTheBossChargesItsSuperSkill()
         {
-            var (_, log) = SampleBattle.Run("h10_Sweeper");
+            var (_, log) = SampleBattle.Run("Sweeper");
             var hits = log.Where(l => l.Contains(" HIT UID6001_001_0 ")).ToArray();
             Assert.NotEmpty(hits);
             Assert.All(hits, l => Assert.Equal("UID6002_001_1", Fields(l)[3]));
@@ -91,7 +91,7 @@ namespace BattleSystem.Tests
             Assert.True(second > FirstFrame(pve, "REMOVE UID2002_011_1"));
             Assert.Contains((second + 1) + " RECOVER UID1001_000_0 500 0", pve); // RecoverHp 在连队之间
 
-            var (_, bench) = SampleBattle.Run("h10_Bench");
+            var (_, bench) = SampleBattle.Run("MultiArena_Bench");
             Assert.Contains((FirstFrame(bench, "DEATH UID2005_1_1") + 1) + " BENCH UID2004_2_1 2005", bench);
 
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
@@ -99,7 +99,7 @@ namespace BattleSystem.Tests
             Assert.Contains(log, l => l.EndsWith("LOG [Scene fire] 2 0"));
             Assert.Equal(log, SampleBattle.Run("GALAXY_FIGHT").log);
 
-            var (timeOut, end) = SampleBattle.Run("h10_TimeOut123"); // 10 秒到: 己方被判负
+            var (timeOut, end) = SampleBattle.Run("TimeOut"); // 10 秒到: 己方被判负
             Assert.Equal(0, timeOut.GetProperty("winner").GetInt32());
             Assert.InRange(Frame(end.Last(l => Kind(l) == "OVER")), 300, 301);
         }
@@ -107,17 +107,17 @@ namespace BattleSystem.Tests
         [Fact]
         public void LevelConditionsDecideTheWinnerAndTheSceneSkillWaitsForEnemyHp()
         {
-            var (lost, log) = SampleBattle.Run("h10_Level120");
+            var (lost, log) = SampleBattle.Run("ACTIVITY_BATTLE_ConditionFails");
             Assert.Equal(0, lost.GetProperty("winner").GetInt32());
             Assert.Contains(log, l => l.EndsWith("LOG [Condition] FightEndRoleNum True"));
             Assert.Contains(log, l => l.EndsWith("LOG [Condition] PassTime False"));
 
-            var (won, survival) = SampleBattle.Run("h10_Survival121"); // 坚持 15 秒后敌方全部阵亡
+            var (won, survival) = SampleBattle.Run("ACTIVITY_BATTLE_SurvivalTime"); // 坚持 15 秒后敌方全部阵亡
             Assert.Equal(1, won.GetProperty("winner").GetInt32());
             Assert.InRange(Frame(survival.First(l => l.Contains(" DEATH ") && l.EndsWith("_1 -"))), 450, 453);
 
             // 虎牢关技能在敌方总血量 (4 x 4000) 不高于 50% 时施放, CD 5 秒
-            var (_, hulao) = SampleBattle.Run("h10_Hulao");
+            var (_, hulao) = SampleBattle.Run("Hulao_SceneSkill");
             var casts = hulao.Where(l => l.Contains("SKILL UID1000001_004_0 9101")).Select(Frame).ToArray();
             Assert.True(casts.Length > 1);
             Assert.True(hulao.Where(l => Kind(l) == "HIT" && Fields(l)[3].EndsWith("_1") && Frame(l) < casts[0])

@@ -7,12 +7,12 @@ namespace BattleSystem.Tests {
     /// <summary>
     /// 技能, 子弹, 召唤: 校验程序跑样例战斗, 看战斗记录 (TARGET 施放者 技能种类 目标 距离; SHOT/BEND 施放者 子弹ID x y 命中数;
     /// BHIT 施放者 子弹ID 目标; SUMMON uid 主人 持续时间; GONE uid)。
-    /// h8_Skills: 1001 (7001 冲刺攻击, 7003 指向范围), 1002 (7010 贯后箭, 7006 落雷阵), 1003 (7005 远程站位+标记 4, 7004 标记优先),
+    /// Skills: 1001 (7001 冲刺攻击, 7003 指向范围), 1002 (7010 贯后箭, 7006 落雷阵), 1003 (7005 远程站位+标记 4, 7004 标记优先),
     /// 1004 (7008 召唤, 7007 间隔 0.5 秒的圆形)
     /// </summary>
     public class SkillTests {
         static readonly Lazy<string[]> pvp = new Lazy<string[]>(() => SampleBattle.Run("PVP").log);
-        static readonly Lazy<string[]> h8 = new Lazy<string[]>(() => SampleBattle.Run("h8_Skills").log);
+        static readonly Lazy<string[]> skills = new Lazy<string[]>(() => SampleBattle.Run("Skills").log);
 
         static List<string[]> Lines(string[] log, string kind, params string[] fields) {
             return log.Select(l => l.Split(' ')).Where(p => p.Length > 2 && p[1] == kind
@@ -23,7 +23,7 @@ namespace BattleSystem.Tests {
 
         [Fact]
         public void EverySkillKindPicksTheTargetsOfItsShapeAndHandsThemItsEffects() {
-            var targets = Lines(pvp.Value.Concat(h8.Value).ToArray(), "TARGET");
+            var targets = Lines(pvp.Value.Concat(skills.Value).ToArray(), "TARGET");
             foreach (string kind in new[] { "SectorSkill", "TargetSkill", "RaySkill", "AggroSkill", "DirectivitySkill",
                 "CircularSkill", "DirectivityAoeSkill", "SelfSkill", "MarkTargetSkill" }) {
                 Assert.Contains(targets, t => t[3] == kind);
@@ -32,22 +32,22 @@ namespace BattleSystem.Tests {
             Assert.All(targets.Where(t => t[3] == "RaySkill"), t => Assert.True(double.Parse(t[5]) < 8.1));   // 202: 长 8 宽 2
             Assert.All(targets.Where(t => t[3] == "SelfSkill"), t => Assert.Equal(t[2], t[4]));
             // 7007: 最大捕捉 3, 起效间隔 0.5 秒: 第 i (1..3) 个目标 0.5*i 秒 (15*i 帧, 下一帧结算) 后受击
-            int cast = Frame(h8.Value, "TARGET UID1004_003_0 CircularSkill");
-            var picked = Lines(h8.Value, "TARGET", "UID1004_003_0", "CircularSkill").Where(t => t[0] == cast.ToString()).ToList();
+            int cast = Frame(skills.Value, "TARGET UID1004_003_0 CircularSkill");
+            var picked = Lines(skills.Value, "TARGET", "UID1004_003_0", "CircularSkill").Where(t => t[0] == cast.ToString()).ToList();
             Assert.Equal(3, picked.Count);
             for (int i = 0; i < 3; i++) {
-                Assert.Contains($"{cast + 16 + 15 * i} HIT UID1004_003_0 {picked[i][4]} ", string.Join("\n", h8.Value));
+                Assert.Contains($"{cast + 16 + 15 * i} HIT UID1004_003_0 {picked[i][4]} ", string.Join("\n", skills.Value));
             }
             // 冲刺/后撤只通知表现; 子弹技能与暴风雪技能发出子弹
-            Assert.NotEmpty(Lines(h8.Value, "DASH", "UID1001_000_0"));
-            Assert.NotEmpty(Lines(h8.Value, "BACK", "UID1001_000_0"));
-            Assert.NotEmpty(Lines(h8.Value, "SHOT", "UID1002_001_0", "6102"));
-            Assert.NotEmpty(Lines(h8.Value, "SHOT", "UID1002_001_0", "6101"));
+            Assert.NotEmpty(Lines(skills.Value, "DASH", "UID1001_000_0"));
+            Assert.NotEmpty(Lines(skills.Value, "BACK", "UID1001_000_0"));
+            Assert.NotEmpty(Lines(skills.Value, "SHOT", "UID1002_001_0", "6102"));
+            Assert.NotEmpty(Lines(skills.Value, "SHOT", "UID1002_001_0", "6101"));
         }
 
         [Fact]
         public void PositionLimitsAndMarksDecideTheTargets() {
-            string[] log = h8.Value;
+            string[] log = skills.Value;
             int farGone = Frame(log, "DEATH UID2004_003_1"); // 2003 先倒下, 之后只剩 2004 在远程站位
             var far = new[] { "UID2003_002_1", "UID2004_003_1" };
             // 7005: 站位限定 Far, 最大捕捉 1; 子弹 6102: 站位限定 Far, 穿过近/中排
@@ -101,16 +101,16 @@ namespace BattleSystem.Tests {
         [Fact]
         public void StaticBulletHitsEachTargetOnce() {
             // 6101 (暴风雪放在远程站位中心, 1 秒): 两个远程目标各一次
-            foreach (var shot in Lines(h8.Value, "SHOT", "UID1002_001_0", "6101")) {
-                var hits = Lines(h8.Value, "BHIT", "UID1002_001_0", "6101").Where(h => int.Parse(h[0]) - int.Parse(shot[0]) is >= 0 and <= 30).ToList();
+            foreach (var shot in Lines(skills.Value, "SHOT", "UID1002_001_0", "6101")) {
+                var hits = Lines(skills.Value, "BHIT", "UID1002_001_0", "6101").Where(h => int.Parse(h[0]) - int.Parse(shot[0]) is >= 0 and <= 30).ToList();
                 Assert.Equal(hits.Count, hits.Select(h => h[4]).Distinct().Count());
             }
-            Assert.Contains(Lines(h8.Value, "BEND", "UID1002_001_0", "6101"), e => e[6] == "2");
+            Assert.Contains(Lines(skills.Value, "BEND", "UID1002_001_0", "6101"), e => e[6] == "2");
         }
 
         [Fact]
         public void SummonsComeWithDerivedPropsAndAIAndGoAtTheEndOfTheirLifetime() {
-            string[] log = h8.Value;
+            string[] log = skills.Value;
             // 7008: 召唤物 10 x2 (4 秒后消失) 与 11 x1 (3 秒后倒下), 最多同时 3 个; 生命 500 + 主人生命 6000 x 0.1
             Assert.Equal(3, Lines(log, "SUMMON", null, "UID1004_003_0").Count(s => s[0] == "6"));
             Assert.Contains("6 ADD S:4001,0,6|UID1004_003_0 0 1100", log);

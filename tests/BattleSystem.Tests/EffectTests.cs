@@ -6,7 +6,8 @@ using Xunit;
 namespace BattleSystem.Tests {
     /// <summary>
     /// 效果: 校验程序跑样例战斗, 看战斗记录 ("帧 EFFECT uid 效果ID 层数 状态位 生命 怒气", HIT, RECOVER, STATE, SKILL, DEATH)。
-    /// Effects: 1001 (毒刃 18001/18006, 冰冻沉默 18002/18003, 变形 18004, 回春 18005) 对 2001 (免疫 18007) 与 2002
+    /// Effects: 1001 (毒刃 18001/18006, 冰冻沉默 18002/18003, 变形 18004, 回春 18005) 对 2001 (免疫 18007, 毒层特效 18103) 与 2002,
+    /// 两者普攻带 1% 最大生命伤害 18102, 2001 的技能给 1001 加易伤 18101
     /// </summary>
     public class EffectTests {
         const uint Death = 0x1, Stun = 0x100, Freeze = 0x200, Shield = 0x20000, Silence = 0x10000, Polymorph = 0x400000, Revive = 0x1000000;
@@ -71,6 +72,14 @@ namespace BattleSystem.Tests {
             // 驱散 1021 去掉标记 1 的驱散反噬 1022, 它再给持有者加 1101
             Fx dispel = fx.First(e => e.Id == 1022 && e.Count == 0 && fx.Any(d => d.Id == 1021 && d.Start && d.Uid == e.Uid && d.Frame == e.Frame));
             Assert.Contains(fx, e => e.Id == 1101 && e.Start && e.Uid == dispel.Uid && e.Frame == dispel.Frame + 1);
+            // 易伤 18101 (Effects, 5 秒): 期间 1001 承受的百分比生命伤害 18102 翻倍 (6000 × 1% = 60 → 120)
+            string[] log = focus.Value;
+            List<Fx> weak = Effects(log).Where(e => e.Id == 18101).ToList();
+            int from = weak.Single(e => e.Start).Frame, to = weak.Single(e => e.Count == 0).Frame;
+            List<string[]> pct = Enumerable.Range(1, log.Length - 1).Where(i => log[i].Contains(" EFFECT UID1001_000_0 18102 0 "))
+                .Select(i => log[i - 1].Split(' ')).ToList();
+            Assert.All(pct, h => Assert.Equal(("HIT", int.Parse(h[0]) >= from && int.Parse(h[0]) < to ? "120" : "60"), (h[1], h[4])));
+            Assert.Equal(2, pct.Select(h => h[4]).Distinct().Count());
         }
 
         [Fact]
@@ -127,14 +136,20 @@ namespace BattleSystem.Tests {
             uint[] view = { 1008, 1009, 1028, 1037, 1043, 1045, 1049, 1053, 1056 };
             AllStartAndEnd(fx, view);
             AllStartAndEnd(boss, 1, 1005, 1046);
-            foreach (List<Fx> list in new[] { fx, boss }) {
+            foreach (List<Fx> list in new[] { fx, boss, Effects(focus.Value) }) {
                 for (int i = 0; i < list.Count; i++) {
-                    if (view.Append(1005u).Append(1046u).Contains(list[i].Id) && list[i].Start) {
+                    if (view.Append(1005u).Append(1046u).Append(18103u).Contains(list[i].Id) && list[i].Start) {
                         Fx before = list.Take(i).LastOrDefault(e => e.Uid == list[i].Uid);
                         Assert.Equal(before?.Status ?? 0, list[i].Status);
                     }
                 }
             }
+            // 毒层特效 18103 (Effects, 2001): 毒 18001 层数变为 1, 2 时换对应特效, 随持有者结束时清除
+            string[] log = focus.Value;
+            List<int> shows = Enumerable.Range(1, log.Length - 1).Where(i => log[i].Contains(" SHOW ")).ToList();
+            Assert.All(shows.SkipLast(1), i => Assert.StartsWith(log[i].Split(' ')[0] + " EFFECT UID2001_000_1 18001 " + log[i][^1] + " ", log[i - 1]));
+            Assert.Contains(shows, i => log[i].EndsWith(" effect/poison_2"));
+            Assert.EndsWith(" SHOW UID2001_000_1 -", log[shows[^1]]);
         }
 
         [Fact]

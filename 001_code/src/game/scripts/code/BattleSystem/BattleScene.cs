@@ -474,6 +474,8 @@ namespace BattleSystem
             // 冲刺/后撤只通知表现: 目标点与时间
             role.AddEvent(BattleDef.eEvent.RoleViewMove, args => log("DASH", role.Data.Uid, Math.Round(((Vector2f)args[0]).x, 2), Math.Round(((Vector2f)args[0]).y, 2), args[1]));
             role.AddEvent(BattleDef.eEvent.RoleViewBack, args => log("BACK", role.Data.Uid, args[0]));
+            // 换特效(ChangeShow): 特效路径, 清除时为 -
+            role.AddEvent(BattleDef.eBattleAvatarEvent.ShowEffectChange, args => log("SHOW", role.Data.Uid, (bool)args[1] ? "-" : args[0]));
             role.AddEvent(BattleDef.eEvent.XpChange, args =>
             {
                 bool full = role.Data[BattleRoleDef.eRoleProp.Xp] >= role.Data[BattleRoleDef.eRoleProp.MaxXp]

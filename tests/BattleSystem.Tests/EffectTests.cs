@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static BattleSystem.Tests.SampleBattle;
 
 namespace BattleSystem.Tests {
     /// <summary>
@@ -28,10 +29,6 @@ namespace BattleSystem.Tests {
                 list.Add(new Fx(int.Parse(p[0]), p[2], key.Item2, count, Convert.ToUInt32(p[5], 16), long.Parse(p[6]), count > before));
             }
             return list;
-        }
-
-        static List<string[]> Lines(string[] log, string kind) {
-            return log.Select(l => l.Split(' ')).Where(p => p.Length > 2 && p[1] == kind).ToList();
         }
 
         static void AllStartAndEnd(List<Fx> fx, params uint[] ids) {

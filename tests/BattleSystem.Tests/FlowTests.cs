@@ -9,7 +9,6 @@ namespace BattleSystem.Tests
         static int Frame(string line) => int.Parse(line.Split(' ')[0]);
         static string[] Fields(string line) => line.Split(' ');
         static string Kind(string line) => Fields(line).ElementAtOrDefault(1);
-        static int FirstFrame(string[] log, string text) => Frame(log.First(l => l.Contains(text)));
 
         [Fact]
         public void RolesWalkIntoRangeThenUseSkillsAndTheSuperSkillPausesTheOthers()
@@ -21,7 +20,7 @@ namespace BattleSystem.Tests
             string[] move = Fields(log.Take(first).Last(l => l.Contains("MOVE UID1001_000_0")));
             Assert.True(double.Parse(move[3]) > 2 && double.Parse(move[5]) <= 5);
             // 大招 103 (1.5 秒) 期间无人开始新技能
-            int super = FirstFrame(log, "SKILL UID1001_000_0 103");
+            int super = SampleBattle.Frame(log, "SKILL UID1001_000_0 103");
             Assert.DoesNotContain(log, l => Kind(l) == "SKILL" && Frame(l) > super && Frame(l) < super + 45);
         }
 
@@ -80,19 +79,19 @@ namespace BattleSystem.Tests
             Assert.DoesNotContain(log, l => l.Contains("DEATH UID6001_001_0"));
 
             var (_, boss) = SampleBattle.Run("ARMY_BOSS");
-            Assert.True(FirstFrame(boss, "EFFECT UID3001_000_1 1 1") < FirstFrame(boss, "SKILL UID3001_000_1 503"));
+            Assert.True(SampleBattle.Frame(boss, "EFFECT UID3001_000_1 1 1") < SampleBattle.Frame(boss, "SKILL UID3001_000_1 503"));
         }
 
         [Fact]
         public void WavesComeInTurnBenchesReplaceTheDeadAndGalaxyPlaysThreeRounds()
         {
             var (_, pve) = SampleBattle.Run("PVE");
-            int second = FirstFrame(pve, "LOG [Scene fire] 1 0");
-            Assert.True(second > FirstFrame(pve, "REMOVE UID2002_011_1"));
+            int second = SampleBattle.Frame(pve, "LOG [Scene fire] 1 0");
+            Assert.True(second > SampleBattle.Frame(pve, "REMOVE UID2002_011_1"));
             Assert.Contains((second + 1) + " RECOVER UID1001_000_0 500 0", pve); // RecoverHp 在连队之间
 
             var (_, bench) = SampleBattle.Run("MultiArena_Bench");
-            Assert.Contains((FirstFrame(bench, "DEATH UID2005_1_1") + 1) + " BENCH UID2004_2_1 2005", bench);
+            Assert.Contains((SampleBattle.Frame(bench, "DEATH UID2005_1_1") + 1) + " BENCH UID2004_2_1 2005", bench);
 
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
             Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static BattleSystem.Tests.SampleBattle;
 
 namespace BattleSystem.Tests {
     /// <summary>
@@ -13,13 +14,6 @@ namespace BattleSystem.Tests {
     public class SkillTests {
         static readonly Lazy<string[]> pvp = new Lazy<string[]>(() => SampleBattle.Run("PVP").log);
         static readonly Lazy<string[]> skills = new Lazy<string[]>(() => SampleBattle.Run("Skills").log);
-
-        static List<string[]> Lines(string[] log, string kind, params string[] fields) {
-            return log.Select(l => l.Split(' ')).Where(p => p.Length > 2 && p[1] == kind
-                && fields.Select((f, i) => f == null || p[i + 2] == f).All(b => b)).ToList();
-        }
-
-        static int Frame(string[] log, string text) => int.Parse(log.First(l => l.Contains(text)).Split(' ')[0]);
 
         [Fact]
         public void EverySkillKindPicksTheTargetsOfItsShapeAndHandsThemItsEffects() {

@@ -32,7 +32,10 @@ namespace BattleSystem
         /// extraEffectLevel 赋给技能的外功等级
         /// </summary>
         public abstract object CreateInstance(uint initiativeLevel, uint passiveLevel, uint extraEffectLevel, ConfigurableBehavior skillDB);
-        public object CreateInstance(uint initiativeLevel = 0, uint passiveLevel = 0, uint extraEffectLevel = 0) { return CreateInstance(initiativeLevel, passiveLevel, extraEffectLevel, null); }
+        public object CreateInstance(uint initiativeLevel = 0, uint passiveLevel = 0, uint extraEffectLevel = 0)
+        {
+            return CreateInstance(initiativeLevel, passiveLevel, extraEffectLevel, null);
+        }
 
         public HashSet<string> Assets
         {
@@ -248,8 +251,22 @@ namespace BattleSystem
        
         public bool ForceUse { get; private set; }
         public Dictionary<double, string> SoundPro { get; private set; }
-        public class SkillUseCondition { public List<SkillCondition> Conditions; }
-        public SkillUseCondition UseCondition { get { var c = SkillConditionFactory.CreateCondition(null, ID.ToString()); return c == null ? null : new SkillUseCondition { Conditions = c }; } }
+        public class SkillUseCondition
+        {
+            public List<SkillCondition> Conditions;
+        }
+
+        /// <summary>
+        /// 使用条件(SkillConditionConfig), 没有配置时为 null
+        /// </summary>
+        public SkillUseCondition UseCondition
+        {
+            get
+            {
+                List<SkillCondition> conditions = SkillConditionFactory.CreateCondition(null, ID.ToString());
+                return conditions == null ? null : new SkillUseCondition { Conditions = conditions };
+            }
+        }
 
         public class DirectivityCondition
         {

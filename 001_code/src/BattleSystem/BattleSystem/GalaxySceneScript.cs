@@ -161,7 +161,7 @@ namespace BattleSystem
             return true;
         }
 
-        public void timeLoser()
+        public override void timeLoser()
         {
             if (CompanyIndex == 0 || CompanyIndex == 1)
             {

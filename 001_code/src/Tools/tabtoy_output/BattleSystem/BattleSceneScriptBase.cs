@@ -588,7 +588,7 @@ namespace BattleSystem
         /// <summary>
         /// 时间到，判断剩余血量玩家胜利
         /// </summary>
-        public void timeLoser()
+        public virtual void timeLoser()
         {
             int MyCount = 0, enemyCount = 0, winer = 0;
 

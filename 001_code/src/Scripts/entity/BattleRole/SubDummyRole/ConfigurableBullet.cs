@@ -44,7 +44,7 @@ namespace BattleSystem
 
         protected override void OnBulletHit(BattleAvatar HitTarget)
         {
-            Scene.log("BHIT", Data.Uid, Config.ID, HitTarget.Data.Uid);
+            Scene.Log("BHIT", Data.Uid, Config.ID, HitTarget.Data.Uid);
             foreach (var skill in bulletSkills[(int)Bullet.eBulletEvent.Hit])
             {
                 if (skill is IDirectivityAble)

@@ -71,8 +71,18 @@ namespace BattleSystem
         public long receiveHarm = 0;
 
         private Dictionary<string, uint> userData = new Dictionary<string, uint>();
-        public uint GetUserData(string key) { uint v; userData.TryGetValue(key, out v); return v; }
-        public void SetUserData(string key, uint value) { userData[key] = value; }
+
+        public uint GetUserData(string key)
+        {
+            uint value;
+            userData.TryGetValue(key, out value);
+            return value;
+        }
+
+        public void SetUserData(string key, uint value)
+        {
+            userData[key] = value;
+        }
 
         /// <summary>
         /// see BattleRoleDef.eRoleHitBackType for more information.

@@ -103,7 +103,7 @@ namespace BattleSystem
                 ++i;
                 if (caster.Scene.Random.NextDouble() < EffectProbability)
                 {
-                    caster.Scene.log("TARGET", caster.Data.Uid, GetType().Name, target.Data.Uid, Math.Round(caster.Pos.Distance(target.Pos), 2));
+                    caster.Scene.Log("TARGET", caster.Data.Uid, GetType().Name, target.Data.Uid, Math.Round(caster.Pos.Distance(target.Pos), 2));
                     if (EffectInterval != 0.0)
                     {
                         DelayEffect eff = new DelayEffect(0, Level, PassiveLevel, ExtraEffectLevel, null, skillDB);

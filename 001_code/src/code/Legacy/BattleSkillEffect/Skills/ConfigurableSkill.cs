@@ -75,6 +75,9 @@ namespace BattleSystem
                 (caster as BattleRole).SkillPosMask = (caster as BattleRole).GetScenePosMask();
         }
 
-        public void Cast(BattleAvatar caster) { Cast(caster, null); }
+        public void Cast(BattleAvatar caster)
+        {
+            Cast(caster, null);
+        }
     }
 }

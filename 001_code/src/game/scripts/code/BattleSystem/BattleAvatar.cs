@@ -7,8 +7,6 @@ namespace BattleSystem
     /// </summary>
     public class BattleAvatar
     {
-        private const double FrameTime = 0.03333333507180214;
-
         public Vector2f Pos;
         public Vector2f Dir;
         public int Faction;
@@ -120,7 +118,7 @@ namespace BattleSystem
         /// </summary>
         protected virtual bool updateEffectRemovePredicate(BattleEffect effect)
         {
-            return effect.Disperse || !effect.Update(this, FrameTime);
+            return effect.Disperse || !effect.Update(this, BattleDef.SecondsPerFrame);
         }
 
         /// <summary>
@@ -213,7 +211,7 @@ namespace BattleSystem
         private void updateBehavior()
         {
             BattleBehavior behavior = CurrentBehavior;
-            behaviorTime += FrameTime;
+            behaviorTime += BattleDef.SecondsPerFrame;
             bool alive = true;
             if (behavior.AwakeTimes.Count == 0)
             {

@@ -110,10 +110,11 @@ namespace BattleSystem
                     {
                         foreach (BattleRoleData role in bench[c][0])
                         {
-                            int pos = benchPosIndex(role.DB.RolePosType);
-                            if (pos >= 0)
+                            // PosTypeMask: 1 近战, 2 中间, 4 远程
+                            uint mask = role.DB.PosTypeMask();
+                            if (mask == 1 || mask == 2 || mask == 4)
                             {
-                                BenchCountArr[f][c][0][pos]++;
+                                BenchCountArr[f][c][0][mask / 2]++;
                             }
                         }
                     }
@@ -130,7 +131,7 @@ namespace BattleSystem
             Type type = DB.script.IsNullOrEmpty() ? typeof(BattleSceneScriptBase) : Type.GetType("BattleSystem." + DB.script);
             SceneScript = (BattleSceneScriptBase)Activator.CreateInstance(type);
             // 场景脚本的日志(波次出场, 过关条件结果)写入战斗记录
-            AddEvent(BattleDef.eEvent.Log, args => log("LOG", args));
+            AddEvent(BattleDef.eEvent.Log, args => Log("LOG", args));
             // 子弹发射与结束: 发射者, 子弹 ID, 位置, 命中数
             AddEvent(BattleDef.eEvent.BulletAdd, args => logBullet("SHOT", (Bullet)args[0]));
             AddEvent(BattleDef.eEvent.BulletDispose, args => logBullet("BEND", (Bullet)args[0]));
@@ -153,7 +154,7 @@ namespace BattleSystem
             {
                 BenchRole bench = BenchRoleQueue.Dequeue();
                 BattleRole role = AddRole(bench.data, bench.faction, bench.pos);
-                log("BENCH", bench.data.Uid, bench.deathRoleId == "" ? "-" : bench.deathRoleId);
+                Log("BENCH", bench.data.Uid, bench.deathRoleId == "" ? "-" : bench.deathRoleId);
                 if (bench.deathCallback != null)
                 {
                     // 与脚本里 RemoveEvent(RoleDeath, onRoleDeath) 的监听相等
@@ -195,14 +196,7 @@ namespace BattleSystem
             }
             if (DB.time > 0 && RemainingTime <= 0 && GameOverDefeatCamp == -1)
             {
-                if (SceneScript is GalaxySceneScript)
-                {
-                    ((GalaxySceneScript)SceneScript).timeLoser();
-                }
-                else
-                {
-                    SceneScript.timeLoser();
-                }
+                SceneScript.timeLoser();
                 // 时间到战斗结束: GalaxySceneScript 在前两局只记下己方输掉余下各局
                 GameOver(0);
             }
@@ -215,7 +209,7 @@ namespace BattleSystem
                 return;
             }
             GameOverDefeatCamp = defeatCamp;
-            log("OVER", defeatCamp);
+            Log("OVER", defeatCamp);
         }
 
         public void AddEvent(BattleDef.eEvent e, GameEventHandler h, bool a = false, bool b = false)
@@ -252,7 +246,7 @@ namespace BattleSystem
         public void AddSummon(BattleSummonedUnit unit)
         {
             join(unit);
-            log("SUMMON", unit.Data.Uid, unit.Master.Data.Uid, unit.LifeTime);
+            Log("SUMMON", unit.Data.Uid, unit.Master.Data.Uid, unit.LifeTime);
         }
 
         public void RemoveRoleByUid(string uid)
@@ -265,7 +259,7 @@ namespace BattleSystem
                     RolesDic[f].Remove(uid);
                     SuperSkillOrder.Remove(role);
                     role.Dispose();
-                    log("REMOVE", uid);
+                    Log("REMOVE", uid);
                     DispatchEvent(BattleDef.eEvent.RoleDispose, role);
                     return;
                 }
@@ -402,7 +396,7 @@ namespace BattleSystem
 
             watch(role);
             RolesDic[role.Faction].Add(data.Uid, role);
-            log("ADD", data.Uid, role.Faction, data[BattleRoleDef.eRoleProp.Hp]);
+            Log("ADD", data.Uid, role.Faction, data[BattleRoleDef.eRoleProp.Hp]);
             DispatchEvent(BattleDef.eEvent.RoleAdd, role);
         }
 
@@ -423,13 +417,13 @@ namespace BattleSystem
                 BattleBehavior behavior = args[1] as BattleBehavior;
                 if (behavior is ConfigurableBehavior)
                 {
-                    log("SKILL", role.Data.Uid, behavior.ID);
+                    Log("SKILL", role.Data.Uid, behavior.ID);
                     DispatchEvent(BattleDef.eEvent.RoleSkillUse, role, behavior);
                 }
                 else if (behavior.ID >= (uint)BattleRoleDef.eBehaviorType.Stiff)
                 {
                     // 受控/死亡行为: 硬直, 死亡, 眩晕, 冰冻, 魅惑
-                    log("STATE", role.Data.Uid, behavior.GetType().Name);
+                    Log("STATE", role.Data.Uid, behavior.GetType().Name);
                 }
             });
             // 一段移动结束: 停下的位置, 与仇恨目标的距离
@@ -437,29 +431,29 @@ namespace BattleSystem
             {
                 if (args[1] is MoveBehavior)
                 {
-                    log("MOVE", role.Data.Uid, Math.Round(role.Pos.x, 2), Math.Round(role.Pos.y, 2),
+                    Log("MOVE", role.Data.Uid, Math.Round(role.Pos.x, 2), Math.Round(role.Pos.y, 2),
                         role.Aggro.Target == null ? "-" : (object)Math.Round(role.Pos.Distance(role.Aggro.Target.Pos), 2));
                 }
             });
             role.AddEvent(BattleDef.eEvent.RoleBeHit, args =>
             {
                 BattleRoleDef.BattleRoleHurtData hurt = (BattleRoleDef.BattleRoleHurtData)args[1];
-                log("HIT", hurt.Attacker.Data.Uid, role.Data.Uid, hurt.Value, hurt.IsCrit ? 1 : 0, hurt.IsBlock ? 1 : 0);
+                Log("HIT", hurt.Attacker.Data.Uid, role.Data.Uid, hurt.Value, hurt.IsCrit ? 1 : 0, hurt.IsBlock ? 1 : 0);
                 DispatchEvent(BattleDef.eEvent.RoleHitEnemy, hurt.Attacker, role, hurt);
             });
             // 效果开始/结束: 效果 ID, 同 ID 层数, 角色状态位, 生命, 怒气
             role.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, args =>
             {
-                log("EFFECT", role.Data.Uid, args[1], args[2], role.StatusMask.ToString("X"), role.Data[BattleRoleDef.eRoleProp.Hp], role.Data[BattleRoleDef.eRoleProp.Xp]);
+                Log("EFFECT", role.Data.Uid, args[1], args[2], role.StatusMask.ToString("X"), role.Data[BattleRoleDef.eRoleProp.Hp], role.Data[BattleRoleDef.eRoleProp.Xp]);
             });
             role.AddEvent(BattleDef.eEvent.RoleRecover, args =>
             {
-                log("RECOVER", role.Data.Uid, args[1], args[2]);
+                Log("RECOVER", role.Data.Uid, args[1], args[2]);
             });
             role.AddEvent(BattleDef.eEvent.RoleDeath, args =>
             {
                 BattleAvatar killer = role.KilledBy;
-                log("DEATH", role.Data.Uid, killer == null ? "-" : killer.Data.Uid);
+                Log("DEATH", role.Data.Uid, killer == null ? "-" : killer.Data.Uid);
                 if (killer != null)
                 {
                     killer.DispatchEvent(BattleDef.eEvent.RoleKillTarget, killer, role);
@@ -470,12 +464,12 @@ namespace BattleSystem
                     DispatchEvent(BattleDef.eEvent.BOSSDeath, role);
                 }
             });
-            role.AddEvent(BattleDef.eEvent.SummonedDeath, args => log("GONE", role.Data.Uid));
+            role.AddEvent(BattleDef.eEvent.SummonedDeath, args => Log("GONE", role.Data.Uid));
             // 冲刺/后撤只通知表现: 目标点与时间
-            role.AddEvent(BattleDef.eEvent.RoleViewMove, args => log("DASH", role.Data.Uid, Math.Round(((Vector2f)args[0]).x, 2), Math.Round(((Vector2f)args[0]).y, 2), args[1]));
-            role.AddEvent(BattleDef.eEvent.RoleViewBack, args => log("BACK", role.Data.Uid, args[0]));
+            role.AddEvent(BattleDef.eEvent.RoleViewMove, args => Log("DASH", role.Data.Uid, Math.Round(((Vector2f)args[0]).x, 2), Math.Round(((Vector2f)args[0]).y, 2), args[1]));
+            role.AddEvent(BattleDef.eEvent.RoleViewBack, args => Log("BACK", role.Data.Uid, args[0]));
             // 换特效(ChangeShow): 特效路径, 清除时为 -
-            role.AddEvent(BattleDef.eBattleAvatarEvent.ShowEffectChange, args => log("SHOW", role.Data.Uid, (bool)args[1] ? "-" : args[0]));
+            role.AddEvent(BattleDef.eBattleAvatarEvent.ShowEffectChange, args => Log("SHOW", role.Data.Uid, (bool)args[1] ? "-" : args[0]));
             role.AddEvent(BattleDef.eEvent.XpChange, args =>
             {
                 bool full = role.Data[BattleRoleDef.eRoleProp.Xp] >= role.Data[BattleRoleDef.eRoleProp.MaxXp]
@@ -498,7 +492,7 @@ namespace BattleSystem
         /// </summary>
         private void executeCmd(BattleDef.BattleCmdData cmd)
         {
-            log("CMD", cmd.CmdHead + "`" + cmd.CmdBody + "`" + cmd.RoleUid + "`" + cmd.Args);
+            Log("CMD", cmd.CmdHead + "`" + cmd.CmdBody + "`" + cmd.RoleUid + "`" + cmd.Args);
             BattleRole role = getRole(cmd.RoleUid);
             int enemy = role != null && role.Faction == 1 ? 0 : 1;
             switch (cmd.CmdBody)
@@ -580,27 +574,10 @@ namespace BattleSystem
 
         private void logBullet(string kind, Bullet bullet)
         {
-            log(kind, bullet.Data.Uid, ((ConfigurableBullet)bullet).Config.ID, Math.Round(bullet.Pos.x, 2), Math.Round(bullet.Pos.y, 2), bullet.HitCount);
+            Log(kind, bullet.Data.Uid, ((ConfigurableBullet)bullet).Config.ID, Math.Round(bullet.Pos.x, 2), Math.Round(bullet.Pos.y, 2), bullet.HitCount);
         }
 
-        private static int benchPosIndex(BattleRoleDef.eRolePosType type)
-        {
-            switch (type)
-            {
-                case BattleRoleDef.eRolePosType.Near:
-                case BattleRoleDef.eRolePosType.NearNpc:
-                    return 0;
-                case BattleRoleDef.eRolePosType.Middle:
-                case BattleRoleDef.eRolePosType.MiddleNpc:
-                    return 1;
-                case BattleRoleDef.eRolePosType.Far:
-                case BattleRoleDef.eRolePosType.FarNpc:
-                    return 2;
-            }
-            return -1;
-        }
-
-        public void log(string kind, params object[] fields)
+        public void Log(string kind, params object[] fields)
         {
             if (!BattleRecordEnable)
             {

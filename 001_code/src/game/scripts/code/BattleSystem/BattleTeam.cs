@@ -8,8 +8,8 @@ namespace BattleSystem
     /// </summary>
     public class BattleTeam
     {
-        public const double ColumnSpace = 2;
-        public const double RowSpace = 2;
+        private const double ColumnSpace = 2;
+        private const double RowSpace = 2;
 
         public Vector2f Pos;
 

@@ -5,7 +5,7 @@ namespace BattleSystem
     /// </summary>
     public class DestinationArrivalChecker : AI.IStatusChecker
     {
-        public const double ArrivalDistance = 1;
+        private const double ArrivalDistance = 1;
 
         private readonly BattleRole role;
         private Vector2f destination;

@@ -147,23 +147,23 @@ namespace BattleSystem
 
     public class BattleDef
     {
-        // 逻辑帧时长 (30帧/秒)
-        public const double SecondsPerFrame = 1.0 / 30;
+        // 逻辑帧时长 (30帧/秒), 与 WebScene 每帧 Scene.Update 的时长相同
+        public const double SecondsPerFrame = 0.03333333507180214;
 
         // 角色状态位 (BattleAvatar.StatusCheck / EffectStatusMask), 与 BattleRole.eRoleStatus 同值
         public enum eEffectStatus : uint
         {
             ShieldChange = (uint)BattleRole.eRoleStatus.Shield,
-            ANGRY = (uint)BattleRole.eRoleStatus.Revive,                // ReviveEffect's bit: BattleRole revives only with Revive
+            ANGRY = (uint)BattleRole.eRoleStatus.Revive,                // 复活效果的状态位: BattleRole 只在有 Revive 时复活
             FASCINATE = (uint)BattleRole.eRoleStatus.Fascinate,
-            FitPhyloParam = (uint)BattleRole.eRoleStatus.Reserved,      // DamageEffect flag, not a state: the spare bit (角色状态 Reserved)
+            FitPhyloParam = (uint)BattleRole.eRoleStatus.Reserved,      // 伤害效果的标记, 不是状态: 用空闲的 Reserved 位
             Burn = (uint)BattleRole.eRoleStatus.Burn,
             Poison = (uint)BattleRole.eRoleStatus.Poison,
             Bleed = (uint)BattleRole.eRoleStatus.Bleed,
             Palsy = (uint)BattleRole.eRoleStatus.Palsy,
             Dizzy = (uint)BattleRole.eRoleStatus.Stun,                  // 眩晕
             PreventDeath = (uint)BattleRole.eRoleStatus.ShallowGrave,   // 假死: Hp is kept at 1
-            // control states without an eRoleStatus name: free bits
+            // eRoleStatus 中没有的控制状态: 用空闲的位
             Sleep = 0x00000008U,
             Confine = 0x00000010U,
             Impacted = 0x00000020U,

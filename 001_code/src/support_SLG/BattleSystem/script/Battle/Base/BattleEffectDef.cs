@@ -23,7 +23,7 @@ namespace BattleSystem
             StopSkill = (uint)BattleRole.eRoleStatus.Stiff,              // 不能使用技能和移动
             Mute = (uint)BattleRole.eRoleStatus.Silence,
             CannotCastAttackSkill = (uint)BattleRole.eRoleStatus.Disarm,
-            // without an eRoleStatus name: free bits, after those of BattleDef.eEffectStatus
+            // eRoleStatus 中没有的: 用空闲的位, 排在 BattleDef.eEffectStatus 用过的之后
             Garner = 0x08000000U,
             Chaos = 0x10000000U,
             CannotTriggerSuperSkill = 0x20000000U,

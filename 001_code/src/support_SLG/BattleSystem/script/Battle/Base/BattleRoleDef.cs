@@ -4,7 +4,7 @@ namespace BattleSystem
     {
         // 角色属性, 下标 BattleRoleData.InitProps/NowProps.
         // 1..LENGTH-1: 数据包属性顺序 (pack[2+k] -> k+1), 各有一个同名 BattleSummonConfig 字段 (按名字反射读取).
-        // ToString of a value with two names gives one of them, as .NET's search lands: in this layout Crit and Hp (checked), keep it so
+        // 注意: 别名(Critical, CurHp, Max)紧跟在原名之后, ToString 才得到原名 Crit, Hp (召唤物按名字读字段), 不要调换顺序
         public enum eRoleProp
         {
             Null,
@@ -23,7 +23,7 @@ namespace BattleSystem
             Block,
             BreakHit,
             Crit,
-            Critical = Crit,    // older name (Battle.parseRole)
+            Critical = Crit,    // 旧名 (Battle.parseRole)
             CritHurt,
             HealAdd,
             BeHealAdd,
@@ -36,14 +36,14 @@ namespace BattleSystem
             RecoverXp,
             MaxHp,
             Hp,
-            CurHp = Hp,         // older name (Battle.parseRole: a MaxHp bonus also raises it)
+            CurHp = Hp,         // 旧名 (Battle.parseRole: MaxHp 加成也加到它)
             MaxXp,
             Xp,
             MoveSpeed,
             Hate,
             HurtTime,
             LENGTH,
-            Max = LENGTH,   // Battle.PropNameStr: the names of the props above
+            Max = LENGTH,   // Battle.PropNameStr: 以上属性的名字
             Camp,
             Model,
             MP,
@@ -112,7 +112,7 @@ namespace BattleSystem
 
         public enum eRoleCamp
         {
-            LEFT = 1, // prop Camp 0 = not set, so only a role marked LEFT refuses God changes
+            LEFT = 1, // 属性 Camp 为 0 表示未设置, 只有标为 LEFT 的角色拒绝修改 God
         }
 
         public enum eNonDirectivityFaceType
@@ -150,7 +150,7 @@ namespace BattleSystem
         }
 
         // 特殊属性, 下标 BattleRoleData.SpecialProps/SpecialFactor.
-        // 5 and 20 are read by number (ConfigurableEffect.TimeScale, RageEffect), so they stay free here
+        // 5 和 20 按数字读取 (ConfigurableEffect.TimeScale, RageEffect), 这里空着
         public enum SpecialProp
         {
             None,
@@ -176,7 +176,7 @@ namespace BattleSystem
         // 治疗特殊属性, 同一数组中 SpecialProp 与 20 之后
         public enum eSpecialProp
         {
-            MdDhRate = (int)SpecialProp.VampireRate, // 吸血: the one factor that starts at 0, as DamageEffect needs for VampireRate
+            MdDhRate = (int)SpecialProp.VampireRate, // 吸血: 唯一初始为 0 的系数, DamageEffect 的 VampireRate 需要如此
             CasterAdd = 21,
             HealerAdd,
             TargetAdd,

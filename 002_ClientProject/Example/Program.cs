@@ -1,5 +1,4 @@
-// Plays the Unity host's part for the client components: creates the game objects, adds the components,
-// sends their messages, steps frames, and prints what a player would see.
+// 代替 Unity 宿主运行客户端组件: 创建物体, 添加组件, 发送消息, 逐帧推进, 打印玩家看到的内容
 using System;
 using System.Globalization;
 using FFramework;
@@ -7,7 +6,7 @@ using UnityEngine;
 
 Application.isPlaying = true;
 
-// 进度条: a Filled foreground sprite and a label, max 100, text template {V}/{MaxV}
+// 进度条: 一个 Filled 前景图片和一个标签, 最大值 100, 文本模板 {V}/{MaxV}
 GameObject barObj = new GameObject("bar");
 FUIProgressLong bar = barObj.AddComponent<FUIProgressLong>();
 bar.UI_Foreground = new UISprite { type = UIBasicSprite.Type.Filled };
@@ -32,7 +31,7 @@ bar.SetValue(40f, 2f);
 Console.WriteLine("SetValue(40, count 2) (battle result), frames of 0.5 s:");
 RunTween();
 
-// 多管血条: three stacked Filled bars, max 300
+// 多管血条: 三层叠放的 Filled 血条, 最大值 300
 GameObject hpObj = new GameObject("hp");
 FUIProgressLong hp = hpObj.AddComponent<FUIProgressLong>();
 hp.UI_Text = new UILabel();

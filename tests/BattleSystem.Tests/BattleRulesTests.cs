@@ -5,10 +5,10 @@ using Collision = BattleSystem.BattleDef.eDamageCollisionType;
 
 namespace BattleSystem.Tests
 {
-    // The rules of BattleUtils, called the way the first commit's effects, skills and bullets call them.
+    // BattleUtils 的规则, 按效果, 技能和子弹调用它们的方式调用
     public class BattleRulesTests
     {
-        // Types[3] is the position: 1 Near, 2 Middle, 3 Far
+        // Types[3] 为站位: 1 近, 2 中, 3 远
         static BattleRoleData Data(int pos, params (Prop, long)[] props)
         {
             var data = new BattleRoleData { DB = new BattleRoleConfig { Types = new[] { 1, 1, 1, pos, 1, 1 } }, FuseSkill = new Dictionary<string, string>() };
@@ -49,7 +49,7 @@ namespace BattleSystem.Tests
             Assert.Equal(0, BattleUtils.CorrectionDamage(caster, target, 100, new RandomEx(3), out mask));
             Assert.Equal((uint)Collision.Dodge, mask);
 
-            // DamageEffect's default IgnorMask 1: no dodge roll
+            // DamageEffect 默认 IgnorMask 1: 不判定闪避
             Assert.Equal(100, BattleUtils.CorrectionDamage(caster, target, 100, new RandomEx(3), out mask, 1u));
             Assert.Equal(0u, mask);
         }
@@ -118,7 +118,7 @@ namespace BattleSystem.Tests
             BattleUtils.BattleTargetFliter(caster, targets, 9, 4u, 1u | 4u);
             Assert.Equal(new List<BattleAvatar> { far }, targets);
 
-            // no Far role left on the field: the limit is dropped; range 0 is no limit
+            // 场上没有远程角色时不再限制; 范围 0 即不限制
             targets = new List<BattleAvatar> { near, farAway };
             BattleUtils.BattleTargetFliter(caster, targets, 0, 4u, 1u);
             Assert.Equal(new List<BattleAvatar> { near, farAway }, targets);

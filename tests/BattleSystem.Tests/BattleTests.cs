@@ -20,7 +20,7 @@ namespace BattleSystem.Tests {
             string battle = SampleBattle.Lines("PVP")[0];
             var (scene, log) = Play(battle);
 
-            Assert.Equal(1, scene.GameOverDefeatCamp);   // the weaker camp B loses
+            Assert.Equal(1, scene.GameOverDefeatCamp);   // 较弱的阵营 B 战败
             Assert.Contains(scene.EnemyRoles[0][0], r => r[eRoleProp.Hp] < r[eRoleProp.MaxHp]);
             Assert.Contains(scene.MyRoles[0][0], r => r[eRoleProp.Hp] < r[eRoleProp.MaxHp]);
             Assert.NotEmpty(log);

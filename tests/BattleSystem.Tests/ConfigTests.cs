@@ -25,7 +25,7 @@ namespace BattleSystem.Tests {
             Assert.True(Config.contains<BattleSceneConfig>("4"));
         }
 
-        // BattleSkillConfig is loaded but not read in battle, so these rows disturb no battle
+        // BattleSkillConfig 会加载但战斗中不读取, 这些行不影响任何战斗
         [Fact]
         public void Tables_CommentsBlankLinesAndEmptyCells_BadCellNamed() {
             Config.parseExcelAndCache<BattleSkillConfig>("BattleSkillConfig", "id\tname\tnote\tcd\r\n# c\r\n\r\n7\t\tx\t1.5,2\r\n");

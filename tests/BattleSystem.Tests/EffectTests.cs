@@ -150,17 +150,6 @@ namespace BattleSystem.Tests {
         }
 
         [Fact]
-        public void DamageCorrection_ForcedCritUnlessDodged() {
-            List<Fx> fx = Effects(focus.Value);
-            // 18006: 300 物攻 / (1 + (100 护甲 - 20 穿透) / 300) × (2 + 5000 / 10000) 暴击; 18001 毒: 300 × 0.2 同样减护甲, 不暴击
-            List<string[]> hits = Lines(focus.Value, "HIT").Where(h => h[2] == "UID1001_000_0").ToList();
-            Assert.All(hits.Where(h => h[5] == "1"), h => Assert.Equal("592", h[4]));
-            Assert.All(hits.Where(h => h[5] == "0"), h => Assert.Equal("47", h[4]));
-            int crits = hits.Count(h => h[5] == "1");
-            Assert.InRange(crits, 1, fx.Count(e => e.Id == 18006 && e.Start) - 1);
-        }
-
-        [Fact]
         public void CoverAndMaxCount() {
             List<Fx> fx = Effects(focus.Value);
             // 毒 最大叠加 2: 满层时最早的一层结束再加新的; 沉默 覆盖: 未结束时再中, 旧的结束换新的

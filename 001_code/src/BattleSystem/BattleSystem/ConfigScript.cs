@@ -32,6 +32,10 @@ namespace BattleSystem
         /// extraEffectLevel 赋给技能的外功等级
         /// </summary>
         public abstract object CreateInstance(uint initiativeLevel, uint passiveLevel, uint extraEffectLevel, ConfigurableBehavior skillDB);
+
+        /// <summary>
+        /// 不带技能配置创建实例 (skillDB 为 null)
+        /// </summary>
         public object CreateInstance(uint initiativeLevel = 0, uint passiveLevel = 0, uint extraEffectLevel = 0)
         {
             return CreateInstance(initiativeLevel, passiveLevel, extraEffectLevel, null);
@@ -251,6 +255,10 @@ namespace BattleSystem
        
         public bool ForceUse { get; private set; }
         public Dictionary<double, string> SoundPro { get; private set; }
+
+        /// <summary>
+        /// 技能的使用条件
+        /// </summary>
         public class SkillUseCondition
         {
             public List<SkillCondition> Conditions;

@@ -40,6 +40,9 @@ public class WebScene
         scene.AddEvent(BattleDef.eEvent.RoleKillTarget, new GameEventHandler(onKillTarget), false, false);
         scene.AddEvent(BattleDef.eEvent.RoleHitEnemy, new GameEventHandler(onHitEnemy), false, false);
         scene.AddEvent(BattleDef.eEvent.RoleAdd, new GameEventHandler(onAddRole), false, false);
+        foreach (var roles in Scene.RolesDic)
+            foreach (var item in roles.Values)
+                onAddRole(new object[] { item });
        
     }
 

@@ -1,5 +1,7 @@
 namespace BattleSystem {
-    // 二维轴对齐包围盒
+    /// <summary>
+    /// 二维轴对齐包围盒
+    /// </summary>
     public struct AABB2f {
 
         private Vector2f min;

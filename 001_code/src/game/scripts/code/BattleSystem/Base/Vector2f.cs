@@ -1,5 +1,8 @@
 using System;
 namespace BattleSystem {
+    /// <summary>
+    /// 二维向量 (逻辑坐标)
+    /// </summary>
     public struct Vector2f {
 
         public static readonly Vector2f ZERO = new Vector2f(0, 0);

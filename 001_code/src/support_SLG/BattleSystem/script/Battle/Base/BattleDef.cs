@@ -162,7 +162,7 @@ namespace BattleSystem
             Bleed = (uint)BattleRole.eRoleStatus.Bleed,
             Palsy = (uint)BattleRole.eRoleStatus.Palsy,
             Dizzy = (uint)BattleRole.eRoleStatus.Stun,                  // 眩晕
-            PreventDeath = (uint)BattleRole.eRoleStatus.ShallowGrave,   // 假死: Hp is kept at 1
+            PreventDeath = (uint)BattleRole.eRoleStatus.ShallowGrave,   // 假死: 生命保持为 1
             // eRoleStatus 中没有的控制状态: 用空闲的位
             Sleep = 0x00000008U,
             Confine = 0x00000010U,

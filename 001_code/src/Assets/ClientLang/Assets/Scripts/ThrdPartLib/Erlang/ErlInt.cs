@@ -1,5 +1,8 @@
 using System.Globalization;
 
+/// <summary>
+/// Erlang 整数
+/// </summary>
 public class ErlInt : ErlType {
 
 	private int value;

@@ -1,3 +1,6 @@
+/// <summary>
+/// Erlang 字符串
+/// </summary>
 public class ErlString : ErlType {
 
 	private string value;

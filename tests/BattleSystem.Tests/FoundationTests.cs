@@ -10,6 +10,9 @@ namespace BattleSystem.Tests {
         [Fact]
         public void BattleDataString_RoundTrip() {
             Assert.Equal(Data, Battle.BattleDataErlArrToStr(Battle.BattleDataStrToErlArr(Data)));
+            // 只有一个技能的角色: 技能前不加分隔符
+            string single = Data.Replace("~~20021,1`20022,1", "~~20021,1");
+            Assert.Equal(single, Battle.BattleDataErlArrToStr(Battle.BattleDataStrToErlArr(single)));
         }
 
         [Fact]

@@ -47,6 +47,25 @@ namespace BattleSystem.Tests {
             Assert.NotEqual(plain, SampleBattle.Run("PVP_Commands").log);
         }
 
+        // 游戏服务器也可按帧发来指令数组 ({帧, [二进制指令, ...]}): 安全模式同样判作弊为非法
+        [Fact]
+        public void SafeModeRefusesTheCheatInACommandArray() {
+            ByteBuffer cheat = new ByteBuffer();
+            cheat.writeInt((int)BattleDef.eBattleCmdHead.Role);
+            cheat.writeInt((int)BattleDef.eBattleCmdBody.KillEmemy);
+            cheat.writeString("UID2001_000_1");
+            cheat.writeString("");
+            ErlKVMessage msg = new ErlKVMessage();
+            msg.addValue("format", Battle.BattleDataStrToErlArr(SampleBattle.Lines("PVP")[0]));
+            msg.addValue("fight_cmd", new ErlArray(new ErlArray(new ErlInt(30), new ErlArray(new ErlByteArray(cheat)))));
+            msg.addValue("role_uid", new ErlArray());
+            msg.addValue("battle_version", new ErlString("1"));
+            msg.addValue("battleLog", new ErlString("1"));
+
+            WebScene.Create(msg, true, out _, out bool illegal);
+            Assert.True(illegal);
+        }
+
         [Fact]
         public void BadInput_ReportedAsAMessage() {
             string[] battle = SampleBattle.Lines("PVP");

@@ -103,7 +103,7 @@ public class WebScene
         // 生成战报 record
         var cmdstr = Msg.getValue("fight_cmd") as ErlType;
         isIllegal = false;
-        var cmds = (cmdstr is ErlByteArray) ? getCmds(IsSafeMode, (cmdstr as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(cmdstr as ErlArray, uids, uidStr); ;
+        var cmds = (cmdstr is ErlByteArray) ? getCmds(IsSafeMode, (cmdstr as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(IsSafeMode, cmdstr as ErlArray, uids, uidStr, out isIllegal); ;
         ErlArray format = (ErlArray)Msg.getValue("format");
 
         version = (Msg.getValue("battle_version") as ErlType).getValueString().ToInt();
@@ -142,9 +142,10 @@ public class WebScene
         return res;
     }
 
-    private static BattleSystem.BattleDef.BattleCmdRecordData[] getCmds(ErlArray arr, string[] uids, string uidStr)
+    private static BattleSystem.BattleDef.BattleCmdRecordData[] getCmds(bool isSafeMode, ErlArray arr, string[] uids, string uidStr, out bool isIllegal)
     {
         List<BattleSystem.BattleDef.BattleCmdRecordData> res = new List<BattleSystem.BattleDef.BattleCmdRecordData>();
+        isIllegal = false;
 
         for (int i = 0; i < arr.Value.Length; i++)
         {
@@ -165,6 +166,11 @@ public class WebScene
                         RoleUid = cmdBuffer.readString(),
                         Args = cmdBuffer.readString()
                     };
+                    if (isSafeMode && AllCmd.Contains(cmddata.CmdData.CmdBody) && !SafeModeCmd.Contains(cmddata.CmdData.CmdBody))
+                    {
+                        isIllegal = true;
+                        return null;
+                    }
                 }
                 else if (commands.Value[j] is ErlString)
                 {

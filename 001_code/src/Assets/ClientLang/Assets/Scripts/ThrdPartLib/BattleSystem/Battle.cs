@@ -558,7 +558,9 @@ namespace BattleSystem {
 				for (int j = 0; j < s.Value.Length; j++) {
 					if (j == s.Value.Length - 1) {
 						if (s.Value[j] is ErlList) {
-							sb.Append("`");
+							if (j != 0) {
+								sb.Append("`");
+							}
 							sb.Append(s.Value[j].getValueString());
 						}
 					} else {

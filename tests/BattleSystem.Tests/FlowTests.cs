@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace BattleSystem.Tests
@@ -91,11 +92,17 @@ namespace BattleSystem.Tests
             Assert.Contains((second + 1) + " RECOVER UID1001_000_0 500 0", pve); // RecoverHp 在连队之间
 
             var (_, bench) = SampleBattle.Run("MultiArena_Bench");
-            Assert.Contains((SampleBattle.Frame(bench, "DEATH UID2005_1_1") + 1) + " BENCH UID2004_2_1 2005", bench);
+            Assert.Contains((SampleBattle.Frame(bench, "DEATH UID2006_0_1") + 1) + " BENCH UID2004_2_1 2006", bench);
 
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
             Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());
             Assert.Contains(log, l => l.EndsWith("LOG [Scene fire] 2 0"));
+            // 己方前两轮角色生命 10: 负两轮胜第三轮, 战败的是己方
+            string[] lostTwo = SampleBattle.Lines("GALAXY_FIGHT");
+            lostTwo[0] = new Regex(",6000,6000,").Replace(lostTwo[0], ",10,10,", 4);
+            var (twoLost, rounds) = SampleBattle.Run(lostTwo);
+            Assert.Equal(1, twoLost.GetProperty("winNum").GetInt32());
+            Assert.EndsWith("OVER 0", rounds.Last(l => Kind(l) == "OVER"));
 
             var (timeOut, end) = SampleBattle.Run("TimeOut"); // 10 秒到: 己方被判负
             Assert.Equal(0, timeOut.GetProperty("winner").GetInt32());

@@ -107,7 +107,7 @@ namespace BattleSystem
                 var win = CheckGameOverCamp();
                 if (win != -1)
                 {
-                    Scene.GameOver(dispose.Faction);
+                    Scene.GameOver(win);
                     
                 }
                 else
@@ -192,7 +192,7 @@ namespace BattleSystem
                     if (myHitNum > enemyHitNum) GameOverCamps[CompanyIndex] = 1;
                     else GameOverCamps[CompanyIndex] = 0;
                 }
-                Scene.GameOver(GameOverCamps[CompanyIndex]);
+                Scene.GameOver(CheckGameOverCamp());
  
             }
         }

@@ -94,6 +94,13 @@ namespace BattleSystem.Tests
             var (_, bench) = SampleBattle.Run("MultiArena_Bench");
             Assert.Contains((SampleBattle.Frame(bench, "DEATH UID2006_0_1") + 1) + " BENCH UID2004_2_1 2006", bench);
 
+            // 最后一个连队有两队: 第一队全灭后第二队出场
+            string[] teams = SampleBattle.Lines("PVP");
+            teams[0] = teams[0].Replace("&2001,2002,2003,2004&", "&2001,2002`2003,2004&");
+            string[] waves = SampleBattle.Run(teams).log;
+            Assert.True(SampleBattle.Frame(waves, "LOG [Scene fire] 0 1") > SampleBattle.Frame(waves, "DEATH UID2002_001_1"));
+            Assert.Contains(waves, l => l.Contains(" DEATH UID2003_010_1 "));
+
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
             Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());
             Assert.Contains(log, l => l.EndsWith("LOG [Scene fire] 2 0"));
@@ -107,6 +114,21 @@ namespace BattleSystem.Tests
             var (timeOut, end) = SampleBattle.Run("TimeOut"); // 10 秒到: 己方被判负
             Assert.Equal(0, timeOut.GetProperty("winner").GetInt32());
             Assert.InRange(Frame(end.Last(l => Kind(l) == "OVER")), 300, 301);
+        }
+
+        // 多人竞技 90 秒超时, 双方存活 4 人 (己方替补 1005 开场上场, 不再按替补重复计入): 生命比例之和低的一方判负
+        [Theory]
+        [InlineData(9000000, 900000, 1)]
+        [InlineData(900000, 9000000, 0)]
+        public void MultiArenaTimeOutWithEqualCountsGoesByHpRatio(int myHp, int enemyHp, int loser)
+        {
+            string[] parts = SampleBattle.Lines("MultiArena")[0].Split('&');
+            parts[3] = parts[3].Split('|')[0];
+            parts[7] += "|" + parts[8]; // 敌方 2006 从替补移到场上
+            parts[8] = "";
+            parts[10] += ",2006";
+            string battle = string.Join("&", parts).Replace(",6000,6000,", $",{myHp},{myHp},").Replace(",4000,4000,", $",{enemyHp},{enemyHp},");
+            Assert.Equal(loser, SampleBattle.Run(new[] { battle }).result.GetProperty("winner").GetInt32());
         }
 
         [Fact]

@@ -96,16 +96,16 @@ namespace BattleSystem
             {
                 for (i = Scene.MyRoles[0][0].Length; i < 5; i++)
                 {
-                    this.AddBenchRole(0);
-                    scene.MyRolesCount++;
+                    if (this.AddBenchRole(0))
+                        scene.MyRolesCount++;
                 }
             }
             if (Scene.EnemyBenchRoles.Length > CompanyIndex && Scene.EnemyRoles[CompanyIndex][0].Length < 5 && Scene.EnemyBenchRoles[CompanyIndex][0].Length > 0)
             {
                 for (i = Scene.EnemyRoles[CompanyIndex][0].Length; i < 5; i++)
                 {
-                    this.AddBenchRole(1);
-                    Scene.EnemyRolesCOunt++;
+                    if (this.AddBenchRole(1))
+                        Scene.EnemyRolesCOunt++;
                 }
             }
         }
@@ -393,7 +393,7 @@ namespace BattleSystem
             {
                 return;
             }
-            if (deathRole.Faction != 0 && Scene.EnemyRoles.Length > CompanyIndex + 1)
+            if (deathRole.Faction != 0 && (Scene.EnemyRoles.Length > CompanyIndex + 1 || Scene.EnemyRoles[CompanyIndex].Length > TeamIndex + 1))
             {
                 return;
             }
@@ -483,7 +483,7 @@ namespace BattleSystem
             if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT || Scene.DB.type == eSceneType.FighterEx)
             {
                
-                if (DisposeRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1)
+                if (DisposeRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1 && Scene.EnemyRoles[CompanyIndex].Length <= TeamIndex + 1)
                 {
                     int rst = checkWin(DisposeRole.Faction);
                     Scene.GameOver(rst);
@@ -498,7 +498,7 @@ namespace BattleSystem
             }
             else
             {
-                if (Scene.EnemyRoles.Length > CompanyIndex + 1)
+                if (Scene.EnemyRoles.Length > CompanyIndex + 1 || Scene.EnemyRoles[CompanyIndex].Length > TeamIndex + 1)
                 {
                     Scene.DispatchEvent(BattleDef.eEvent.SceneTeamEnd, new object[] { TeamIndex });
                     TeamIndex++;
@@ -787,15 +787,15 @@ namespace BattleSystem
                             battleRoleDataArr = i == 0 ? Scene.MyBenchRoles : Scene.EnemyBenchRoles;
                             foreach (BattleRoleData item2 in battleRoleDataArr[0][0])
                             {
-                                if (item2 != null && !item2.Sid.Equals("2000001") && item2[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                if (item2 != null && !usedBenchQueue.Contains(item2.Uid) && !item2.Sid.Equals("2000001") && item2[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
                                     num6++;
                                     num7++;
                                 }
                             }
 
-                            if (i == 0) num2 = num6;
-                            else if (i == 1) num3 = num6;
+                            if (i == 0) { num2 = num6; num4 = num7; }
+                            else if (i == 1) { num3 = num6; num5 = num7; }
                         }
 
                         foreach (BenchRole benchRole in Scene.BenchRoleQueue)

@@ -143,6 +143,19 @@ namespace BattleSystem.Tests
             Assert.Equal(1, won.GetProperty("winner").GetInt32());
             Assert.InRange(Frame(survival.First(l => l.Contains(" DEATH ") && l.EndsWith("_1 -"))), 450, 453);
 
+            // 敌方技能次数的要求 (UserSkillNum) 与大招次数的要求 (UserSuperSkillNum) 各自比较
+            var skillCondition = Config.get<BattleLevelConditionConfig>("122");
+            skillCondition.UserSkillNum = 99;
+            try
+            {
+                string[] skillLog = SampleBattle.Run(SampleBattle.Lines("ACTIVITY_BATTLE_SkillConditions")).log;
+                Assert.Contains(skillLog, l => l.EndsWith("LOG [Condition] UserSkillNum False"));
+            }
+            finally
+            {
+                skillCondition.UserSkillNum = 1;
+            }
+
             // 虎牢关技能在敌方总血量 (4 x 4000) 不高于 50% 时施放, CD 5 秒
             var (_, hulao) = SampleBattle.Run("Hulao_SceneSkill");
             var casts = hulao.Where(l => l.Contains("SKILL UID1000001_004_0 9101")).Select(Frame).ToArray();

@@ -139,7 +139,7 @@ namespace BattleSystem
         public override bool checkCondition(BattleScene battleScene)
         {
             int skillNum = battleScene.SceneScript.SkillNum;
-            return skillNum >= config.UserSuperSkillNum;
+            return skillNum >= config.UserSkillNum;
         }
     }
     //释放 超级技能次数

@@ -28,6 +28,16 @@ namespace BattleSystem.Tests {
         }
 
         [Fact]
+        public void Queries_LeaveOutGuardUnits() {
+            WebScene.InitBattleSystem();
+            BattleScene scene = Battle.createBattleScene(SampleBattle.Lines("Hulao_SceneSkill")[0], true, null);
+            scene.Init();
+            // 虎牢关 1000001: 站位为卫 (Gurad), 标记 2
+            BattleRole enemy = scene.RolesDic[1].Values.First();
+            Assert.DoesNotContain(enemy.GetInteractiveAvatars(BattleRoleDef.eRoleRelationType.Enemy, null, 0, true, 2), r => r.Data.Sid == "1000001");
+        }
+
+        [Fact]
         public void PackAttributes_AddFlatThenPercent_MaxHpRaisesHp() {
             WebScene.InitBattleSystem();
             ErlArray pack = Battle.BattleDataStrToErlArr(SampleBattle.Lines("PVP")[0]);

@@ -163,6 +163,13 @@ namespace BattleSystem.Tests
             Assert.True(hulao.Where(l => Kind(l) == "HIT" && Fields(l)[3].EndsWith("_1") && Frame(l) < casts[0])
                 .Sum(l => int.Parse(Fields(l)[4])) >= 8000);
             Assert.All(casts.Skip(1).Zip(casts), p => Assert.True(p.First - p.Second >= 150));
+            // 使用次数限制 1 只施放一次; 前面一个没有施放条件的场景技能不挡住 9101
+            string[] limited = SampleBattle.Lines("Hulao_SceneSkill");
+            limited[0] = limited[0].Replace("`9101,1,0", "`9101,1,1");
+            Assert.Single(SampleBattle.Run(limited).log, l => l.Contains("SKILL UID1000001_004_0 9101"));
+            string[] twoSkills = SampleBattle.Lines("Hulao_SceneSkill");
+            twoSkills[0] = twoSkills[0].Replace("`9101,1,0", "`101,1,0`9101,1,0");
+            Assert.Contains(SampleBattle.Run(twoSkills).log, l => l.Contains("SKILL UID1000001_004_0 9101"));
         }
     }
 }

@@ -277,7 +277,6 @@ namespace BattleSystem
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
                         uint count = (uint)role.Data.GetUserData(key);
-                        role.Data.SetUserData(key, count++);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {
@@ -286,11 +285,11 @@ namespace BattleSystem
 
                         var condition = kv.Value.Skill.Config.UseCondition;
                         if (condition == null)
-                            return;
+                            continue;
 
                         bool canUse = kv.Value.Skill.CheckCastCondition(role);
                         if (!canUse)
-                            return;
+                            continue;
 
                         List<SkillCondition> conditionList = condition.Conditions;
                         for (int i = 0; i < conditionList.Count; i++)
@@ -339,7 +338,6 @@ namespace BattleSystem
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
                         uint count = (uint)role.Data.GetUserData(key);
-                        role.Data.SetUserData(key, count++);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {
@@ -348,11 +346,11 @@ namespace BattleSystem
 
                         var condition = kv.Value.Skill.Config.UseCondition;
                         if (condition == null)
-                            return;
+                            continue;
 
                         bool canUse = kv.Value.Skill.CheckCastCondition(role);
                         if (!canUse)
-                            return;
+                            continue;
 
                         List<SkillCondition> conditionList = condition.Conditions;
                         for (int i = 0; i < conditionList.Count; i++)
@@ -596,7 +594,7 @@ namespace BattleSystem
                         if (BattleUtils.checkGod(role.data[BattleRoleDef.eRoleProp.God], BattleRoleDef.eRoleGodType.All) || role.data.DB.RoleFlagType != roleFlagMask)
                             return false;
 
-                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad || role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
+                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad && role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
                             role.Active;
                         return normal;
                     });
@@ -607,7 +605,7 @@ namespace BattleSystem
                         if (BattleUtils.checkGod(role.data[BattleRoleDef.eRoleProp.God], BattleRoleDef.eRoleGodType.All) || role.data.DB.RoleFlagType != roleFlagMask)
                             return false;
 
-                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad || role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
+                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad && role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
                             role.Active;
                         return normal;
                     });
@@ -617,7 +615,7 @@ namespace BattleSystem
                     {
                         if (BattleUtils.checkGod(role.data[BattleRoleDef.eRoleProp.God], BattleRoleDef.eRoleGodType.All) || role.data.DB.RoleFlagType != roleFlagMask) return false;
 
-                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad || role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
+                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad && role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
                             role.Active;
                         return role == this ? false : normal;
                     });
@@ -628,7 +626,7 @@ namespace BattleSystem
                         if (BattleUtils.checkGod(role.data[BattleRoleDef.eRoleProp.God], BattleRoleDef.eRoleGodType.All) || role.data.DB.RoleFlagType != roleFlagMask)
                             return false;
 
-                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad || role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
+                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad && role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
                             role.Active;
                         return normal;
                     });
@@ -639,7 +637,7 @@ namespace BattleSystem
                         if (BattleUtils.checkGod(role.data[BattleRoleDef.eRoleProp.God], BattleRoleDef.eRoleGodType.All) || role.data.DB.RoleFlagType != roleFlagMask)
                             return false;
 
-                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad || role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
+                        bool normal = !ignorIsolation || !role.StatusCheck((uint)eRoleStatus.Death) && (role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Gurad && role.Data.DB.RolePosType != BattleRoleDef.eRolePosType.Dragon) &&
                             role.Active;
                         return role == this ? false : normal;
                     });

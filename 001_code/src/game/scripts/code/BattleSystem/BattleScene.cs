@@ -555,8 +555,10 @@ namespace BattleSystem
                 if (role != null && (role.HulaoOffSceneSkill.TryGetValue(cmd.skillId, out info) || role.DragonSceneSkill.TryGetValue(cmd.skillId, out info))
                     && role.DoBehavior(info.Skill, true))
                 {
-                    // 施放条件(CheckCastCondition)要求不在 CD
+                    // 施放条件(CheckCastCondition)要求不在 CD; 施放次数供使用次数限制(UseLimit)
                     role.CdManager.SetCd(info.Skill.ID, info.Skill.Config.CD.Get(info.Skill.Level));
+                    string key = string.Format("dragon_cast_{0}_count", info.Skill.Config.ID);
+                    role.Data.SetUserData(key, role.Data.GetUserData(key) + 1);
                 }
             }
             DragonCmdQueue.Clear();

@@ -128,6 +128,7 @@ namespace BattleSystem
             info.weight = weight;
             info.skew = skew;
             decisions.Add(decision, info);
+            statusChanged = true;
         }
 
         public void removeDecisions(string decision)

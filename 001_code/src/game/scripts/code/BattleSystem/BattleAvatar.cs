@@ -219,7 +219,7 @@ namespace BattleSystem
             }
             else
             {
-                while (alive && awakeIndex < behavior.AwakeTimes.Count && behavior.AwakeTimes[awakeIndex] <= behaviorTime)
+                while (alive && behavior == CurrentBehavior && awakeIndex < behavior.AwakeTimes.Count && behavior.AwakeTimes[awakeIndex] <= behaviorTime)
                 {
                     alive = behavior.OnBehaviorActivity(this, behavior.AwakeTimes[awakeIndex++]);
                 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Security;
 using Mono.Xml;
 using Xunit;
@@ -94,6 +97,51 @@ namespace BattleSystem.Tests {
             Assert.Equal(0u, e.ReadID("id", out passive, out extra));
             Assert.Empty(e.ReadArray<double>("value"));
             Assert.Null(e.ReadString("value"));
+        }
+
+        // 技能时间下没有 type 的子节点不是技能; 没有子节点的 动画名/特效名/发动方式, 没有 脚本参数 的技能和回旋镖子弹都按默认值加载
+        [Fact]
+        public void Xml_SkillAndBulletRecords_WithoutOptionalParts_Load() {
+            string[] types = { "CheckSelfSkill", "SectorSkill", "TargetSkill", "RaySkill", "DashSkill", "BackSkill", "DirectivityAoeSkill", "BlizzardSkill", "BulletSkill", "MarkTargetSkill" };
+            SecurityElement[] records = MonoXmlUtils.ParseRecords("<root><技能 id=\"9901\" type=\"SkillConfigBehavior\"><动画名/><特效名/>"
+                + "<发动方式 value=\"无目标\"/><技能时间 value=\"1\"><技能 time=\"0\"/>" + string.Concat(types.Select(t => "<技能 type=\"" + t + "\" time=\"0.2\"/>"))
+                + "<技能 time=\"0.5\"/></技能时间></技能><技能 id=\"9903\" type=\"SkillConfigBehavior\"><发动方式 value=\"指向性\"/></技能></root>");
+            var skill = new SkillBehaviorConfig(9901u);
+            skill.FromScript_mono(records[0], false);
+            var behavior = (SkillConfigBehavior)skill.CreateInstance(1, 0, 0, null);
+            Assert.Equal(new List<double> { 0.2 }, behavior.AwakeTimes);
+            Assert.False(skill.IsDirectivity);
+            var directed = new SkillBehaviorConfig(9903u);
+            directed.FromScript_mono(records[1], false);
+            Assert.True(directed.IsDirectivity);
+
+            var bullet = new BulletConfig(9902u);
+            bullet.FromScript_mono(MonoXmlUtils.ParseRecords("<root><子弹 id=\"9902\" type=\"BoomerangBullet\"><子弹速度 value=\"14\"/></子弹></root>")[0], false);
+            Assert.IsType<BoomerangBullet>(bullet.CreateInstance(1, 0, 0, null));
+        }
+
+        // 调用方 (BattleScene.createSkill) 按 等级, 被动等级, 外功等级 的顺序传入
+        [Fact]
+        public void PassiveSkill_GetsPassiveAndExtraLevelsInCallOrder() {
+            var config = (SkillBehaviorConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, 104);
+            var passive = Assert.IsType<PassiveBehavior>(config.CreateInstance(5, 0, 3, null));
+            Assert.Equal(0u, passive.PassiveLevel);
+            Assert.Equal(3u, passive.ExtraEffectLevel);
+        }
+
+        // 201 有 ex=1 的变体: 占下一格, 之后配置的技能依次排在其后
+        [Fact]
+        public void Summon_SkillWithVariant_NextConfiguredSkillStillLoaded() {
+            BattleScene scene = Battle.createBattleScene(SampleBattle.Lines("PVP")[0], true, null);
+            scene.Init();
+            BattleRole master = scene.RolesDic[0].Values.First();
+            var db = new BattleSummonConfig { id = "99", roleId = "9001", lifeTime = new double[] { 20, 1 }, skills = new[] { "201", "202" } };
+            foreach (FieldInfo field in typeof(BattleSummonConfig).GetFields())
+                if (field.FieldType == typeof(Dictionary<string, string[]>))
+                    field.SetValue(db, new Dictionary<string, string[]>());
+
+            var unit = BattleSummonedUnit.create(new Dictionary<string, long>(), master, db, new SummonSkill(1, 0, 0, new SummonSkillData()), master.Pos, "0");
+            Assert.Equal(new uint[] { 201, 201, 202 }, unit.Data.Skills.Where(s => s != null).Select(s => s.ID));
         }
 
         [Fact]

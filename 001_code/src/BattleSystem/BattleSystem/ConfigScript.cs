@@ -440,7 +440,7 @@ namespace BattleSystem
         }
         private void FormAnimation(System.Security.SecurityElement x)
         {
-            if (x.Children.Count < 1) return;
+            if (x.Children == null || x.Children.Count < 1) return;
             foreach (System.Security.SecurityElement item in x.Children)
             {
                 if (item.Tag != "动画") continue;
@@ -450,7 +450,7 @@ namespace BattleSystem
 
         private void FormEffects(System.Security.SecurityElement x)
         {
-            if (x.Children.Count < 1) return;
+            if (x.Children == null || x.Children.Count < 1) return;
             foreach (System.Security.SecurityElement item in x.Children)
             {
                 if (item.Tag != "特效") continue;
@@ -475,33 +475,35 @@ namespace BattleSystem
         private void FormDirectivityConditions(System.Security.SecurityElement x, bool forcePassive)
         {
             this._directivityConditions = new DirectivityCondition();
-            foreach (System.Security.SecurityElement item in x.Children)
-            {
-                if (item.Tag != "目标条件") continue;
-                foreach (System.Security.SecurityElement item1 in item.Children)
+            if (x.Children != null)
+                foreach (System.Security.SecurityElement item in x.Children)
                 {
-                    switch (item1.Tag)
+                    if (item.Tag != "目标条件") continue;
+                    foreach (System.Security.SecurityElement item1 in item.Children)
                     {
-                        case "阵营类型":
-                            DirectivityConditions.RelationType = (BattleRoleDef.eRoleRelationType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eRoleRelationType));
-                            break;
-                        case "无视类型": this.DirectivityConditions.IgnoreType = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
-                        case "判定类型": this.DirectivityConditions.SelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eTargetSelectType)); break;
-                        case "排序方式": this.DirectivityConditions.SortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eSortType)); break;
-                        case "站位限定": this.DirectivityConditions.PosLimitMask = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRolePosType)); break;
-                        case "判定距离": this.DirectivityConditions.Distance = MonoXmlUtils.ReadDoubleLevel(item1, "value", forcePassive); break;
+                        switch (item1.Tag)
+                        {
+                            case "阵营类型":
+                                DirectivityConditions.RelationType = (BattleRoleDef.eRoleRelationType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eRoleRelationType));
+                                break;
+                            case "无视类型": this.DirectivityConditions.IgnoreType = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
+                            case "判定类型": this.DirectivityConditions.SelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eTargetSelectType)); break;
+                            case "排序方式": this.DirectivityConditions.SortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eSortType)); break;
+                            case "站位限定": this.DirectivityConditions.PosLimitMask = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRolePosType)); break;
+                            case "判定距离": this.DirectivityConditions.Distance = MonoXmlUtils.ReadDoubleLevel(item1, "value", forcePassive); break;
+                        }
                     }
                 }
-            }
             this._isDirectivity = true;
         }
         private void FormNoTarget(System.Security.SecurityElement x)
         {
-            foreach (System.Security.SecurityElement item in x.Children)
-            {
-                if (item.Tag == "技能朝向")
-                    this._nonDirectivityFaceType = (BattleRoleDef.eNonDirectivityFaceType)MonoXmlUtils.ReadEnum(item, "value", typeof(BattleRoleDef.eNonDirectivityFaceType));
-            }
+            if (x.Children != null)
+                foreach (System.Security.SecurityElement item in x.Children)
+                {
+                    if (item.Tag == "技能朝向")
+                        this._nonDirectivityFaceType = (BattleRoleDef.eNonDirectivityFaceType)MonoXmlUtils.ReadEnum(item, "value", typeof(BattleRoleDef.eNonDirectivityFaceType));
+                }
             this._isDirectivity = false;
         }
 
@@ -538,7 +540,7 @@ namespace BattleSystem
             //暂不支持Buff,临时技能,临时Buff
         }
 
-        public override object CreateInstance(SkillBehaviorConfig behavior, uint level, uint extraLv, uint passiveLevel)
+        public override object CreateInstance(SkillBehaviorConfig behavior, uint level, uint passiveLevel, uint extraLv)
         {
             PassiveBehavior pb = new PassiveBehavior(behavior.ID, level, passiveLevel, extraLv, behavior);
 

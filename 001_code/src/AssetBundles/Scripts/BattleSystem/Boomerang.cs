@@ -41,6 +41,7 @@ namespace BattleSystem
         {
             var a = script as SecurityElement;
             var root = a.SearchForChildByTag("脚本参数");
+            if (root == null) return;
             foreach (SecurityElement c in root.Children)
             {
                 switch (c.Tag)

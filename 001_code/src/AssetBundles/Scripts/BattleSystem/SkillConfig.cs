@@ -52,10 +52,11 @@ namespace BattleSystem
             {
                 // 兼容新的写法
                 var type = child.Attribute("type");
-                if (!type.IsNullOrEmpty())
+                if (type.IsNullOrEmpty())
                 {
-                    impl = SkillLoader.LoadSkill(child, this.assets, forcePassive);
+                    continue;
                 }
+                impl = SkillLoader.LoadSkill(child, this.assets, forcePassive);
                 double key = Mono.Xml.MonoXmlUtils.ReadDouble(child, "time");
                 if (!SkillAdded.TryGetValue(key, out list))
                 {

@@ -45,6 +45,12 @@ namespace BattleSystem
             inst.IgnorMask = this.IgnorMask;
             inst.IgnoreDef = this.IgnoreDef;
 
+            inst.Pros.AddRange(Extra);
+            inst.BlockEffects.AddRange(BlockEffects);
+            inst.CritEffects.AddRange(CritEffects);
+            inst.ForceCrit = ForceCrit;
+            inst.MaxHpFactor = inst.MaxHpFactor.Add(this.MaxHpFactor);
+
             inst.HealFactor = inst.HealFactor.Add(_healFactor);
             inst.RageLess = this.RageLess;
 

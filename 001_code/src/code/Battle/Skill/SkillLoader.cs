@@ -166,15 +166,16 @@ namespace BattleSystem
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             SectorSkillData data = new SectorSkillData();
             InitBattleEffectSkill(data, root, assets, fp);
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "攻击范围":
-                        angle = MonoXmlUtils.ReadDoubleLevel(node, "angle", fp);
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "攻击范围":
+                            angle = MonoXmlUtils.ReadDoubleLevel(node, "angle", fp);
+                            break;
+                    }
                 }
-            }
             data.Init(angle);
             return data;
         }
@@ -191,21 +192,22 @@ namespace BattleSystem
             TargetSkillData data = new TargetSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             InitBattleEffectSkill(data, root, assets, fp);
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "攻击范围":
-                        attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
-                        break;
-                    case "判定类型":
-                        targetSelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eTargetSelectType));
-                        break;
-                    case "排序方式":
-                        sortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eSortType));
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "攻击范围":
+                            attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            break;
+                        case "判定类型":
+                            targetSelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eTargetSelectType));
+                            break;
+                        case "排序方式":
+                            sortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eSortType));
+                            break;
+                    }
                 }
-            }
             data.Init(targetSelectType, sortType, attackRange);
             return data;
         }
@@ -220,16 +222,17 @@ namespace BattleSystem
             RaySkillData data = new RaySkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             InitBattleEffectSkill(data, root, assets, fp);
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "攻击范围":
-                        range = MonoXmlUtils.ReadDoubleLevel(node, "distance", fp);
-                        width = MonoXmlUtils.ReadDoubleLevel(node, "width", fp);
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "攻击范围":
+                            range = MonoXmlUtils.ReadDoubleLevel(node, "distance", fp);
+                            width = MonoXmlUtils.ReadDoubleLevel(node, "width", fp);
+                            break;
+                    }
                 }
-            }
             data.Init(width, range);
             return data;
         }
@@ -253,18 +256,19 @@ namespace BattleSystem
             LevelVar<double> dashTime = new ConstantLevelVar<double>(0);
             DashSkillData data = new DashSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "冲刺距离":
-                        distanceOffset = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
-                        break;
-                    case "冲刺时间":
-                        dashTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "冲刺距离":
+                            distanceOffset = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            break;
+                        case "冲刺时间":
+                            dashTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            break;
+                    }
                 }
-            }
             data.Init(distanceOffset, dashTime);
             return data;
         }
@@ -277,15 +281,16 @@ namespace BattleSystem
             LevelVar<double> backTime = new ConstantLevelVar<double>(0);
             DashBackSkillData data = new DashBackSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "返回时间":
-                        backTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "返回时间":
+                            backTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            break;
+                    }
                 }
-            }
             data.Init(backTime);
             return data;
         }
@@ -320,15 +325,16 @@ namespace BattleSystem
             DirectivityAoeSkillData data = new DirectivityAoeSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             InitBattleEffectSkill(data, root, assets, fp);
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "是否包含目标":
-                        includeSelf = MonoXmlUtils.ReadBool(node, "value");
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "是否包含目标":
+                            includeSelf = MonoXmlUtils.ReadBool(node, "value");
+                            break;
+                    }
                 }
-            }
             data.Init(includeSelf);
             return data;
         }
@@ -344,25 +350,26 @@ namespace BattleSystem
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             bool hasLv;
             bool usePassive;
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "站位限定":
-                        tpl = MonoXmlUtils.ReadEnumMask(node, "value", typeof(BattleRoleDef.eRolePosType));
-                        break;
-                    case "子弹效果":
-                        foreach (SecurityElement n in node.Children)
-                        {
-                            uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                            data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
-                        }
-                        break;
-                    case "技能位置":
-                        skillPos = (BattleRoleDef.eNonDirectivityFaceType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eNonDirectivityFaceType));
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "站位限定":
+                            tpl = MonoXmlUtils.ReadEnumMask(node, "value", typeof(BattleRoleDef.eRolePosType));
+                            break;
+                        case "子弹效果":
+                            foreach (SecurityElement n in node.Children)
+                            {
+                                uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
+                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
+                            }
+                            break;
+                        case "技能位置":
+                            skillPos = (BattleRoleDef.eNonDirectivityFaceType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eNonDirectivityFaceType));
+                            break;
+                    }
                 }
-            }
             data.Init(tpl, skillPos);
             return data;
         }
@@ -376,19 +383,20 @@ namespace BattleSystem
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             bool hasLv;
             bool usePassive;
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "子弹效果":
-                        foreach (SecurityElement n in node.Children)
-                        {
-                            uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                            data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
-                        }
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "子弹效果":
+                            foreach (SecurityElement n in node.Children)
+                            {
+                                uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
+                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
+                            }
+                            break;
+                    }
                 }
-            }
             return data;
         }
 
@@ -448,18 +456,19 @@ namespace BattleSystem
             MarkTargetSkillData data = new MarkTargetSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             InitBattleEffectSkill(data, root, assets, passive);
-            foreach (SecurityElement node in paramNode.Children)
-            {
-                switch (node.Tag)
+            if (paramNode != null)
+                foreach (SecurityElement node in paramNode.Children)
                 {
-                    case "检查标记":
-                        data.EffectMask = MonoXmlUtils.ReadIntMask(node, "value");
-                        break;
-                    case "攻击范围":
-                        attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
-                        break;
+                    switch (node.Tag)
+                    {
+                        case "检查标记":
+                            data.EffectMask = MonoXmlUtils.ReadIntMask(node, "value");
+                            break;
+                        case "攻击范围":
+                            attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
+                            break;
+                    }
                 }
-            }
             data.Init(attackRange);
             return data;
         }
@@ -478,7 +487,8 @@ namespace BattleSystem
         /// </summary>
         private static void LoadIsRefreshPos(ISkillData skill, SecurityElement root)
         {
-            SecurityElement refreshPosNode = root.SearchForChildByTag("脚本参数").SearchForChildByTag("刷新站位");
+            SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
+            SecurityElement refreshPosNode = paramNode == null ? null : paramNode.SearchForChildByTag("刷新站位");
             if (refreshPosNode != null)
             {
                 if (skill is BattleEffectSkillData)
@@ -492,7 +502,8 @@ namespace BattleSystem
         /// </summary>
         private static void LoadHideOtherRole(ISkillData skill, SecurityElement root)
         {
-            SecurityElement refreshPosNode = root.SearchForChildByTag("脚本参数").SearchForChildByTag("隐藏其他角色");
+            SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
+            SecurityElement refreshPosNode = paramNode == null ? null : paramNode.SearchForChildByTag("隐藏其他角色");
             if (refreshPosNode != null)
             {
                 if (skill is BattleEffectSkillData)

@@ -60,11 +60,11 @@ namespace BattleSystem
             roleData.Skills = new ScriptConfig[System.Math.Max(db.skills.Length+1,6)];
             roleData.SkillLevels = new uint[roleData.Skills.Length];
             roleData.ExtraEffectLevels = new uint[roleData.Skills.Length];
-            for (int i = 0; i < db.skills.Length; i++)
+            for (int i = 0, s = 0; s < db.skills.Length; i++, s++)
             {
-                roleData.Skills[i] = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig,uint.Parse( db.skills[i]),(uint)0);
+                roleData.Skills[i] = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig,uint.Parse( db.skills[s]),(uint)0);
                 roleData.SkillLevels[i] = skill.Level;
-                var obj1 = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[i]), (uint)1) as SkillBehaviorConfig;
+                var obj1 = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[s]), (uint)1) as SkillBehaviorConfig;
                 if (obj1 != null)
                 {
                     i++;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Mono.Xml;
 using Xunit;
 using static BattleSystem.Tests.SampleBattle;
+using Prop = BattleSystem.BattleRoleDef.eRoleProp;
 
 namespace BattleSystem.Tests {
     /// <summary>
@@ -206,6 +208,135 @@ namespace BattleSystem.Tests {
             string[] log = scene.GetBattleLog(false).Split('\n');
             Assert.Contains(Effects(log), e => e.Uid == "UID2001_000_1" && e.Id == 1051 && e.Start && e.Frame == 0 && (e.Status & Stun) != 0);
             Assert.Contains("0 STATE UID2001_000_1 StunBehavior", log);
+        }
+
+        // 以下直接调用效果: 场景按 PVP 样例建好并初始化, 不运行
+        static BattleScene Scene() {
+            WebScene.InitBattleSystem();
+            BattleScene scene = Battle.createBattleScene(SampleBattle.Lines("PVP")[0], true, null);
+            scene.Init();
+            return scene;
+        }
+
+        // 只记下加给它的效果 ID, 不开始它们
+        class Probe : BattleRole {
+            public List<uint> Added = new List<uint>();
+
+            public Probe() {
+                Data = new BattleRoleData { DB = Config.get<BattleRoleConfig>("1001"), FuseSkill = new Dictionary<string, string>() };
+            }
+
+            public override void AddEffects(params BattleEffect[] effects) {
+                Added.AddRange(effects.Select(e => e.ID));
+            }
+        }
+
+        [Fact]
+        public void CheckSelf_PassesOnlyOnTheCaster() {
+            WebScene.InitBattleSystem();
+            var config = new BattleEffectConfig(90001);
+            config.FromScript_mono(MonoXmlUtils.ParseRecords("<root><效果 id=\"90001\" type=\"CheckEffect\"><脚本参数><阵营类型 value=\"Self\"/>"
+                + "<指定ID><效果 id=\"1040\"/></指定ID><失败ID><效果 id=\"1101\"/></失败ID></脚本参数></效果></root>")[0], false);
+            // 阵营类型 Self: 只有施放者自己通过, 其他角色得到失败ID
+            Probe caster = new Probe(), other = new Probe();
+            foreach (Probe target in new[] { caster, other }) {
+                var check = (BattleEffect)config.CreateInstance();
+                check.Init(caster);
+                check.OnEffectStart(target, target.Data);
+            }
+            Assert.Equal(new uint[] { 1040 }, caster.Added);
+            Assert.Equal(new uint[] { 1101 }, other.Added);
+        }
+
+        [Fact]
+        public void IdBuff_HpAndXpChangeOnceAtStartAndStay() {
+            BattleScene scene = Scene();
+            BattleRole role = scene.RolesDic[1]["UID2001_000_1"];
+            role.AddEffects(new BattleEffect(90001));
+            role.Update();
+            role.Data.Set(Prop.Hp, 3000);
+            role.Data.Set(Prop.Xp, 500);
+            var buff = new IdBuffEffect(0, 0, 0, 0, null, null) { TriggerId = 90001 };
+            buff.AllPropertys.Add(new IdBuffEffect.Propertys { Property = Prop.Hp, PropertyValue = new ConstantLevelVar<double>(100) });
+            buff.AllPropertys.Add(new IdBuffEffect.Propertys { Property = Prop.Xp, PropertyValue = new ConstantLevelVar<double>(1.5), MultBuff = true });
+            buff.Init(role);
+
+            // 生命 +100, 怒气 ×1.5 只在开始时改一次, 结束时不还原 (同 BuffEffect)
+            buff.OnEffectStart(role, role.Data);
+            Assert.Equal((3100, 750), (role.Data[Prop.Hp], role.Data[Prop.Xp]));
+            buff.OnEffectEnd(role, role.Data);
+            Assert.Equal((3100, 750), (role.Data[Prop.Hp], role.Data[Prop.Xp]));
+        }
+
+        [Fact]
+        public void Rage_SameAmountOnEveryTrigger() {
+            BattleScene scene = Scene();
+            BattleRole role = scene.RolesDic[0]["UID1001_000_0"];
+            role.Data.SetSpecialPropsFactor(20, 0.5);
+            // 场景化: 本场景我方怒气加成 2 倍
+            BattlePropAdditionalConfig row = Config.get<BattlePropAdditionalConfig>(scene.DB.id);
+            Dictionary<string, string> camp0Prop = row.camp0Prop;
+            row.camp0Prop = new Dictionary<string, string> { { "MaxXp", "2" } };
+            try {
+                var rage = new RageEffect(0, 0, 0, 0, null, null) { RageValue = new ConstantLevelVar<int>(100), DirectAdd = 10, SceneAdd = true, Duration = 10 };
+                rage.Init(role);
+                rage.OnEffectStart(role, role.Data);
+                // 怒气 200 起, 每次 (100 × 0.5 + 10) × 2 = 120
+                foreach (long xp in new long[] { 320, 440, 560 }) {
+                    rage.OnEffectTrigger(role, role.Data);
+                    Assert.Equal(xp, role.Data[Prop.Xp]);
+                }
+            } finally {
+                row.camp0Prop = camp0Prop;
+            }
+        }
+
+        [Fact]
+        public void PercentDamage_PhysicalIsReducedByPhysicalArmour() {
+            BattleScene scene = Scene();
+            BattleRole caster = scene.RolesDic[0]["UID1001_000_0"], target = scene.RolesDic[1]["UID2001_000_1"];
+            caster.Data.SetInitValue((int)Prop.PAttackStrength, 1000);
+            caster.Data.SetInitValue((int)Prop.PPiercing, 0);
+            caster.Data.SetInitValue((int)Prop.MPiercing, 0);
+            target.Data.SetInitValue((int)Prop.PArmor, 1000);
+            target.Data.SetInitValue((int)Prop.MArmor, 0);
+            var effect = new PercentDamageEffect(0, 0, 0, 0, null, null) { AtkType = BattleRoleDef.eRoleAtkType.Physical, AtkFactor = new ConstantLevelVar<double>(0.1), Type = Prop.MaxHp, IgnorMask = 6 };
+            effect.Init(caster);
+            effect.OnEffectStart(target, target.Data);
+            effect.OnEffectTrigger(target, target.Data);
+
+            // 4000 × 10% / (1 + 物防 1000 / 物攻强度 1000)
+            Assert.Equal(4000 - 200, target.Data[Prop.Hp]);
+        }
+
+        [Fact]
+        public void AlliesRemain_CheckedWithItsCountAtStart() {
+            BattleScene scene = Scene();
+            // 阵营 1 在场 4 人: 剩余不多于 4 人, 一开始就触发
+            Probe target = new Probe { Faction = 1, Scene = scene };
+            var effect = new SceneEventEffect(0, 0, 0, 0, null, null) { EventType = SceneEventEffect.eEventType.AlliesRemain, Param = "4" };
+            effect.Effects.Add((BattleEffectConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 1040));
+            effect.Init(target);
+            effect.OnEffectStart(target, target.Data);
+            effect.OnEffectTrigger(target, target.Data);
+            Assert.Equal(new uint[] { 1040 }, target.Added);
+        }
+
+        [Fact]
+        public void RoleData_FactorChangeKeepsTheFixedValue_SetBeforeTakingTheField() {
+            WebScene.InitBattleSystem();
+            // 1050 伤害提升: 固定值 0, 系数 +0.05
+            Probe target = new Probe();
+            var effect = (BattleEffect)((BattleEffectConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 1050)).CreateInstance();
+            effect.Init(target);
+            effect.OnEffectStart(target, target.Data);
+            Assert.Equal(1.05, target.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.FinalDamageAdd, true), 6);
+            Assert.Equal(0, target.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.FinalDamageAdd));
+
+            // 未上场 (没有角色对象) 的数据
+            var data = new BattleRoleData();
+            data.Set(Prop.Hp, 100);
+            data.Set(Prop.Xp, 100);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace BattleSystem
 						{
 							pM = pM * _count;
 						}
-						if (it.Property != BattleRoleDef.eRoleProp.Hp || it.Property != BattleRoleDef.eRoleProp.Xp)
+						if (it.Property != BattleRoleDef.eRoleProp.Hp && it.Property != BattleRoleDef.eRoleProp.Xp)
 						{
 							if (it.MultBuff)
 							{
@@ -93,7 +93,7 @@ namespace BattleSystem
 						{
 							Value = Value * _count;
 						}
-						if (it.Property != BattleRoleDef.eRoleProp.Hp || it.Property != BattleRoleDef.eRoleProp.Xp)
+						if (it.Property != BattleRoleDef.eRoleProp.Hp && it.Property != BattleRoleDef.eRoleProp.Xp)
 						{
 							if (it.MultBuff)
 							{

@@ -55,7 +55,7 @@ namespace BattleSystem
 			switch (AtkType)
 			{
 				case BattleRoleDef.eRoleAtkType.Physical:
-					damagemp = IgnoreDef? 0: target.Data[BattleRoleDef.eRoleProp.MArmor] - Caster.Data[BattleRoleDef.eRoleProp.MPiercing];
+					damagemp = IgnoreDef? 0: target.Data[BattleRoleDef.eRoleProp.PArmor] - Caster.Data[BattleRoleDef.eRoleProp.PPiercing];
 
 					realDamage = damage;
 					realDamage /= 1 + damagemp / Caster.Data[BattleRoleDef.eRoleProp.PAttackStrength];

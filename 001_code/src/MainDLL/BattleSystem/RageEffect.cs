@@ -40,9 +40,10 @@ namespace BattleSystem
                 return this.Duration != 0;
             }
 
-            this.rageValue = (int)(target.Data.GetSpecialProps(20, true) * this.rageValue);
+            int rage = (int)(target.Data.GetSpecialProps(20, true) * this.rageValue);
+            long directAdd = this.DirectAdd;
 
-            long value = target.Data[BattleRoleDef.eRoleProp.Xp] + this.rageValue + this.DirectAdd;
+            long value = target.Data[BattleRoleDef.eRoleProp.Xp] + rage + directAdd;
 
             if (this.SceneAdd)
             {
@@ -59,13 +60,13 @@ namespace BattleSystem
 
                 if (tempData != null && tempData.ContainsKey(BattleRoleDef.eRoleProp.MaxXp.ToString()))
                 {
-                    this.rageValue =
-                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * this.rageValue);
-                    this.DirectAdd =
-                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * this.DirectAdd);
+                    rage =
+                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * rage);
+                    directAdd =
+                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * directAdd);
                 }
 
-                value = target.Data[BattleRoleDef.eRoleProp.Xp] + this.rageValue + this.DirectAdd;
+                value = target.Data[BattleRoleDef.eRoleProp.Xp] + rage + directAdd;
             }
 
             value += (int)(target.Data[BattleRoleDef.eRoleProp.MaxXp] * this.rageFactor);
@@ -74,7 +75,7 @@ namespace BattleSystem
             target.Data.Set(BattleRoleDef.eRoleProp.Xp, value);
             if (this.ShowTips)
             {
-                target.DispatchEvent(BattleDef.eEvent.RoleRecover, target, -1, this.rageValue + this.DirectAdd);
+                target.DispatchEvent(BattleDef.eEvent.RoleRecover, target, -1, rage + directAdd);
             }
 
             return this.Duration != 0;

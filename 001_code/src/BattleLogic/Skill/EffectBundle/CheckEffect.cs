@@ -80,7 +80,7 @@ namespace BattleSystem
                 switch (relations)
                 {
                     case BattleRoleDef.eRoleRelationType.Self:
-                        return caster;
+                        return caster == target ? target : null;
                     case BattleRoleDef.eRoleRelationType.Enemy:
                         return caster.Faction != target.Faction ? target : null;
                     case BattleRoleDef.eRoleRelationType.AlliesExceptSelf:

@@ -59,8 +59,8 @@ namespace BattleSystem
                     target.AddEvent(BattleDef.eEvent.RoleBeCrit, this.OnBeCrit);
                     return;
                 case eEventType.AlliesRemain:
-                    this.OnCheckAlliesRemain(null);
                     this._countForAlliesRemain = Math.Min(5, int.Parse(this.Param));
+                    this.OnCheckAlliesRemain(null);
                     target.AddEvent(BattleDef.eEvent.RoleKillTarget, this.OnCheckAlliesRemain);
                     return;
                 case eEventType.Hp:
@@ -193,6 +193,10 @@ namespace BattleSystem
 
                 case eEventType.BeCrit:
                     target.RemoveEvent(BattleDef.eEvent.RoleBeCrit, this.OnBeCrit);
+                    return;
+
+                case eEventType.AlliesRemain:
+                    target.RemoveEvent(BattleDef.eEvent.RoleKillTarget, this.OnCheckAlliesRemain);
                     return;
 
                 case eEventType.Hp:

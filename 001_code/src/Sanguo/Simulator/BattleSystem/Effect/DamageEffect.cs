@@ -292,9 +292,9 @@ namespace BattleSystem
 						//统计伤害受害
 						attackerRole.Data.receiveHarm += hurtData.Value;
 
-						attackerRole.DispatchEvent(BattleDef.eEvent.RoleBeHit, target, hurtData, ForceDisplay);
+						attackerRole.DispatchEvent(BattleDef.eEvent.RoleBeHit, attackerRole, hurtData, ForceDisplay);
 
-						target.DispatchEvent(BattleDef.eEvent.BeHit, target);
+						attackerRole.DispatchEvent(BattleDef.eEvent.BeHit, attackerRole);
 
 						if (!beKill && attackerRole.Data[BattleRoleDef.eRoleProp.Hp] <= 0)
 						{

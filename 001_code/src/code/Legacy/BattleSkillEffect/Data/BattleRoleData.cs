@@ -208,12 +208,12 @@ namespace BattleSystem
         public void Set(BattleRoleDef.eRoleProp propName, long v, bool ignoreGod = false)
         {
             this.Set((int)propName, v, ignoreGod);
-            if (propName == BattleRoleDef.eRoleProp.Hp)
+            if (propName == BattleRoleDef.eRoleProp.Hp && null != Role)
             {
                 Role.DispatchEvent(BattleDef.eEvent.HpChange, Role);
             }
 
-            if (propName == BattleRoleDef.eRoleProp.Xp)
+            if (propName == BattleRoleDef.eRoleProp.Xp && null != Role)
             {
                 Role.DispatchEvent(BattleDef.eEvent.XpChange, Role);
             }
@@ -390,7 +390,10 @@ namespace BattleSystem
             {
                 SpecialFactor[index] += value;
             }
-            SpecialProps[index] += value;
+            else
+            {
+                SpecialProps[index] += value;
+            }
         }
 
         public void SetSpecialPropsFactor(int index, double value)

@@ -49,9 +49,11 @@ namespace BattleSystem.Tests {
             Assert.All(aimed.Where(t => int.Parse(t[0]) < farGone), t => Assert.Contains(t[4], far));
             Assert.Equal(aimed.Count, aimed.Select(t => t[0]).Distinct().Count());
             Assert.All(Lines(log, "BHIT", "UID1002_001_0", "6102").Where(t => int.Parse(t[0]) < farGone), t => Assert.Contains(t[4], far));
-            // 7004: 带标记 4 (7005 挂上的 17001) 的目标排在前面, 即使别人更近
+            // 7004: 带标记 4 (7005 挂上的 17001, 倒下时清除) 的活着的目标排在前面, 即使别人更近
             foreach (var mark in Lines(log, "TARGET", "UID1003_002_0", "MarkTargetSkill").Where(t => int.Parse(t[0]) < farGone)) {
-                Assert.Equal(aimed.Last(t => int.Parse(t[0]) < int.Parse(mark[0]))[4], mark[4]);
+                string marked = aimed.Last(t => int.Parse(t[0]) < int.Parse(mark[0]))[4];
+                if (Lines(log, "DEATH", marked).All(d => int.Parse(d[0]) > int.Parse(mark[0])))
+                    Assert.Equal(marked, mark[4]);
             }
         }
 
@@ -62,9 +64,9 @@ namespace BattleSystem.Tests {
                 Assert.NotEmpty(Lines(log, "SHOT", null, id.ToString()));
                 Assert.NotEmpty(Lines(log, "BEND", null, id.ToString()));
             }
-            // 追踪 601: 命中目标即结束 (最大命中 1); 穿透 602: 最多 3 个
+            // 追踪 601: 命中目标即结束 (最大命中 1); 穿透 602: 最多 3 个, 同一帧碰到更多也一样 (Skills 里寒冰球放出的)
             Assert.All(Lines(log, "BHIT", null, "601"), h => Assert.Contains(Lines(log, "BEND", h[2], "601"), e => e[0] == h[0] && e[6] == "1"));
-            Assert.All(Lines(log, "BEND", null, "602"), e => Assert.True(int.Parse(e[6]) <= 3));
+            Assert.All(Lines(log.Concat(skills.Value).ToArray(), "BEND", null, "602"), e => Assert.True(int.Parse(e[6]) <= 3));
             // 连锁 603: 第一发依次弹到 4 个不同目标 (1 + 最大命中 3)
             var shot = Lines(log, "SHOT", "UID1003_002_0", "603")[0];
             int end = int.Parse(Lines(log, "BEND", "UID1003_002_0", "603")[0][0]);
@@ -100,6 +102,45 @@ namespace BattleSystem.Tests {
                 Assert.Equal(hits.Count, hits.Select(h => h[4]).Distinct().Count());
             }
             Assert.Contains(Lines(skills.Value, "BEND", "UID1002_001_0", "6101"), e => e[6] == "2");
+        }
+
+        /// <summary>像服务器那样由样例的战斗行建场景 (未运行)</summary>
+        static BattleScene Scene(string sample) {
+            ErlKVMessage msg = new ErlKVMessage();
+            msg.addValue("format", Battle.BattleDataStrToErlArr(SampleBattle.Lines(sample)[0]));
+            msg.addValue("fight_cmd", new ErlArray());
+            msg.addValue("battle_version", new ErlString("1"));
+            msg.addValue("battleLog", new ErlString("1"));
+            return WebScene.Create(msg, false, out _, out _);
+        }
+
+        [Fact]
+        public void FocusBulletOnItsTargetKeepsADirection() {
+            // 聚焦 605 像技能发出时那样建好, 一出手就落在目标身上 (距离 0): 方向沿用目标的朝向, 不成 NaN
+            BattleScene scene = Scene("PVP");
+            BattleRole target = scene.RolesDic[1].Values.First();
+            var bullet = (FocusBullet)((BulletConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.BulletConfig, 605)).CreateInstance(5, 0, 0, null);
+            bullet.Init(scene.RolesDic[0].Values.First());
+            bullet.DirectivityTarget = target;
+            scene.BulletManager.AddDummyRole(bullet);
+            scene.BulletManager.Update();
+            Assert.Equal(target.Dir, bullet.Dir);
+        }
+
+        [Fact]
+        public void HidingOtherRolesLeavesTheCasterAndItsTargetsShown() {
+            // 103 的圆形技能隐藏其他角色 0.5 秒: 施放者 1001 与目标不收到隐藏, 其余角色收到
+            BattleScene scene = Scene("PVP");
+            var hidden = new List<string>();
+            foreach (BattleRole role in scene.RolesDic.SelectMany(d => d.Values).ToList()) {
+                role.AddEvent(BattleDef.eEvent.RoleVisible, args => { if (!(bool)args[0]) hidden.Add(scene.Frame + " " + role.Data.Uid); });
+            }
+            new WebScene(scene).getResult();
+            string[] log = scene.GetBattleLog(false).Split('\n');
+            var cast = Lines(log, "TARGET", "UID1001_000_0", "CircularSkill")[0];
+            Assert.Contains(hidden, h => h.StartsWith(cast[0] + " "));
+            Assert.DoesNotContain(cast[0] + " UID1001_000_0", hidden);
+            Assert.DoesNotContain(cast[0] + " " + cast[4], hidden);
         }
 
         [Fact]

@@ -42,6 +42,12 @@ namespace ClientProject.Tests
             go.SendMessage("Update");
             Assert.Equal(0.8f, bar.UI_Foreground.fillAmount);
             Assert.Equal(80f, Assert.Single(completedAt));
+
+            // 缓动结束后 (结束值复位为 0) 清空进度条
+            bar.SetValue(0);
+            go.SendMessage("Update");
+            go.SendMessage("Update");
+            Assert.Equal("0/100", bar.UI_Text.text);
         }
 
         [Fact]

@@ -32,8 +32,11 @@ namespace BattleSystem
 			
             Vector2f dir = directivityTarget.Pos - Pos;
             double distance = Pos.Distance(directivityTarget.Pos);
-            dir /= distance;
-            Dir = dir;
+            if (distance > 0)
+            {
+                dir /= distance;
+                Dir = dir;
+            }
 
             if (distance < Speed * 0.03333333507180214)
             {

@@ -21,7 +21,7 @@ namespace BattleSystem
 
         public override void OnEffectEnd(BattleAvatar target, BattleRoleData data)
         {
-            base.OnEffectStart(target, data);
+            base.OnEffectEnd(target, data);
             BattleAvatar caster = this.caster;
             if (this.OverridePos)
             {

@@ -27,6 +27,10 @@ namespace BattleSystem
                 {
                     (target as BattleRole).CdFactor += cdFactor;
                 }
+                else
+                {
+                    cdFactor = 0;
+                }
             }
         }
 

@@ -149,7 +149,7 @@ namespace BattleSystem
 				foreach (var avatar in hitTargets)
 				{
 					if ((avatar as BattleRole).Pos.DistanceSquared(Pos) < collisionRadiusSquared
-						&& !hitChecker.Contains(avatar.Data.Uid) )
+						&& !hitChecker.Contains(avatar.Data.Uid) && (MaxHitCount == 0 || MaxHitCount > hitCount))
 					{
 						hitCount++;
 						hitChecker.Add(avatar.Data.Uid);

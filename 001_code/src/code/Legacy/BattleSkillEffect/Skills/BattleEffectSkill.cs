@@ -162,7 +162,10 @@ namespace BattleSystem
             {
                 foreach (var role in caster.Scene.RolesDic[roleType].Values)
                 {
-                    role.DispatchEvent(BattleDef.eEvent.RoleVisible, false, HideTime);
+                    if (role.BeHide)
+                    {
+                        role.DispatchEvent(BattleDef.eEvent.RoleVisible, false, HideTime);
+                    }
                     role.BeHide = true;
                 }
             }

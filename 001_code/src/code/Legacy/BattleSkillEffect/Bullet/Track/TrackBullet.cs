@@ -35,9 +35,12 @@ namespace BattleSystem
             Vector2f tarPos = directivityTarget.Pos - Pos;
 
             double dis = Pos.Distance(directivityTarget.Pos);
-            tarPos /= dis;
+            if (dis > 0)
+            {
+                tarPos /= dis;
 
-            Dir = tarPos;
+                Dir = tarPos;
+            }
 
             bool moving;
             if (dis < Speed * BattleDef.SecondsPerFrame)

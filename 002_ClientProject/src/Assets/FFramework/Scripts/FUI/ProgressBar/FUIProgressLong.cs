@@ -157,7 +157,7 @@ public class FUIProgressLong : GameEventUnity
     /// </summary>
     void updateValue()
     {
-        float v = 1 * value / (maxValue - minValue);
+        float v = 1 * (value - minValue) / (maxValue - minValue);
         v = Mathf.Lerp(0f, 1f, v);
 
         //显示处理
@@ -186,7 +186,7 @@ public class FUIProgressLong : GameEventUnity
                 str = TextTemplate.Replace("{V}", Convert.ToInt64(value).ToString());
             }
             str = str.Replace("{MaxV}", maxValue.ToString());
-            str = str.Replace("MinV", minValue.ToString());
+            str = str.Replace("{MinV}", minValue.ToString());
             UI_Text.text = str;
         }
     }
@@ -198,7 +198,8 @@ public class FUIProgressLong : GameEventUnity
     {
         if (TweenTime > 0 && Application.isPlaying)
         {
-            if (to != TweenEndValue)
+            this.lvalue = lvalue;
+            if (to != TweenEndValue || GetComponent<iTween>() == null)
             {
                 iTween tw = GetComponent<iTween>();
                 if (tw != null) { GameObject.Destroy(tw); }
@@ -356,7 +357,7 @@ public class FUIProgressLong : GameEventUnity
             {
                 string str = TextTemplate.Replace("{V}", value.ToString());
                 str = str.Replace("{MaxV}", maxValue.ToString());
-                str = str.Replace("MinV", minValue.ToString());
+                str = str.Replace("{MinV}", minValue.ToString());
                 UI_Text.text = str;
             }
         }
@@ -386,7 +387,7 @@ public class FUIProgressLong : GameEventUnity
         {
             string str = TextTemplate.Replace("{V}", Convert.ToInt64(value).ToString());
             str = str.Replace("{MaxV}", maxValue.ToString());
-            str = str.Replace("MinV", minValue.ToString());
+            str = str.Replace("{MinV}", minValue.ToString());
             UI_Text.text = str;
         }
     }

@@ -104,12 +104,15 @@ namespace BattleSystem.Tests
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
             Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());
             Assert.Contains(log, l => l.EndsWith("LOG [Scene fire] 2 0"));
-            // 己方前两轮角色生命 10: 负两轮胜第三轮, 战败的是己方
+            // 己方前两轮角色生命 10: 负两轮胜第三轮 (击杀, 或生命 900 万时超时按伤害), 战败的是己方
             string[] lostTwo = SampleBattle.Lines("GALAXY_FIGHT");
             lostTwo[0] = new Regex(",6000,6000,").Replace(lostTwo[0], ",10,10,", 4);
-            var (twoLost, rounds) = SampleBattle.Run(lostTwo);
-            Assert.Equal(1, twoLost.GetProperty("winNum").GetInt32());
-            Assert.EndsWith("OVER 0", rounds.Last(l => Kind(l) == "OVER"));
+            foreach (string third in new[] { lostTwo[0], lostTwo[0].Replace(",6000,6000,", ",9000000,9000000,").Replace(",4000,4000,1000,0,3,30,0,0~~101,3`102,3`103,3`104,3&", ",9000000,9000000,1000,0,3,30,0,0~~101,3`102,3`103,3`104,3&") })
+            {
+                var (twoLost, rounds) = SampleBattle.Run(new[] { third });
+                Assert.Equal(1, twoLost.GetProperty("winNum").GetInt32());
+                Assert.EndsWith("OVER 0", rounds.Last(l => Kind(l) == "OVER"));
+            }
 
             var (timeOut, end) = SampleBattle.Run("TimeOut"); // 10 秒到: 己方被判负
             Assert.Equal(0, timeOut.GetProperty("winner").GetInt32());

@@ -94,12 +94,15 @@ namespace BattleSystem.Tests
             var (_, bench) = SampleBattle.Run("MultiArena_Bench");
             Assert.Contains((SampleBattle.Frame(bench, "DEATH UID2006_0_1") + 1) + " BENCH UID2004_2_1 2006", bench);
 
-            // 最后一个连队有两队: 第一队全灭后第二队出场
-            string[] teams = SampleBattle.Lines("PVP");
-            teams[0] = teams[0].Replace("&2001,2002,2003,2004&", "&2001,2002`2003,2004&");
-            string[] waves = SampleBattle.Run(teams).log;
-            Assert.True(SampleBattle.Frame(waves, "LOG [Scene fire] 0 1") > SampleBattle.Frame(waves, "DEATH UID2002_001_1"));
-            Assert.Contains(waves, l => l.Contains(" DEATH UID2003_010_1 "));
+            // 最后一个连队有两队 (活动关卡按条件结算): 第一队全灭后第二队出场
+            foreach (string sample in new[] { "PVP", "ACTIVITY_BATTLE" })
+            {
+                string[] teams = SampleBattle.Lines(sample);
+                teams[0] = teams[0].Replace("&2001,2002,2003,2004&", "&2001,2002`2003,2004&");
+                string[] waves = SampleBattle.Run(teams).log;
+                Assert.True(SampleBattle.Frame(waves, "LOG [Scene fire] 0 1") > SampleBattle.Frame(waves, "DEATH UID2002_001_1"));
+                Assert.Contains(waves, l => l.Contains(" DEATH UID2003_010_1 "));
+            }
 
             var (galaxy, log) = SampleBattle.Run("GALAXY_FIGHT");
             Assert.Equal(3, galaxy.GetProperty("winNum").GetInt32());

@@ -157,7 +157,7 @@ public class FUIProgressLong : GameEventUnity
     /// </summary>
     void updateValue()
     {
-        float v = 1 * (value - minValue) / (maxValue - minValue);
+        float v = (value - minValue) / (maxValue - minValue);
         v = Mathf.Lerp(0f, 1f, v);
 
         //显示处理
@@ -324,11 +324,11 @@ public class FUIProgressLong : GameEventUnity
         this.maxValue = maxValue;
         if (value > 0)
         {
-            var temp = maxValue / n;
+            var barValue = maxValue / n;
            
             for (var i = n; i >= 1; i--)
             {
-                if (value <= maxValue * (i / n) && value > maxValue - (n - (i - 1)) * temp)
+                if (value <= maxValue * (i / n) && value > maxValue - (n - (i - 1)) * barValue)
                 {
                     if (UI_Foreground != null)
                         if (UI_Foreground != UI_Foregrounds[(int)i - 1])
@@ -342,7 +342,7 @@ public class FUIProgressLong : GameEventUnity
                             UI_Foregrounds[j].enabled = true;
                         }
                     }
-                    updateNHpValue(temp, value - (i - 1) / n * maxValue);
+                    updateNHpValue(barValue, value - (i - 1) / n * maxValue);
                     return;
                 }
             }

@@ -42,7 +42,7 @@ foreach (long v in new long[] { 250, 150, 0 })
     hp.SetNHpValue(300, v, 3);
     string bars = "";
     foreach (UISprite s in hp.UI_Foregrounds)
-        bars += s.enabled ? " [" + F(s.fillAmount) + "]" : " [off]";
+        bars += s.enabled ? " [" + Format(s.fillAmount) + "]" : " [off]";
     Console.WriteLine($"SetNHpValue(300, {v}, 3): text \"{hp.UI_Text.text}\", bars (bottom to top):{bars}");
 }
 
@@ -62,13 +62,13 @@ data.ArgsVector = new[] { new SceneDataVector { Name = eSceneDataVectorName.None
 data.ArgsString = new[] { new SceneDataString { Name = eSceneDataStringName.None, Values = new[] { "boss", "wave2" } } };
 data.ArgsGameObj = new[] { new SceneDataGameObj { Name = eSceneDataGameObjName.None, Values = new[] { new GameObject("spawn point") } } };
 Vector3 pos = data.GetVector(eSceneDataVectorName.None);
-Console.WriteLine($"SceneEditorData (Type {data.Type}, BattleMode {data.BattleMode}) by name None: number {F(data.GetNumber(eSceneDataFloatName.None))}, "
-    + $"numbers {data.GetNumbers(eSceneDataFloatName.None).Length}, vector ({F(pos.x)}, {F(pos.y)}, {F(pos.z)}), "
+Console.WriteLine($"SceneEditorData (Type {data.Type}, BattleMode {data.BattleMode}) by name None: number {Format(data.GetNumber(eSceneDataFloatName.None))}, "
+    + $"numbers {data.GetNumbers(eSceneDataFloatName.None).Length}, vector ({Format(pos.x)}, {Format(pos.y)}, {Format(pos.z)}), "
     + $"strings \"{string.Join("\", \"", data.GetStrings(eSceneDataStringName.None))}\", game object \"{data.GetGameObj(eSceneDataGameObjName.None).name}\"");
 
 void Show(string call)
 {
-    Console.WriteLine($"{call}: text \"{bar.UI_Text.text}\", fill {F(bar.UI_Foreground.fillAmount)}{(bar.UI_Foreground.enabled ? "" : " (hidden)")}{events}");
+    Console.WriteLine($"{call}: text \"{bar.UI_Text.text}\", fill {Format(bar.UI_Foreground.fillAmount)}{(bar.UI_Foreground.enabled ? "" : " (hidden)")}{events}");
     events = "";
 }
 
@@ -82,7 +82,7 @@ void RunTween()
     }
 }
 
-string F(float f)
+string Format(float f)
 {
     return f.ToString(CultureInfo.InvariantCulture);
 }

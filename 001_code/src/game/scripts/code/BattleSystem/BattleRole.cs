@@ -226,9 +226,9 @@ namespace BattleSystem
 
             CheckDragonSkillUse();
 
-            AITriggerPassed += 0.03333333507180214;
-            AggroTriggerPassed += 0.03333333507180214;
-            CollisionTriggerPassed += 0.03333333507180214;
+            AITriggerPassed += BattleDef.SecondsPerFrame;
+            AggroTriggerPassed += BattleDef.SecondsPerFrame;
+            CollisionTriggerPassed += BattleDef.SecondsPerFrame;
 
             if (AggroTriggerPassed > AggroTriggerInterval)
             {

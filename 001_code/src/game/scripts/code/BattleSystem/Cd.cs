@@ -44,7 +44,7 @@ namespace BattleSystem {
             behaviorCDMap.Foreach(
               (uint key, CDInfo info) => { 
                 if (info.CD != 0) {
-                    info.CD -= 0.03333333507180214;
+                    info.CD -= BattleDef.SecondsPerFrame;
                     info.CD = Math.Max(0d, info.CD);
                 }
             

@@ -26,7 +26,7 @@ namespace BattleSystem {
             var distance = avatar.Pos.Distance(Destination);
             dir = dir / distance;
             Speed = SpeedOverride ? Speed : avatar.Data[BattleRoleDef.eRoleProp.MoveSpeed];
-            double lens = Speed * 0.03333333507180214;
+            double lens = Speed * BattleDef.SecondsPerFrame;
 
             if(distance < lens)
             {

@@ -484,7 +484,7 @@ namespace BattleSystem
                     return;
                 }
 
-                if (CurrentBehavior.ID != 3u)
+                if (CurrentBehavior.ID != (uint)BattleRoleDef.eBehaviorType.Death)
                 {
                     ClearEffects();
                     DoBehavior(BattleBehaviors[BehaviorType.Death], true);
@@ -521,7 +521,7 @@ namespace BattleSystem
                 }
                 else
                 {
-                    if (CurrentBehavior.ID == 3u ||
+                    if (CurrentBehavior.ID == (uint)BattleRoleDef.eBehaviorType.Death ||
                         CurrentBehavior.ID == 5u ||
                         CurrentBehavior.ID == 6u ||
                         CurrentBehavior.ID == 8u)
@@ -530,7 +530,7 @@ namespace BattleSystem
                     }
                 }
             }
-            else if (CurrentBehavior.ID == 3u ||
+            else if (CurrentBehavior.ID == (uint)BattleRoleDef.eBehaviorType.Death ||
                 CurrentBehavior.ID == 5u ||
                 CurrentBehavior.ID == 6u ||
                 CurrentBehavior.ID == 8u)
@@ -808,11 +808,11 @@ namespace BattleSystem
 
         public uint[] GetScenePosMask()
         {
-            uint fromRoleFormationIdx = 1, enemyRoleFormationIdx = 5;
+            uint fromRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Allies, enemyRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Enemy;
             if (Faction == 1)
             {
-                fromRoleFormationIdx = 5;
-                enemyRoleFormationIdx = 1;
+                fromRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Enemy;
+                enemyRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Allies;
             }
 
             uint[] posMask = new uint[6];
@@ -823,14 +823,14 @@ namespace BattleSystem
                 {
                     if (!role.StatusCheck((uint) eRoleStatus.Death))
                     {
-                        posMask[3] |= role.Data.DB.PosTypeMask();
+                        posMask[(int)BattleRoleDef.eRoleRelationType.All] |= role.Data.DB.PosTypeMask();
                         if (role.data.Sid != data.Sid)
                         {
-                            posMask[4] |= role.Data.DB.PosTypeMask();
+                            posMask[(int)BattleRoleDef.eRoleRelationType.AllExceptSelf] |= role.Data.DB.PosTypeMask();
                         }
                         else
                         {
-                            posMask[0] |= role.Data.DB.PosTypeMask();
+                            posMask[(int)BattleRoleDef.eRoleRelationType.Self] |= role.Data.DB.PosTypeMask();
                         }
 
                         if (i == 0)
@@ -840,7 +840,7 @@ namespace BattleSystem
                             {
                                 if (role.data.Sid != data.Sid)
                                 {
-                                    posMask[2] |= role.Data.DB.PosTypeMask();
+                                    posMask[(int)BattleRoleDef.eRoleRelationType.AlliesExceptSelf] |= role.Data.DB.PosTypeMask();
                                 }
                             }
                         }
@@ -850,7 +850,7 @@ namespace BattleSystem
                             {
                                 if (role.data.Sid != data.Sid)
                                 {
-                                    posMask[2] |= role.Data.DB.PosTypeMask();
+                                    posMask[(int)BattleRoleDef.eRoleRelationType.AlliesExceptSelf] |= role.Data.DB.PosTypeMask();
                                 }
                             }
 

@@ -276,7 +276,7 @@ namespace BattleSystem
                     foreach (var kv in HulaoOffSceneSkill)
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
-                        uint count = (uint)role.Data.GetUserData(key);
+                        uint count = role.Data.GetUserData(key);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {
@@ -337,7 +337,7 @@ namespace BattleSystem
                     foreach (var kv in DragonSceneSkill)
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
-                        uint count = (uint)role.Data.GetUserData(key);
+                        uint count = role.Data.GetUserData(key);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {

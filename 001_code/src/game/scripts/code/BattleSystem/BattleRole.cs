@@ -180,8 +180,8 @@ namespace BattleSystem
             initBuff();
             AddEvent(BattleDef.eBattleAvatarEvent.BehaviorEnd, (args) =>
             {
-                BattleBehavior bh = args[1] as BattleBehavior;
-                if (bh.Duration != 0)
+                BattleBehavior behavior = args[1] as BattleBehavior;
+                if (behavior.Duration != 0)
                 {
                     aiUpdateNeeded = true;
                 }
@@ -189,8 +189,8 @@ namespace BattleSystem
 
             AddEvent(BattleDef.eBattleAvatarEvent.BehaviorStart, (args) =>
             {
-                BattleBehavior bh = args[1] as BattleBehavior;
-                if (bh.Duration != 0)
+                BattleBehavior behavior = args[1] as BattleBehavior;
+                if (behavior.Duration != 0)
                 {
                     aiUpdateNeeded = false;
                 }
@@ -394,14 +394,14 @@ namespace BattleSystem
         /// 清理BattleEffect
         /// </summary>
         /// <param name="excludeDeath">是否排除死亡技能</param> 
-        public void ClearEffects(bool excludeDeath = true, bool idDisper = false, uint disperMask = 0)
+        public void ClearEffects(bool excludeDeath = true, bool isDisper = false, uint disperMask = 0)
         {
 
             foreach (KeyValuePair<uint, LinkedList<BattleEffect>> kv in effects)
             {
                 foreach (var effect in kv.Value)
                 {
-                    if (!idDisper)
+                    if (!isDisper)
                     {
                         if (!excludeDeath || (!(effect is DeadEffect) && !(effect is SceneEventEffect)))
                         {
@@ -467,8 +467,8 @@ namespace BattleSystem
                 }
             }
 
-            BattleBehavior bh = BattleBehaviors[eBehaviorType.SuperSkill];
-            bool isSuperSkill = CurrentBehavior != null && bh != null && CurrentBehavior.ID == bh.ID;
+            BattleBehavior superSkill = BattleBehaviors[eBehaviorType.SuperSkill];
+            bool isSuperSkill = CurrentBehavior != null && superSkill != null && CurrentBehavior.ID == superSkill.ID;
             if (isSuperSkill)
             {
                 return;
@@ -549,9 +549,9 @@ namespace BattleSystem
             AI = ai;
         }
 
-        public void SetAIEnable(bool b)
+        public void SetAIEnable(bool enable)
         {
-            aiEnable = b;
+            aiEnable = enable;
         }
 
         /// <summary>
@@ -661,8 +661,8 @@ namespace BattleSystem
 
         public override bool DoBehavior(BattleBehavior behavior, bool forceInterrupt = false)
         {
-            BattleBehavior ability, skill, superSkill;
-            BattleRole trole = null;
+            BattleBehavior attack, skill, superSkill;
+            BattleRole nextSuperSkillRole = null;
 
             if (behavior == null)
             {
@@ -671,11 +671,11 @@ namespace BattleSystem
 
             var isSuperSkill = BattleBehaviors.TryGetValue(eBehaviorType.SuperSkill, out superSkill) && superSkill != null && behavior.ID == superSkill.ID;
             var isSkill = BattleBehaviors.TryGetValue(eBehaviorType.Skill, out skill) && skill != null && behavior.ID == skill.ID;
-            var isAttack = BattleBehaviors.TryGetValue(eBehaviorType.Attack, out ability) && ability != null && behavior.ID == ability.ID;
+            var isAttack = BattleBehaviors.TryGetValue(eBehaviorType.Attack, out attack) && attack != null && behavior.ID == attack.ID;
 
             if (isSuperSkill || isSkill || isAttack)
             {
-                if ((CurrentBehavior.ID > 9 && CurrentBehavior.ID != ability.ID) || DisposableSkills.Count > 0)
+                if ((CurrentBehavior.ID > 9 && CurrentBehavior.ID != attack.ID) || DisposableSkills.Count > 0)
                 {
                     return false;
                 }
@@ -683,12 +683,12 @@ namespace BattleSystem
 
             if (Scene.SuperSkillOrder.Count > 0)
             {
-                trole = Scene.GetOrderFirst();
+                nextSuperSkillRole = Scene.GetOrderFirst();
 
             }
             if (Scene.AutoFight && isSuperSkill)
             {
-                if (AI != null && aiEnable && trole != null && trole.data.DB.id != data.DB.id)
+                if (AI != null && aiEnable && nextSuperSkillRole != null && nextSuperSkillRole.data.DB.id != data.DB.id)
                     return false;
             }
 
@@ -714,8 +714,8 @@ namespace BattleSystem
 
                 if (Scene.AutoFight && isSuperSkill)
                 {
-                    if (AI != null && aiEnable && trole != null)
-                        Scene.SuperSkillOrder.Remove(trole);
+                    if (AI != null && aiEnable && nextSuperSkillRole != null)
+                        Scene.SuperSkillOrder.Remove(nextSuperSkillRole);
                 }
             }
 
@@ -808,11 +808,11 @@ namespace BattleSystem
 
         public uint[] GetScenePosMask()
         {
-            uint fromRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Allies, enemyRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Enemy;
+            uint camp0MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Allies, camp1MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Enemy;
             if (Faction == 1)
             {
-                fromRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Enemy;
-                enemyRoleFormationIdx = (uint)BattleRoleDef.eRoleRelationType.Allies;
+                camp0MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Enemy;
+                camp1MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Allies;
             }
 
             uint[] posMask = new uint[6];
@@ -835,7 +835,7 @@ namespace BattleSystem
 
                         if (i == 0)
                         {
-                            posMask[fromRoleFormationIdx] |= role.Data.DB.PosTypeMask();
+                            posMask[camp0MaskIndex] |= role.Data.DB.PosTypeMask();
                             if (Faction == 0)
                             {
                                 if (role.data.Sid != data.Sid)
@@ -854,7 +854,7 @@ namespace BattleSystem
                                 }
                             }
 
-                            posMask[enemyRoleFormationIdx] |= role.Data.DB.PosTypeMask();
+                            posMask[camp1MaskIndex] |= role.Data.DB.PosTypeMask();
                         }
                     }
                 }

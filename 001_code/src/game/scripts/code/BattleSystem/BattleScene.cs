@@ -318,12 +318,12 @@ namespace BattleSystem
         /// </summary>
         public string GetBattleLog(bool clear)
         {
-            string text = battleLog.ToString();
+            string log = battleLog.ToString();
             if (clear)
             {
                 battleLog.Clear();
             }
-            return text;
+            return log;
         }
 
         /// <summary>
@@ -378,20 +378,20 @@ namespace BattleSystem
             BattleAI ai = (BattleAI)Activator.CreateInstance(data.DB.AI.IsNullOrEmpty() ? typeof(BattleAI) : Type.GetType("BattleSystem." + data.DB.AI));
             role.SetAI(ai);
             ai.Init(role);
-            SkillConfigBehavior range = role.BattleBehaviors[BattleRole.eBehaviorType.Attack] as SkillConfigBehavior;
-            if (range != null)
+            SkillConfigBehavior skillBehavior = role.BattleBehaviors[BattleRole.eBehaviorType.Attack] as SkillConfigBehavior;
+            if (skillBehavior != null)
             {
-                ai.SetAttackRange(range.Config.AIUseDistance.Get(range.Level));
+                ai.SetAttackRange(skillBehavior.Config.AIUseDistance.Get(skillBehavior.Level));
             }
-            range = role.BattleBehaviors[BattleRole.eBehaviorType.Skill] as SkillConfigBehavior;
-            if (range != null)
+            skillBehavior = role.BattleBehaviors[BattleRole.eBehaviorType.Skill] as SkillConfigBehavior;
+            if (skillBehavior != null)
             {
-                ai.SetSkillRange(range.Config.AIUseDistance.Get(range.Level));
+                ai.SetSkillRange(skillBehavior.Config.AIUseDistance.Get(skillBehavior.Level));
             }
-            range = role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill] as SkillConfigBehavior;
-            if (range != null)
+            skillBehavior = role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill] as SkillConfigBehavior;
+            if (skillBehavior != null)
             {
-                ai.SetSuperSkillRange(range.Config.AIUseDistance.Get(range.Level));
+                ai.SetSuperSkillRange(skillBehavior.Config.AIUseDistance.Get(skillBehavior.Level));
             }
 
             watch(role);

@@ -221,12 +221,12 @@ namespace BattleSystem
         }
 
         /// <summary>
-        /// a 与 b 的距离是否在范围内: flag 为 false 时范围是半宽 range.x 半高 range.y 的矩形, 为 true 时是该椭圆
+        /// a 与 b 的距离是否在范围内: ellipse 为 false 时范围是半宽 range.x 半高 range.y 的矩形, 为 true 时是该椭圆
         /// </summary>
-        public static bool checkDisAtk(ref Vector2f a, ref Vector2f b, ref Vector2f range, bool flag)
+        public static bool checkDisAtk(ref Vector2f a, ref Vector2f b, ref Vector2f range, bool ellipse)
         {
             double dx = Math.Abs(a.x - b.x), dy = Math.Abs(a.y - b.y);
-            if (flag)
+            if (ellipse)
             {
                 return (dx / range.x) * (dx / range.x) + (dy / range.y) * (dy / range.y) <= 1;
             }

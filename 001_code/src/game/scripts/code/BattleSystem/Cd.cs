@@ -8,11 +8,11 @@ namespace BattleSystem {
         private class CDInfo {
             public double CD;
 
-            public CDInfo(double v) {
-                this.CD = v;
+            public CDInfo(double cd) {
+                this.CD = cd;
             }
-            public void Set(double v) {
-                this.CD = v;
+            public void Set(double cd) {
+                this.CD = cd;
             }
         }
 

@@ -26,9 +26,9 @@ namespace BattleSystem {
             var distance = avatar.Pos.Distance(Destination);
             dir = dir / distance;
             Speed = SpeedOverride ? Speed : avatar.Data[BattleRoleDef.eRoleProp.MoveSpeed];
-            double lens = Speed * BattleDef.SecondsPerFrame;
+            double step = Speed * BattleDef.SecondsPerFrame;
 
-            if(distance < lens)
+            if(distance < step)
             {
                 avatar.Pos =Destination;
                 return false;
@@ -39,7 +39,7 @@ namespace BattleSystem {
                 avatar.Dir = dir;
             }
 
-            avatar.Pos += dir* lens;
+            avatar.Pos += dir* step;
 
             return true;
         }

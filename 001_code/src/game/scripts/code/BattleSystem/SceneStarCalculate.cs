@@ -14,25 +14,25 @@ namespace BattleSystem
             public WebScene web;
         }
 
-        public static int Get(Info i)
+        public static int Get(Info info)
         {
-            if (i.scene.GameOverDefeatCamp != 1)
+            if (info.scene.GameOverDefeatCamp != 1)
             {
                 return 0;
             }
-            var db = Config.get<BattleSceneStarCalculateConfig>(i.scene.DB.id);
+            var db = Config.get<BattleSceneStarCalculateConfig>(info.scene.DB.id);
             if (db == null)
             {
                 return 3;
             }
-            return 1 + (Check(i, db.star2, db.star2Args) ? 1 : 0) + (Check(i, db.star3, db.star3Args) ? 1 : 0);
+            return 1 + (Check(info, db.star2, db.star2Args) ? 1 : 0) + (Check(info, db.star3, db.star3Args) ? 1 : 0);
         }
 
-        private static bool Check(Info i, int[] types, string[] args)
+        private static bool Check(Info info, int[] types, string[] args)
         {
             for (int k = 0; types != null && k < types.Length; k++)
             {
-                if (!Check(i, (eStarConditionType)types[k], args[k]))
+                if (!Check(info, (eStarConditionType)types[k], args[k]))
                 {
                     return false;
                 }
@@ -40,10 +40,10 @@ namespace BattleSystem
             return true;
         }
 
-        private static bool Check(Info i, eStarConditionType type, string arg)
+        private static bool Check(Info info, eStarConditionType type, string arg)
         {
             // 我方全部武将(含替补)
-            var roles = i.scene.MyRoles[0][0].Concat(i.scene.MyBenchRoles[0][0]).ToList();
+            var roles = info.scene.MyRoles[0][0].Concat(info.scene.MyBenchRoles[0][0]).ToList();
             int alive = roles.Count(r => r[BattleRoleDef.eRoleProp.Hp] > 0);
             switch (type)
             {
@@ -56,13 +56,13 @@ namespace BattleSystem
                 case eStarConditionType.RoleCount:
                     return roles.Count <= int.Parse(arg);
                 case eStarConditionType.BatterCount: // 最大连击
-                    return i.web.RtData.MyRoles.Values.Select(r => r.MaxBatter).DefaultIfEmpty(0).Max() >= int.Parse(arg);
+                    return info.web.RtData.MyRoles.Values.Select(r => r.MaxBatter).DefaultIfEmpty(0).Max() >= int.Parse(arg);
                 case eStarConditionType.PassTime: // 秒
-                    return i.scene.Time <= double.Parse(arg);
+                    return info.scene.Time <= double.Parse(arg);
                 case eStarConditionType.NotUsedKillSkill:
-                    return !Used(i, BattleRole.eBehaviorType.Skill);
+                    return !Used(info, BattleRole.eBehaviorType.Skill);
                 case eStarConditionType.NotUsedSuperSkill:
-                    return !Used(i, BattleRole.eBehaviorType.SuperSkill);
+                    return !Used(info, BattleRole.eBehaviorType.SuperSkill);
                 case eStarConditionType.RoleNotDeath:
                     return roles.Where(r => r.Sid == arg).All(r => r[BattleRoleDef.eRoleProp.Hp] > 0);
                 case eStarConditionType.DeadNumber:
@@ -74,9 +74,9 @@ namespace BattleSystem
         /// <summary>
         /// 我方是否有角色用过该类技能
         /// </summary>
-        private static bool Used(Info i, BattleRole.eBehaviorType type)
+        private static bool Used(Info info, BattleRole.eBehaviorType type)
         {
-            return i.web.RtData.MyRoles.Values.Any(r => r.Role.BattleBehaviors.TryGetValue(type, out var skill)
+            return info.web.RtData.MyRoles.Values.Any(r => r.Role.BattleBehaviors.TryGetValue(type, out var skill)
                 && skill != null && r.UseSkillListSid.Contains(skill.ID));
         }
     }

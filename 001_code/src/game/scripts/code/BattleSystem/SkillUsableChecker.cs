@@ -17,10 +17,10 @@ namespace BattleSystem
         private readonly BattleRole role;
         private readonly eSkillType type;
 
-        public SkillUsableChecker(BattleRole role, eSkillType t)
+        public SkillUsableChecker(BattleRole role, eSkillType type)
         {
             this.role = role;
-            type = t;
+            this.type = type;
         }
 
         public bool Check()

@@ -15,12 +15,12 @@ namespace BattleSystem {
         private List<Task> due = new List<Task>();
 
         // frames 帧后执行 (1 = 下一帧)
-        public void Add(int frames, CallBack a) {
-            tasks.Add(new Task() { ByFrame = true, Remain = frames, Action = a });
+        public void Add(int frames, CallBack callback) {
+            tasks.Add(new Task() { ByFrame = true, Remain = frames, Action = callback });
         }
 
-        public void AddSeconds(double seconds, CallBack a) {
-            tasks.Add(new Task() { ByFrame = false, Remain = seconds, Action = a });
+        public void AddSeconds(double seconds, CallBack callback) {
+            tasks.Add(new Task() { ByFrame = false, Remain = seconds, Action = callback });
         }
 
         /// <summary>由场景每帧调用一次, deltaTime 为该帧时长(秒)</summary>

@@ -26,10 +26,10 @@ namespace BattleSystem {
             return false;
         }
 
-        // 按加入顺序遍历; a 返回 false 时停止
-        public void Foreach(Func<K, V, bool> a) {
+        // 按加入顺序遍历; visit 返回 false 时停止
+        public void Foreach(Func<K, V, bool> visit) {
             for (int i = 0; i < values.Count; i++) {
-                if (!a(keys[i], values[i])) {
+                if (!visit(keys[i], values[i])) {
                     break;
                 }
             }

@@ -17,7 +17,7 @@ namespace BattleSystem
             GameOverCamps = new int[] { -1, -1, -1 };
         }
 
-        void onHitEnemyGlaxy(object[] args)
+        void onHitEnemyGalaxy(object[] args)
         {
             if (CompanyIndex != 2) return;
             var hurt = args[1] as BattleRoleDef.BattleRoleHurtData;
@@ -88,26 +88,26 @@ namespace BattleSystem
 
         protected override void onRoleDispose(object[] args)
         {
-            BattleRole dispose = args[0] as BattleRole;
-            foreach (BattleRole templeRole in Scene.RolesDic[dispose.Faction].Values)
+            BattleRole disposedRole = args[0] as BattleRole;
+            foreach (BattleRole role in Scene.RolesDic[disposedRole.Faction].Values)
             {
-                if (!templeRole.Data.Sid.Equals("2000001") && templeRole.Active) 
+                if (!role.Data.Sid.Equals("2000001") && role.Active) 
                 {
                     return;
                 }
             }
             if (checkGameOver())
             {
-                Scene.GameOver( dispose.Faction);
+                Scene.GameOver( disposedRole.Faction);
             }
             else
             {
                 
-                GameOverCamps[CompanyIndex] = dispose.Faction;
-                var win = CheckGameOverCamp();
-                if (win != -1)
+                GameOverCamps[CompanyIndex] = disposedRole.Faction;
+                var defeatCamp = CheckGameOverCamp();
+                if (defeatCamp != -1)
                 {
-                    Scene.GameOver(win);
+                    Scene.GameOver(defeatCamp);
                     
                 }
                 else
@@ -143,11 +143,11 @@ namespace BattleSystem
             {
                 foreach (var role in Scene.RolesDic[0].Values)
                 {
-                    role.AddEvent(BattleDef.eEvent.RoleBeHit, onHitEnemyGlaxy);
+                    role.AddEvent(BattleDef.eEvent.RoleBeHit, onHitEnemyGalaxy);
                 }
                 foreach (var role in Scene.RolesDic[1].Values)
                 {
-                    role.AddEvent(BattleDef.eEvent.RoleBeHit, onHitEnemyGlaxy);
+                    role.AddEvent(BattleDef.eEvent.RoleBeHit, onHitEnemyGalaxy);
                 }
             }
         }
@@ -175,14 +175,14 @@ namespace BattleSystem
                 int myHpRoleNum = 0, enemyHpRoleNum = 0;
                 
                
-                foreach (BattleRole templeRole in Scene.RolesDic[0].Values)
+                foreach (BattleRole role in Scene.RolesDic[0].Values)
                 {
-                    if (!templeRole.Data.Sid.Equals("2000001") && templeRole.Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                    if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
                         myHpRoleNum++;
                 }
-                foreach (BattleRole templeRole in Scene.RolesDic[1].Values)
+                foreach (BattleRole role in Scene.RolesDic[1].Values)
                 {
-                    if (!templeRole.Data.Sid.Equals("2000001") && templeRole.Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                    if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
                         enemyHpRoleNum++;
                 }
                 if (myHpRoleNum > enemyHpRoleNum) GameOverCamps[CompanyIndex] = 1;
@@ -200,14 +200,14 @@ namespace BattleSystem
         public int CheckGameOverCamp()
         {
             if (CompanyIndex < GameOverCamps.Length - 1) return -1;
-            int[] temp = new int[2];
+            int[] defeats = new int[2];
             for (int j = 0; j < GameOverCamps.Length; j++)
             {
                 if (GameOverCamps[j] >= 0)
-                    temp[GameOverCamps[j]]++;
+                    defeats[GameOverCamps[j]]++;
                 else
                     continue;
-                if (temp[GameOverCamps[j]] >= 2)
+                if (defeats[GameOverCamps[j]] >= 2)
                     return GameOverCamps[j];
             }
             return -1;

@@ -10,9 +10,9 @@ namespace BattleSystem
     {
         public int SuperSkillNum;
         public int SkillNum;
-        private ICondition SurvivalTime;
+        private ICondition survivalTimeCondition;
 
-        public BattleTeam getTeamtt()
+        public BattleTeam GetTeam()
         {
             return team;
         }
@@ -33,7 +33,7 @@ namespace BattleSystem
         {
         }
 
-        void onHitEnemyGlaxy(object[] args)
+        void onHitEnemyGalaxy(object[] args)
         {
             if (CompanyIndex != 2)
             {
@@ -71,14 +71,14 @@ namespace BattleSystem
             {
                 
                 BattleConditions = ConditionFactory.CreateCondition(Scene);
-                SurvivalTime = null;
+                survivalTimeCondition = null;
                 if (BattleConditions != null)
                 {
                     foreach (BattleCondition item in BattleConditions)
                     {
                         if (item is SurvivalTime)
                         {
-                            SurvivalTime = item;
+                            survivalTimeCondition = item;
                         }
                     }
                 }
@@ -87,7 +87,7 @@ namespace BattleSystem
             else
             {
                 BattleConditions = null;
-                SurvivalTime = null;
+                survivalTimeCondition = null;
                 
             }
             this.fire(true);
@@ -155,42 +155,42 @@ namespace BattleSystem
         {
             foreach (BattleRole item in Scene.RolesDic[0].Values)
             {
-                HealEffect item2 = new HealEffect(0u, 0u, 0u, 0u, null, null)
+                HealEffect heal = new HealEffect(0u, 0u, 0u, 0u, null, null)
                 {
                     DirectAdd = item.Data[BattleRoleDef.eRoleProp.RecoverHp],
                     IgnoreRejuvenate = true
                 };
-                RageEffect item3 = new RageEffect(0u, 0u, 0u, 0u, null, null)
+                RageEffect rage = new RageEffect(0u, 0u, 0u, 0u, null, null)
                 {
                     ShowTips = true,
                     DirectAdd = item.Data[BattleRoleDef.eRoleProp.RecoverXp]
                 };
-                item2.Init(item);
-                item3.Init(item);
-                item.AddEffects(new BattleEffect[] { item2 });
-                item.AddEffects(new BattleEffect[] { item3 });
+                heal.Init(item);
+                rage.Init(item);
+                item.AddEffects(new BattleEffect[] { heal });
+                item.AddEffects(new BattleEffect[] { rage });
             }
         }
 
         protected virtual void fire(bool newCompany)
         {
             this.Scene.EnemyRolesCOunt = 0;
-            BattleTeam team = new BattleTeam(true);
-            team.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex + 1], 0d);
-            int num = 0;
+            BattleTeam enemyTeam = new BattleTeam(true);
+            enemyTeam.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex + 1], 0d);
+            int i = 0;
             BattleRoleData role;
-            for (; num < Scene.EnemyRoles[CompanyIndex][TeamIndex].Length; num++)
+            for (; i < Scene.EnemyRoles[CompanyIndex][TeamIndex].Length; i++)
             {
-                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][num];
-                team.AddToTeam(role.Uid, role.DB);
+                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][i];
+                enemyTeam.AddToTeam(role.Uid, role.DB);
             }
 
-            team.Update();
-            num = 0;
-            for (; num < this.Scene.EnemyRoles[this.CompanyIndex][this.TeamIndex].Length; num++)
+            enemyTeam.Update();
+            i = 0;
+            for (; i < this.Scene.EnemyRoles[this.CompanyIndex][this.TeamIndex].Length; i++)
             {
-                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][num];
-                BattleRole battleRole  = this.Scene.AddRole(role, 1, team.GetTeamPos(role.Uid));
+                role = Scene.EnemyRoles[CompanyIndex][TeamIndex][i];
+                BattleRole battleRole  = this.Scene.AddRole(role, 1, enemyTeam.GetTeamPos(role.Uid));
                 this.Scene.EnemyRolesCOunt++;
                 battleRole.AddEvent(BattleDef.eEvent.RoleDeath, onRoleDeath);
             }
@@ -199,7 +199,7 @@ namespace BattleSystem
             foreach (BattleRole item2 in Scene.RolesDic[1].Values)
             {
                 tmprole = item2;
-                Vector2f teamPos = team.GetTeamPos(tmprole.Data.Uid);
+                Vector2f teamPos = enemyTeam.GetTeamPos(tmprole.Data.Uid);
                 tmprole.Pos = teamPos;
                 tmprole.Dir = new Vector2f(-1d, 0d);
                 ((BattleAI)tmprole.AI).SetDestination(new Vector2f(teamPos.x, teamPos.y));
@@ -238,26 +238,26 @@ namespace BattleSystem
                 xpRatio = (1.0 * xp) / deathRole.Data[BattleRoleDef.eRoleProp.MaxXp];//这次伤害将情绪值熬成替补情绪值的比例 8.20
                 posType = deathRole.Data.DB.RolePosType;
             }
-            int q = 0;
-            int w = 0;
-            int e = 0;
+            int nearCount = 0;
+            int middleCount = 0;
+            int farCount = 0;
 
             foreach (KeyValuePair<string, BattleRole> item in this.Scene.RolesDic[faction])
             {
                 if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Near
                     || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
                 {
-                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) q++;
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) nearCount++;
                 }
                 else if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Middle
                     || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
                 {
-                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) w++;
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) middleCount++;
                 }
                 else if (item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.Far
                     || item.Value.Data.DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
                 {
-                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) e++;
+                    if (item.Value.Data[BattleRoleDef.eRoleProp.Hp] > 0L) farCount++;
                 }
             }
 
@@ -268,17 +268,17 @@ namespace BattleSystem
                     if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Near
                         || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
                     {
-                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) q++;
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) nearCount++;
                     }
                     else if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Middle
                         || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
                     {
-                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) w++;
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) middleCount++;
                     }
                     else if (item.data.DB.RolePosType == BattleRoleDef.eRolePosType.Far
                         || item.data.DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
                     {
-                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) e++;
+                        if (item.data[BattleRoleDef.eRoleProp.Hp] > 0L) farCount++;
                     }
                 }
             }
@@ -288,7 +288,7 @@ namespace BattleSystem
                 if (posType == BattleRoleDef.eRolePosType.Near
                     || posType == BattleRoleDef.eRolePosType.NearNpc)
                 {
-                    if (q < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][0] > 0)
+                    if (nearCount < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][0] > 0)
                     {
                         return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Near, xpRatio);
                     }
@@ -298,7 +298,7 @@ namespace BattleSystem
                 else if (posType == BattleRoleDef.eRolePosType.Middle
                          || posType == BattleRoleDef.eRolePosType.MiddleNpc)
                 {
-                    if (w < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][1] > 0)
+                    if (middleCount < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][1] > 0)
                     {
                         return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Middle, xpRatio);
                     }
@@ -308,7 +308,7 @@ namespace BattleSystem
                 else if (posType == BattleRoleDef.eRolePosType.Far
                          || posType == BattleRoleDef.eRolePosType.FarNpc)
                 {
-                    if (e < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][2] > 0)
+                    if (farCount < 3 && this.Scene.BenchCountArr[faction][faction == 0 ? 0 : CompanyIndex][0][2] > 0)
                     {
                         return AddBenchRole(faction, deathRole, BattleRoleDef.eRolePosType.Far, xpRatio);
                     }
@@ -321,7 +321,7 @@ namespace BattleSystem
 
         bool AddBenchRole(int faction, BattleRole deathRole, BattleRoleDef.eRolePosType posType, double xpRatio = 0)
         {
-            BattleRoleDef.eRolePosType tmpPostype = BattleRoleDef.eRolePosType.None;
+            BattleRoleDef.eRolePosType benchPosType = BattleRoleDef.eRolePosType.None;
             BattleRoleData[][] benchRoleData = faction == 0 ? this.Scene.MyBenchRoles[0] : this.Scene.EnemyBenchRoles[CompanyIndex];
             for (int i = 0; i < benchRoleData[0].Length; i++)
             {
@@ -332,14 +332,14 @@ namespace BattleSystem
 
                 if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Near
                     || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.NearNpc)
-                    tmpPostype = BattleRoleDef.eRolePosType.Near;
+                    benchPosType = BattleRoleDef.eRolePosType.Near;
                 else if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Middle
                          || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
-                    tmpPostype = BattleRoleDef.eRolePosType.Middle;
+                    benchPosType = BattleRoleDef.eRolePosType.Middle;
                 else if (benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.Far
                          || benchRoleData[0][i].DB.RolePosType == BattleRoleDef.eRolePosType.FarNpc)
-                    tmpPostype = BattleRoleDef.eRolePosType.Far;
-                if (tmpPostype == posType)
+                    benchPosType = BattleRoleDef.eRolePosType.Far;
+                if (benchPosType == posType)
                 {
                     benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.Xp] +=
                         (int)(benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.MaxXp] * xpRatio * 0.8f);
@@ -397,17 +397,17 @@ namespace BattleSystem
             {
                 return;
             }
-            List<BattleAvatar> tmprolelist = Scene.Query(deathRole.Faction, null, null);
-            bool flag = true;
-            for (int i = 0; i < tmprolelist.Count; i++)
+            List<BattleAvatar> factionRoles = Scene.Query(deathRole.Faction, null, null);
+            bool allDead = true;
+            for (int i = 0; i < factionRoles.Count; i++)
             {
-                if (tmprolelist[i].Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                if (factionRoles[i].Data[BattleRoleDef.eRoleProp.Hp] > 0)
                 {
-                    flag = false;
+                    allDead = false;
                     break;
                 }
             }
-            if (flag)
+            if (allDead)
             {
                 for (int j = 0; j < Scene.RolesDic.Length; j++)
                 {
@@ -456,8 +456,8 @@ namespace BattleSystem
             {
                 return;
             }
-            BattleRole DisposeRole = args[0] as BattleRole;
-            foreach (var item in Scene.RolesDic[DisposeRole.Faction].Values)
+            BattleRole disposedRole = args[0] as BattleRole;
+            foreach (var item in Scene.RolesDic[disposedRole.Faction].Values)
             {
                 //特殊角色白骑士
                 if (!item.Data.Sid.Equals("2000001") && item.Active)
@@ -471,10 +471,10 @@ namespace BattleSystem
                 {
                     return;
                 }
-                BattleRoleData[][] tmprole = DisposeRole.Faction == 0 ? Scene.MyBenchRoles[0] : Scene.EnemyBenchRoles[CompanyIndex];
-                for (int i = 0; i < tmprole[0].Length; i++)
+                BattleRoleData[][] benchRoles = disposedRole.Faction == 0 ? Scene.MyBenchRoles[0] : Scene.EnemyBenchRoles[CompanyIndex];
+                for (int i = 0; i < benchRoles[0].Length; i++)
                 {
-                    if (!usedBenchQueue.Contains(tmprole[0][i].Uid))
+                    if (!usedBenchQueue.Contains(benchRoles[0][i].Uid))
                     {
                         return;
                     }
@@ -483,17 +483,17 @@ namespace BattleSystem
             if (Scene.DB.type == eSceneType.ACTIVITY_BATTLE || Scene.DB.type == eSceneType.ARTIFACT_FIGHT || Scene.DB.type == eSceneType.FighterEx)
             {
                
-                if (DisposeRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1 && Scene.EnemyRoles[CompanyIndex].Length <= TeamIndex + 1)
+                if (disposedRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1 && Scene.EnemyRoles[CompanyIndex].Length <= TeamIndex + 1)
                 {
-                    int rst = checkWin(DisposeRole.Faction);
+                    int rst = checkWin(disposedRole.Faction);
                     Scene.GameOver(rst);
 
                     return;
                 }
             }
-            if (DisposeRole.Faction == 0)
+            if (disposedRole.Faction == 0)
             {
-                Scene.GameOver(DisposeRole.Faction);
+                Scene.GameOver(disposedRole.Faction);
 
             }
             else
@@ -505,7 +505,7 @@ namespace BattleSystem
                     nextEnemy(new object[0]);
                     return;
                 }
-                Scene.GameOver(DisposeRole.Faction);
+                Scene.GameOver(disposedRole.Faction);
             }
         }
         /// <summary>
@@ -513,9 +513,9 @@ namespace BattleSystem
         /// </summary>
         public void checkAliveTime()
         {
-            if (SurvivalTime != null)
+            if (survivalTimeCondition != null)
             {
-                if (SurvivalTime.checkCondition(Scene))
+                if (survivalTimeCondition.checkCondition(Scene))
                 {
                         Dictionary<string, BattleRole> roles = Scene.RolesDic[1];
                         foreach (BattleRole battleRole in roles.Values)
@@ -538,13 +538,13 @@ namespace BattleSystem
             BattleConditions = ConditionFactory.CreateCondition(Scene);
             if (BattleConditions != null)
             {
-                bool tmpre = true;
+                bool passed = true;
                 foreach (ICondition item in BattleConditions)
                 {
 
-                    tmpre = item.checkCondition(Scene);
-                    Scene.DispatchEvent(BattleDef.eEvent.Log, "[Condition]", item.GetType().Name, tmpre);
-                    if (!tmpre)
+                    passed = item.checkCondition(Scene);
+                    Scene.DispatchEvent(BattleDef.eEvent.Log, "[Condition]", item.GetType().Name, passed);
+                    if (!passed)
                     {
                         return 0;
                     }
@@ -590,7 +590,7 @@ namespace BattleSystem
         /// </summary>
         public virtual void timeLoser()
         {
-            int MyCount = 0, enemyCount = 0, winer = 0;
+            int myCount = 0, enemyCount = 0, defeatCamp = 0;
 
             foreach (BattleRole item in Scene.RolesDic[0].Values)
             {
@@ -598,7 +598,7 @@ namespace BattleSystem
 
                 if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                 {
-                    MyCount++;
+                    myCount++;
                 }
             }
             foreach (BattleRole item in Scene.RolesDic[1].Values)
@@ -610,14 +610,14 @@ namespace BattleSystem
                 }
             }
 
-            winer = 0;
-            if (MyCount > enemyCount) winer = 1;
-            if (MyCount < enemyCount) winer = 0;
-            if (MyCount == enemyCount)
+            defeatCamp = 0;
+            if (myCount > enemyCount) defeatCamp = 1;
+            if (myCount < enemyCount) defeatCamp = 0;
+            if (myCount == enemyCount)
             {
-                winer = 1;
+                defeatCamp = 1;
             }
-            Scene.GameOver(winer);
+            Scene.GameOver(defeatCamp);
         }
 
 
@@ -635,23 +635,23 @@ namespace BattleSystem
                     {
                         if (item.Data.Skills.Length > 3 && item.Data.Skills[2] != null)
                         {
-                            double tmpBjbz = item.Scene.Random.NextDouble();
+                            double startCd = item.Scene.Random.NextDouble();
                             switch (item.Data.DB.PosTypeMask())
                             {
                                 case 1:
-                                    tmpBjbz *= 2;
+                                    startCd *= 2;
                                     break;
                                 case 2:
-                                    tmpBjbz = tmpBjbz * 1.5f + 2.5f;
+                                    startCd = startCd * 1.5f + 2.5f;
                                     break;
                                 case 4:
-                                    tmpBjbz = tmpBjbz * 1.5f + 4.5f;
+                                    startCd = startCd * 1.5f + 4.5f;
                                     break;
                                 default:
-                                    tmpBjbz = 0;
+                                    startCd = 0;
                                     break;
                             }
-                            var tmpTime = tmpBjbz * item.Data.cdRatio[1][0] * item.CdFactor * item.Data.cdRatio[1][1];
+                            var tmpTime = startCd * item.Data.cdRatio[1][0] * item.CdFactor * item.Data.cdRatio[1][1];
                             item.CdManager.SetCd((item.Data.Skills[2] as SkillBehaviorConfig).ID, tmpTime);
                         }
                     }
@@ -670,52 +670,52 @@ namespace BattleSystem
             }
         }
 
-        public void SetPassiveSkill(BattleRole item)
+        public void SetPassiveSkill(BattleRole role)
         {
             List<BattleBehavior> skills = new List<BattleBehavior>();
-            item.DisposableSkills.Clear();
-            for (int j = 4; j < item.Data.Skills.Length; j++)
+            role.DisposableSkills.Clear();
+            for (int j = 4; j < role.Data.Skills.Length; j++)
             {
-                if (item.Data.Skills[j] != null)
+                if (role.Data.Skills[j] != null)
                 {
-                    BattleBehavior taskill = item.Data.Skills[j].CreateInstance(item.Data.SkillLevels[j],0, item.Data.ExtraEffectLevels[j], null) as BattleBehavior;
-                    if (taskill is PassiveBehavior)
+                    BattleBehavior skill = role.Data.Skills[j].CreateInstance(role.Data.SkillLevels[j],0, role.Data.ExtraEffectLevels[j], null) as BattleBehavior;
+                    if (skill is PassiveBehavior)
                     {
-                        item.DoBehavior(taskill, false);
+                        role.DoBehavior(skill, false);
                         continue;
                     }
                     else
                     {
-                        if (item.Data.Sid == "1000001")
+                        if (role.Data.Sid == "1000001")
                         {
                             continue;
                         }
-                        skills.Add(taskill);
+                        skills.Add(skill);
                     }
                 }
             }
             ClassStaticEx.BubbleSort(skills, CompareByAIDistance);
-            foreach (BattleBehavior tmpskill in skills)
+            foreach (BattleBehavior skill in skills)
             {
-                item.DisposableSkills.Enqueue(tmpskill);
+                role.DisposableSkills.Enqueue(skill);
             }
-            if (item.DisposableSkills.Count > 0)
+            if (role.DisposableSkills.Count > 0)
             {
-                var useskill = ((SkillConfigBehavior)item.DisposableSkills.Peek());
-                ((BattleAI)item.AI).SetOpenSkillRange(useskill.Config.AIUseDistance.Get(useskill.Level));
+                var nextSkill = ((SkillConfigBehavior)role.DisposableSkills.Peek());
+                ((BattleAI)role.AI).SetOpenSkillRange(nextSkill.Config.AIUseDistance.Get(nextSkill.Level));
             }
         }
 
         static int CompareByAIDistance(BattleBehavior x, BattleBehavior y)
         {
-            SkillConfigBehavior X = x as SkillConfigBehavior;
-            SkillConfigBehavior Y = y as SkillConfigBehavior;
-            if (X.Config.AIUseDistance.Get(X.Level) > Y.Config.AIUseDistance.Get(Y.Level))
+            SkillConfigBehavior xSkill = x as SkillConfigBehavior;
+            SkillConfigBehavior ySkill = y as SkillConfigBehavior;
+            if (xSkill.Config.AIUseDistance.Get(xSkill.Level) > ySkill.Config.AIUseDistance.Get(ySkill.Level))
             {
                 return 1;
             }
             else
-                if (X.Config.AIUseDistance.Get(X.Level) == Y.Config.AIUseDistance.Get(Y.Level))
+                if (xSkill.Config.AIUseDistance.Get(xSkill.Level) == ySkill.Config.AIUseDistance.Get(ySkill.Level))
                 {
                     return 0;
                 }
@@ -723,13 +723,13 @@ namespace BattleSystem
                     return -1;
         }
 
-        int GetBenchPosOffset(BattleRoleDef.eRolePosType typpe)
+        int GetBenchPosOffset(BattleRoleDef.eRolePosType posType)
         {
-            if (typpe == BattleRoleDef.eRolePosType.Near || typpe == BattleRoleDef.eRolePosType.NearNpc)
+            if (posType == BattleRoleDef.eRolePosType.Near || posType == BattleRoleDef.eRolePosType.NearNpc)
                 return 2 * 2;
-            else if (typpe == BattleRoleDef.eRolePosType.Middle || typpe == BattleRoleDef.eRolePosType.MiddleNpc)
+            else if (posType == BattleRoleDef.eRolePosType.Middle || posType == BattleRoleDef.eRolePosType.MiddleNpc)
                 return 1 * 2;
-            else if (typpe == BattleRoleDef.eRolePosType.Far || typpe == BattleRoleDef.eRolePosType.FarNpc)
+            else if (posType == BattleRoleDef.eRolePosType.Far || posType == BattleRoleDef.eRolePosType.FarNpc)
                 return 0;
             return 0;
         }
@@ -761,65 +761,65 @@ namespace BattleSystem
                 {
                     checkAliveTime();
                 }
-                int num = 0;
+                int defeatCamp = 0;
                 if (Scene.RemainingTime <= 0.0)
                 {
                     if (Scene.DB.type == eSceneType.MultiArena)
                     {
-                        int num2 = 0;
-                        int num3 = 0;
-                        double num4 = 0.0;
-                        double num5 = 0.0;
+                        int myCount = 0;
+                        int enemyCount = 0;
+                        double myHpRatio = 0.0;
+                        double enemyHpRatio = 0.0;
                         for (int i = 0; i < 2; i++)
                         {
-                            int num6 = 0;
-                            double num7 = 0.0;
-                            BattleRoleData[][][] battleRoleDataArr;
+                            int count = 0;
+                            double hpRatio = 0.0;
+                            BattleRoleData[][][] benchRoles;
                             foreach (BattleRole item in Scene.RolesDic[i].Values)
                             {
                                 BattleRole battleRole = item;
                                 if (!battleRole.Data.Sid.Equals("2000001") && battleRole.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
-                                    num6++;
-                                    num7 += (float)battleRole.Data[BattleRoleDef.eRoleProp.Hp] / (float)battleRole.Data[BattleRoleDef.eRoleProp.MaxHp];
+                                    count++;
+                                    hpRatio += (float)battleRole.Data[BattleRoleDef.eRoleProp.Hp] / (float)battleRole.Data[BattleRoleDef.eRoleProp.MaxHp];
                                 }
                             }
-                            battleRoleDataArr = i == 0 ? Scene.MyBenchRoles : Scene.EnemyBenchRoles;
-                            foreach (BattleRoleData item2 in battleRoleDataArr[0][0])
+                            benchRoles = i == 0 ? Scene.MyBenchRoles : Scene.EnemyBenchRoles;
+                            foreach (BattleRoleData roleData in benchRoles[0][0])
                             {
-                                if (item2 != null && !usedBenchQueue.Contains(item2.Uid) && !item2.Sid.Equals("2000001") && item2[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                if (roleData != null && !usedBenchQueue.Contains(roleData.Uid) && !roleData.Sid.Equals("2000001") && roleData[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
-                                    num6++;
-                                    num7++;
+                                    count++;
+                                    hpRatio++;
                                 }
                             }
 
-                            if (i == 0) { num2 = num6; num4 = num7; }
-                            else if (i == 1) { num3 = num6; num5 = num7; }
+                            if (i == 0) { myCount = count; myHpRatio = hpRatio; }
+                            else if (i == 1) { enemyCount = count; enemyHpRatio = hpRatio; }
                         }
 
                         foreach (BenchRole benchRole in Scene.BenchRoleQueue)
                         {
                             if (benchRole.faction == 0)
                             {
-                                num2++;
-                                num4 += 1.0;
+                                myCount++;
+                                myHpRatio += 1.0;
                             }
                             else if (benchRole.faction == 1)
                             {
-                                num3++;
-                                num5 += 1.0;
+                                enemyCount++;
+                                enemyHpRatio += 1.0;
                             }
                         }
 
-                        if (num2 < num3) num = 0;
-                        else if (num3 < num2) num = 1;
-                        else if (num4 < num5) num = 0;
-                        else if (num5 < num4) num = 1;
-                        else num = 0;
+                        if (myCount < enemyCount) defeatCamp = 0;
+                        else if (enemyCount < myCount) defeatCamp = 1;
+                        else if (myHpRatio < enemyHpRatio) defeatCamp = 0;
+                        else if (enemyHpRatio < myHpRatio) defeatCamp = 1;
+                        else defeatCamp = 0;
                     }
 
-                    foreach (BattleRole item in Scene.RolesDic[num].Values)
+                    foreach (BattleRole item in Scene.RolesDic[defeatCamp].Values)
                     {
                         BattleRole battleRole = item;
                         battleRole.ClearEffects(true, false, 0u);

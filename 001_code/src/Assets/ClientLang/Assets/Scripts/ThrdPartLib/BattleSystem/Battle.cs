@@ -71,26 +71,26 @@ namespace BattleSystem {
 			string BattleInstanceSid = dataPack.Value[ErlArrayId++].getValueString();
 			BattleSceneConfig BD = Config.get<BattleSceneConfig>(BattleInstanceSid);
 
-			ErlArray boo = (ErlArray)dataPack.Value[ErlArrayId++];
-			ErlArray too = (ErlArray)dataPack.Value[ErlArrayId++];
+			ErlArray campA = (ErlArray)dataPack.Value[ErlArrayId++];
+			ErlArray campB = (ErlArray)dataPack.Value[ErlArrayId++];
 			bool isReversal = false;
 			if (BD.type == eSceneType.PVP || BD.type == eSceneType.SHARASOJYU || BD.type == eSceneType.GALAXY_FIGHT || BD.type == eSceneType.ServerWar) {
 				if (!String.IsNullOrEmpty(meUid)) {
-					if (too.Value[0].getValueString().Equals(meUid))
+					if (campB.Value[0].getValueString().Equals(meUid))
 						isReversal = true;
 				}
 			}
-			ErlArray CampA_CampRoles = (ErlArray)boo.Value[1];
-			ErlArray CampA_AwakeRoles = (ErlArray)boo.Value[2];
-			int[] CampA_Morale = getLikingValue(boo.Value[3]);
+			ErlArray CampA_CampRoles = (ErlArray)campA.Value[1];
+			ErlArray CampA_AwakeRoles = (ErlArray)campA.Value[2];
+			int[] CampA_Morale = getLikingValue(campA.Value[3]);
 				
-			string CampA_FormationSid = boo.Value[4].getValueString();
+			string CampA_FormationSid = campA.Value[4].getValueString();
 
-			ErlArray CampB_CampRoles = (ErlArray)too.Value[1];
-			ErlArray CampB_AwakeRoles = (ErlArray)too.Value[2];
-			int[] CampB_Morale = getLikingValue(too.Value[3]);
+			ErlArray CampB_CampRoles = (ErlArray)campB.Value[1];
+			ErlArray CampB_AwakeRoles = (ErlArray)campB.Value[2];
+			int[] CampB_Morale = getLikingValue(campB.Value[3]);
 				
-			string CampB_FormationSid = too.Value[4].getValueString();
+			string CampB_FormationSid = campB.Value[4].getValueString();
 
 			int Way = dataPack.Value[ErlArrayId++].getValueString().ToInt();
 
@@ -247,11 +247,11 @@ namespace BattleSystem {
 				propName = pro.Value[0].getValueString();
 				ErlType valueData = (ErlType)pro.Value[1];
 				if (propName[0] == 'b') { // 初始化状态
-					string Sid = propName.Substring(1);
+					string buffSid = propName.Substring(1);
 					object[] args = new object[(valueData as ErlArray).Value.Length];
 					for (int j = 0; j < args.Length; j++)
 						args[j] = (valueData as ErlArray).Value[j].getValueString();
-					br.InitBuff.Add(new BattleRoleDef.InitBuffInfo() { Args = args, Sid = Sid });
+					br.InitBuff.Add(new BattleRoleDef.InitBuffInfo() { Args = args, Sid = buffSid });
 				} else if (propName[0] == '%') {
 					propName = propName.Substring(1);
 					if (!percentAdds.ContainsKey(propName))
@@ -259,10 +259,10 @@ namespace BattleSystem {
 					float f = valueData.getValueString().ToFloat();
 					percentAdds[propName] += f;
 					if (propName == PropNameStr[eRoleProp.MaxHp]) {
-						string curHp = PropNameStr[eRoleProp.Hp];
-						if (!percentAdds.ContainsKey(curHp))
-							percentAdds.Add(curHp, 0);
-						percentAdds[curHp] += f;
+						string hpName = PropNameStr[eRoleProp.Hp];
+						if (!percentAdds.ContainsKey(hpName))
+							percentAdds.Add(hpName, 0);
+						percentAdds[hpName] += f;
 					}
 				} else {
 					long val = valueData.getValueString().ToLong();
@@ -365,26 +365,26 @@ namespace BattleSystem {
 			} else {
                 if (br.Sid.Equals("2000001")) {
 					List<string> ListAssets = configAssetCache[br.Sid];
-					Dictionary<string, string> dicExit = new Dictionary<string, string>();
+					Dictionary<string, string> dicExist = new Dictionary<string, string>();
 					int i_len = ListAssets.Count;
 					for (int i2 = 0; i2 < i_len; i2++) {
 						if (ListAssets[i2] == null) {
 							continue;
 						}
-						if (!dicExit.ContainsKey(ListAssets[i2]))
-							dicExit.Add(ListAssets[i2], ListAssets[i2]);
+						if (!dicExist.ContainsKey(ListAssets[i2]))
+							dicExist.Add(ListAssets[i2], ListAssets[i2]);
 					}
 					i_len = skillAssets.Count;
 					for (int i2 = 0; i2 < i_len; i2++) {
 						if (skillAssets[i2] == null) {
 							continue;
 						}
-						if (!dicExit.ContainsKey(skillAssets[i2]))
+						if (!dicExist.ContainsKey(skillAssets[i2]))
 							ListAssets.Add(skillAssets[i2]);
 					}
 					configAssetCache[br.Sid] = ListAssets;
 					ListAssets = null;
-					dicExit = null;
+					dicExist = null;
 				}
 			}
 			if (br.Skills[0] == null) {
@@ -400,54 +400,54 @@ namespace BattleSystem {
 		/// <returns>The data erl str to erl arr.</returns>
 		/// <param name="str">String.</param>
 		public static ErlArray BattleDataStrToErlArr (string str) {
-			string[] temp = str.Split('&');
+			string[] parts = str.Split('&');
 
-			ErlString erl_instanceSid = new ErlString(temp[0]);
+			ErlString erl_instanceSid = new ErlString(parts[0]);
 			// campA
-			ErlString erl_SinisterSid = new ErlString(temp[1]);
-			string[] rolesA = temp[2].Split('|');
+			ErlString erl_SinisterSid = new ErlString(parts[1]);
+			string[] rolesA = parts[2].Split('|');
 			ErlArray erl_CampRolesA = BattleDataStrToErlArr_parseRole(rolesA);
 			ErlArray erl_AwakeRolesA;
-			if (!(temp[3]).IsNullOrEmpty()) {
-				string[] awakeRolesA = temp[3].Split('|');
+			if (!(parts[3]).IsNullOrEmpty()) {
+				string[] awakeRolesA = parts[3].Split('|');
 				erl_AwakeRolesA = BattleDataStrToErlArr_parseRole(awakeRolesA);
 			} else {
 				erl_AwakeRolesA = new ErlArray();
 			}
-			ErlType erl_Morale = BattleDataStrToErl_parseMorale(temp[4].Split(','));
-			ErlString erl_formation = new ErlString(temp[5]);
+			ErlType erl_Morale = BattleDataStrToErl_parseMorale(parts[4].Split(','));
+			ErlString erl_formation = new ErlString(parts[5]);
 			// campB
-			ErlString erl_SinisterSidB = new ErlString(temp[6]);
-			string[] rolesB = temp[7].Split('|');
+			ErlString erl_SinisterSidB = new ErlString(parts[6]);
+			string[] rolesB = parts[7].Split('|');
 			ErlArray erl_CampRolesB = BattleDataStrToErlArr_parseRole(rolesB);
 			ErlArray erl_AwakeRolesB;
-			if (!(temp[8]).IsNullOrEmpty()) {
-				string[] cwakeRolesB = temp[8].Split('|');
-				erl_AwakeRolesB = BattleDataStrToErlArr_parseRole(cwakeRolesB);
+			if (!(parts[8]).IsNullOrEmpty()) {
+				string[] awakeRolesB = parts[8].Split('|');
+				erl_AwakeRolesB = BattleDataStrToErlArr_parseRole(awakeRolesB);
 			} else {
 				erl_AwakeRolesB = new ErlArray();
 			}
-			ErlType erl_MoraleB = BattleDataStrToErl_parseMorale(temp[9].Split(','));
-			ErlString erl_formationB = new ErlString(temp[10]);
+			ErlType erl_MoraleB = BattleDataStrToErl_parseMorale(parts[9].Split(','));
+			ErlString erl_formationB = new ErlString(parts[10]);
 			// camp
 			ErlType[] erlTypes = new ErlType[4];
 			erlTypes[0] = erl_instanceSid;
 			erlTypes[1] = new ErlArray(erl_SinisterSid, erl_CampRolesA, erl_AwakeRolesA, erl_Morale, erl_formation);
 			erlTypes[2] = new ErlArray(erl_SinisterSidB, erl_CampRolesB, erl_AwakeRolesB, erl_MoraleB, erl_formationB);
-			erlTypes[3] = new ErlString(temp[11]);
+			erlTypes[3] = new ErlString(parts[11]);
 			return new ErlArray(erlTypes);
 		}
 
-		private static ErlType BattleDataStrToErl_parseMorale (string[] temp) {
+		private static ErlType BattleDataStrToErl_parseMorale (string[] values) {
 			ErlType erlMorale;
-			if (temp.Length > 1) {
-				ErlString[] TypeMorale = new ErlString[temp.Length];
-				for (int i = 0; i < temp.Length; i++) {
-					TypeMorale[i] = new ErlString(temp[i]);
+			if (values.Length > 1) {
+				ErlString[] TypeMorale = new ErlString[values.Length];
+				for (int i = 0; i < values.Length; i++) {
+					TypeMorale[i] = new ErlString(values[i]);
 				}
 				erlMorale = new ErlArray(TypeMorale);
 			} else {
-				erlMorale = new ErlString(temp[0]);
+				erlMorale = new ErlString(values[0]);
 			}
 			return erlMorale;
 		}
@@ -494,25 +494,25 @@ namespace BattleSystem {
 		/// <param name="erlArray">Erl array.</param>
 		public static string BattleDataErlArrToStr (ErlArray erlArray) {
 			StringBuilder sb = new StringBuilder();
-			int num = 0;
+			int index = 0;
 
-			sb.Append(erlArray.Value[num++].getValueString()).Append("&");
-			ErlArray CampA = erlArray.Value[num] as ErlArray;
+			sb.Append(erlArray.Value[index++].getValueString()).Append("&");
+			ErlArray CampA = erlArray.Value[index] as ErlArray;
 			sb.Append(CampA.Value[0].getValueString()).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseRole((ErlArray)CampA.Value[1])).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseRole((ErlArray)CampA.Value[2])).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseMorale(CampA.Value[3])).Append("&");
 			sb.Append(CampA.Value[4].getValueString()).Append("&");
-			num++;
-			ErlArray CampB = erlArray.Value[num] as ErlArray;
+			index++;
+			ErlArray CampB = erlArray.Value[index] as ErlArray;
 			sb.Append(CampB.Value[0].getValueString()).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseRole((ErlArray)CampB.Value[1])).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseRole((ErlArray)CampB.Value[2])).Append("&");
 			sb.Append(BattleDataErlArrToStr_parseMorale(CampB.Value[3])).Append("&");
 			sb.Append(CampB.Value[4].getValueString()).Append("&");
-			num++;
+			index++;
 
-			sb.Append(erlArray.Value[num++].getValueString());
+			sb.Append(erlArray.Value[index++].getValueString());
 			return sb.ToString();
 		}
 
@@ -540,39 +540,39 @@ namespace BattleSystem {
 		private static string BattleDataErlArrToStr_parseRole (ErlArray erlArray) {
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < erlArray.Value.Length; i++) {
-				int num = 0;
-				ErlArray p = (ErlArray)((ErlArray)erlArray.Value[i]).Value[0];
-				ErlArray s = (ErlArray)((ErlArray)erlArray.Value[i]).Value[2];
+				int index = 0;
+				ErlArray props = (ErlArray)((ErlArray)erlArray.Value[i]).Value[0];
+				ErlArray skills = (ErlArray)((ErlArray)erlArray.Value[i]).Value[2];
 
-				string sid = p.Value[num++].getValueString();
-				string lv = p.Value[num++].getValueString();
+				string sid = props.Value[index++].getValueString();
+				string lv = props.Value[index++].getValueString();
 				if (i != 0) {
 					sb.Append("|");
 				}
 				sb.Append(sid).Append(",").Append(lv);
-				for (; num < p.Value.Length; num++) {
-					sb.Append(",").Append(p.Value[num].getValueString());
+				for (; index < props.Value.Length; index++) {
+					sb.Append(",").Append(props.Value[index].getValueString());
 				}
 				sb.Append("~~");
 
-				for (int j = 0; j < s.Value.Length; j++) {
-					if (j == s.Value.Length - 1) {
-						if (s.Value[j] is ErlList) {
+				for (int j = 0; j < skills.Value.Length; j++) {
+					if (j == skills.Value.Length - 1) {
+						if (skills.Value[j] is ErlList) {
 							if (j != 0) {
 								sb.Append("`");
 							}
-							sb.Append(s.Value[j].getValueString());
+							sb.Append(skills.Value[j].getValueString());
 						}
 					} else {
 						if (j != 0) {
 							sb.Append("`");
 						}
-						ErlArray temp = (ErlArray)s.Value[j];
-						for (int k = 0; k < temp.Value.Length; k++) {
+						ErlArray skill = (ErlArray)skills.Value[j];
+						for (int k = 0; k < skill.Value.Length; k++) {
 							if (k != 0) {
 								sb.Append(",");
 							}
-							sb.Append(temp.Value[k].getValueString());
+							sb.Append(skill.Value[k].getValueString());
 						}
 					}
 				}

@@ -101,9 +101,9 @@ public class WebScene
             uidStr = uidStr.Substring(0, uidStr.Length - 1);
 
         // 生成战报 record
-        var cmdstr = Msg.getValue("fight_cmd") as ErlType;
+        var fightCmd = Msg.getValue("fight_cmd") as ErlType;
         isIllegal = false;
-        var cmds = (cmdstr is ErlByteArray) ? getCmds(IsSafeMode, (cmdstr as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(IsSafeMode, cmdstr as ErlArray, uids, uidStr, out isIllegal); ;
+        var cmds = (fightCmd is ErlByteArray) ? getCmds(IsSafeMode, (fightCmd as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(IsSafeMode, fightCmd as ErlArray, uids, uidStr, out isIllegal); ;
         ErlArray format = (ErlArray)Msg.getValue("format");
 
         version = (Msg.getValue("battle_version") as ErlType).getValueString().ToInt();
@@ -211,27 +211,27 @@ public class WebScene
 
     private void onKillTarget(object[] args)
     {
-        BattleRole role1 = args[0] as BattleRole;
-        BattleRole role2 = args[1] as BattleRole;
-        if (role1.Faction == 0)
+        BattleRole killer = args[0] as BattleRole;
+        BattleRole target = args[1] as BattleRole;
+        if (killer.Faction == 0)
         {
-            checkInDic(role1);
-            checkInDic(role2);
-            RtData.MyRoles[role1.Data.Uid].KillTargetList.Add(role2);
+            checkInDic(killer);
+            checkInDic(target);
+            RtData.MyRoles[killer.Data.Uid].KillTargetList.Add(target);
 
-            if (RtData.EnemyRoles.ContainsKey(role2.Data.Uid))
+            if (RtData.EnemyRoles.ContainsKey(target.Data.Uid))
             {
-                RtData.EnemyRoles[role2.Data.Uid].BeKill = role1;
+                RtData.EnemyRoles[target.Data.Uid].Killer = killer;
             }
         }
-        else if (role2.Faction == 0)
+        else if (target.Faction == 0)
         {
-            checkInDic(role1);
-            checkInDic(role2);
-            RtData.MyRoles[role2.Data.Uid].BeKill = role1;
-            if (RtData.EnemyRoles.ContainsKey(role1.Data.Uid))
+            checkInDic(killer);
+            checkInDic(target);
+            RtData.MyRoles[target.Data.Uid].Killer = killer;
+            if (RtData.EnemyRoles.ContainsKey(killer.Data.Uid))
             {
-                RtData.EnemyRoles[role1.Data.Uid].KillTargetList.Add(role2);
+                RtData.EnemyRoles[killer.Data.Uid].KillTargetList.Add(target);
             }
         }
     }
@@ -244,11 +244,11 @@ public class WebScene
     private void onRoleAllSkillRecord(object[] args)
     {
         BattleSystem.BattleRole role = (BattleSystem.BattleRole)args[0];
-        BattleSystem.BattleBehavior behavier = (BattleSystem.BattleBehavior)args[1];
+        BattleSystem.BattleBehavior behavior = (BattleSystem.BattleBehavior)args[1];
 
-        if ((role.Data.Sid == "1000001") && role.HulaoOffSceneSkill.ContainsKey(behavier.ID))
+        if ((role.Data.Sid == "1000001") && role.HulaoOffSceneSkill.ContainsKey(behavior.ID))
         {
-            uint skillID = behavier.ID;
+            uint skillID = behavior.ID;
             for (int i = 0; i < mSkillUseCount.Count; i++)
             {
                 if (mSkillUseCount[i][0] == skillID)
@@ -352,7 +352,7 @@ public class WebScene
 
     private void extendsResultData(Dictionary<string, object> result)
     {
-        CallBack<BattleRoleData[][][], string> fun = null;
+        CallBack<BattleRoleData[][][], string> addRoles = null;
 
         if (Scene.DB.type == eSceneType.PVE || Scene.DB.type == eSceneType.GuardAthena)
         {
@@ -361,9 +361,9 @@ public class WebScene
 
         if (Scene.DB.type == eSceneType.GuardAthena)
         {
-            if (fun == null)
+            if (addRoles == null)
             {
-                fun = (data, key) =>
+                addRoles = (data, key) =>
                 {
                     var arr = new string[data[0][0].Length][];
                     for (int idx = 0; idx < data[0][0].Length; idx++)
@@ -374,17 +374,17 @@ public class WebScene
                 };
             }
 
-            fun(Scene.EnemyRoles, "enemyRoles");
-            fun(Scene.MyRoles, "myRoles");
+            addRoles(Scene.EnemyRoles, "enemyRoles");
+            addRoles(Scene.MyRoles, "myRoles");
             if (mSkillUseCount.Count <= 0)
                 mSkillUseCount.Add(new uint[2]);
             result.Add("useAbility", mSkillUseCount);
         }
         else if (Scene.DB.type == eSceneType.MultiArena)
         {
-            CallBack<BattleRoleData[][][], BattleRoleData[][][], string> fun2 = (data, data1, key) =>
+            CallBack<BattleRoleData[][][], BattleRoleData[][][], string> addRolesWithBench = (data, benchData, key) =>
             {
-                int len = data[0][0].Length + data1[0][0].Length;
+                int len = data[0][0].Length + benchData[0][0].Length;
 
                 var arr = new string[len][];
                 int i = 0;
@@ -394,26 +394,26 @@ public class WebScene
                     i++;
                 }
 
-                for (int idx = 0; idx < data1[0][0].Length; idx++)
+                for (int idx = 0; idx < benchData[0][0].Length; idx++)
                 {
-                    arr[i] = new[] { data1[0][0][idx].DB.id, data1[0][0][idx][BattleRoleDef.eRoleProp.MaxHp].ToString(), data1[0][0][idx][BattleRoleDef.eRoleProp.Hp].ToString(), (data1[0][0][idx][BattleRoleDef.eRoleProp.Xp]).ToString() };
+                    arr[i] = new[] { benchData[0][0][idx].DB.id, benchData[0][0][idx][BattleRoleDef.eRoleProp.MaxHp].ToString(), benchData[0][0][idx][BattleRoleDef.eRoleProp.Hp].ToString(), (benchData[0][0][idx][BattleRoleDef.eRoleProp.Xp]).ToString() };
                     i++;
                 }
 
                 result.Add(key, arr);
             };
 
-            fun2(Scene.EnemyRoles, Scene.EnemyBenchRoles, "enemyRoles");
-            fun2(Scene.MyRoles, Scene.MyBenchRoles, "myRoles");
+            addRolesWithBench(Scene.EnemyRoles, Scene.EnemyBenchRoles, "enemyRoles");
+            addRolesWithBench(Scene.MyRoles, Scene.MyBenchRoles, "myRoles");
             if (mSkillUseCount.Count <= 0)
                 mSkillUseCount.Add(new uint[2]);
             result.Add("useAbility", mSkillUseCount);
         }
         else if (Scene.DB.type == eSceneType.ARMY_BOSS || Scene.DB.type == eSceneType.HadesInvasion)
         {
-            if (fun == null)
+            if (addRoles == null)
             {
-                fun = (data, key) =>
+                addRoles = (data, key) =>
                 {
                     var arr = new string[data[0][0].Length][];
                     for (int idx = 0; idx < data[0][0].Length; idx++)
@@ -424,13 +424,13 @@ public class WebScene
                 };
             }
 
-            fun(Scene.EnemyRoles, "enemyRoles");
+            addRoles(Scene.EnemyRoles, "enemyRoles");
         }
         else if (Scene.DB.type == eSceneType.ARMY_FIGHT || Scene.DB.type == eSceneType.GUILDDEFINITELY)
         {
-            if (fun == null)
+            if (addRoles == null)
             {
-                fun = (data, key) =>
+                addRoles = (data, key) =>
                 {
                     var arr = new string[data[0][0].Length][];
                     for (int idx = 0; idx < data[0][0].Length; idx++)
@@ -441,13 +441,13 @@ public class WebScene
                 };
             }
 
-            fun(Scene.EnemyRoles, "enemyRoles");
+            addRoles(Scene.EnemyRoles, "enemyRoles");
         }
         else if (Scene.DB.type == eSceneType.HONOURWAR_FIGHT_FINAL)
         {
-            if (fun == null)
+            if (addRoles == null)
             {
-                fun = (data, key) =>
+                addRoles = (data, key) =>
                 {
 
                     int len = data[0][0].Length;
@@ -464,14 +464,14 @@ public class WebScene
                 };
             }
 
-            fun(Scene.EnemyRoles, "enemyRoles");
-            fun(Scene.MyRoles, "myRoles");
+            addRoles(Scene.EnemyRoles, "enemyRoles");
+            addRoles(Scene.MyRoles, "myRoles");
         }
         else if (Scene.DB.type == eSceneType.ServerWar)
         {
-            if (fun == null)
+            if (addRoles == null)
             {
-                fun = (data, key) =>
+                addRoles = (data, key) =>
                 {
                     var arr = new string[data[0][0].Length][];
                     for (int idx = 0; idx < data[0][0].Length; idx++)
@@ -482,8 +482,8 @@ public class WebScene
                 };
             }
 
-            fun(Scene.EnemyRoles, "enemyRoles");
-            fun(Scene.MyRoles, "myRoles");
+            addRoles(Scene.EnemyRoles, "enemyRoles");
+            addRoles(Scene.MyRoles, "myRoles");
         }
 
     }
@@ -497,7 +497,7 @@ public class BattleRTRoleData
     public long RemainingHp = 0;
     public long Xp = 0;
     public List<BattleSystem.BattleRole> KillTargetList;
-    public BattleSystem.BattleRole BeKill;
+    public BattleSystem.BattleRole Killer;
     public List<string> UseSkillList;
     public List<double> UseSkillListTime;
     public List<uint> UseSkillListSid;
@@ -515,7 +515,7 @@ public class BattleRTRoleData
         string useSkillString = "";
 
 
-        string beKillSid = BeKill == null ? "" : BeKill.Data.Sid;
+        string killerSid = Killer == null ? "" : Killer.Data.Sid;
         for (int j = 0; j < KillTargetList.Count; ++j)
         {
             killTargetSid += KillTargetList[j].Data.Sid + "_";
@@ -534,9 +534,9 @@ public class BattleRTRoleData
         else
             useSkillString = useSkillString.Substring(0, useSkillString.Length - 1);
 
-        if (beKillSid.Length == 0)
-            beKillSid = "null";
-        return Sid + "," + MaxBatter + "," + RemainingHp + "," + Xp + "," + killTargetSid + "," + beKillSid + "," + useSkillString;
+        if (killerSid.Length == 0)
+            killerSid = "null";
+        return Sid + "," + MaxBatter + "," + RemainingHp + "," + Xp + "," + killTargetSid + "," + killerSid + "," + useSkillString;
     }
 }
 

@@ -22,7 +22,7 @@ public class ConfigManager
 
     public class BattleConfigException : Exception
     {
-        public BattleConfigException(string m) : base(m) { }
+        public BattleConfigException(string message) : base(message) { }
     }
 
     public static readonly ConfigManager Instance = new ConfigManager();
@@ -33,7 +33,7 @@ public class ConfigManager
     private readonly Dictionary<eConfigType, Dictionary<uint, Dictionary<uint, SecurityElement>>> _sources = new Dictionary<eConfigType, Dictionary<uint, Dictionary<uint, SecurityElement>>>();
     private readonly Dictionary<(eConfigType type, uint id, uint ex, bool passive), ScriptConfig> _configs = new Dictionary<(eConfigType, uint, uint, bool), ScriptConfig>();
 
-    public void RegistConfig(eConfigType type, Type t)
+    public void RegisterConfig(eConfigType type, Type t)
     {
         lock (_lock)
         {
@@ -42,7 +42,7 @@ public class ConfigManager
         }
     }
 
-    public bool CheckIsRegists(eConfigType type)
+    public bool IsRegistered(eConfigType type)
     {
         lock (_lock)
             return _types.ContainsKey(type);

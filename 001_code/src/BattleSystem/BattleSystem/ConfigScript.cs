@@ -11,7 +11,7 @@ namespace BattleSystem
     /// </summary>
     public abstract class ScriptConfig
     {
-        private uint cf;
+        private uint _id;
         private HashSet<string> assets = new HashSet<string>();
         public ScriptConfig(uint id)
         {
@@ -20,8 +20,8 @@ namespace BattleSystem
 
         public uint ID
         {
-            get { return cf; }
-            private set { cf = value; }
+            get { return _id; }
+            private set { _id = value; }
         }
 
         public abstract void FromScript_mono(object script, bool forcePassive);
@@ -70,13 +70,13 @@ namespace BattleSystem
                             break;
                         case "最大叠加": effect._maxCount = MonoXmlUtils.ReadUint(item, "value"); break;
                         case "特效名":
-                            effect.StarEffectPathNames.Add(MonoXmlUtils.ReadString(item, "start"));
+                            effect.StartEffectPathNames.Add(MonoXmlUtils.ReadString(item, "start"));
                             effect.ContinueEffectPathNames.Add(MonoXmlUtils.ReadString(item, "continue"));
                             effect.EndEffectPathNames.Add(MonoXmlUtils.ReadString(item, "end"));
                             effect._circular = MonoXmlUtils.ReadBool(item, "circular");
                             effect._maskTag = MonoXmlUtils.ReadString(item, "maskTag");
 
-                            foreach (var p in effect.StarEffectPathNames)
+                            foreach (var p in effect.StartEffectPathNames)
                                 effect.Assets.Add(p);
 
                             foreach (var p in effect._continueEffectPathNames)
@@ -164,7 +164,7 @@ namespace BattleSystem
         }
 
 
-        private string _thetype;
+        private string _typeName;
         private string _effectName;
         private bool _cover;
         private EffectConfigs aEffect;
@@ -186,8 +186,8 @@ namespace BattleSystem
 
         public bool ForceEffect { get; private set; }
         public string EffectName { get { return _effectName; } }
-        private readonly List<string> _starEffectPathNames = new List<string>();
-        public List<string> StarEffectPathNames { get { return _starEffectPathNames; } }
+        private readonly List<string> _startEffectPathNames = new List<string>();
+        public List<string> StartEffectPathNames { get { return _startEffectPathNames; } }
         private readonly List<string> _continueEffectPathNames = new List<string>();
         public List<string> ContinueEffectPathNames { get { return _continueEffectPathNames; } }
         private readonly List<string> _endEffectPathNames = new List<string>();
@@ -218,9 +218,9 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool forcePassive)
         {
             var cfg = (System.Security.SecurityElement)script;
-            _thetype = cfg.Attribute("type");
-            _thetype = "BattleSystem." + _thetype.Substring(0, _thetype.LastIndexOf("Effect"));
-            aEffect = Activator.CreateInstance(Type.GetType(_thetype), Assets) as EffectConfigs;
+            _typeName = cfg.Attribute("type");
+            _typeName = "BattleSystem." + _typeName.Substring(0, _typeName.LastIndexOf("Effect"));
+            aEffect = Activator.CreateInstance(Type.GetType(_typeName), Assets) as EffectConfigs;
             aEffect.FromCommonScript_mono(script, this, forcePassive);
             aEffect.FromScript_mono(script, forcePassive);
         }
@@ -402,10 +402,10 @@ namespace BattleSystem
 
         public void AddEffect(string Name, double Delay)
         {
-            EffectConfig eConfig = new EffectConfig();
-            eConfig.EffectName = Name;
-            eConfig.EffectDelay = Delay;
-            this.ListEffect.Add(eConfig);
+            EffectConfig effectConfig = new EffectConfig();
+            effectConfig.EffectName = Name;
+            effectConfig.EffectDelay = Delay;
+            this.ListEffect.Add(effectConfig);
         }
 
 
@@ -433,8 +433,8 @@ namespace BattleSystem
             //类型标记
             ScriptType = cfg.Attribute("type");
             ScriptType = ScriptType.IsNullOrEmpty() ? "SkillConfigBehavior" : ScriptType;
-            var ty = "BattleSystem." + ScriptType.Substring(0, ScriptType.LastIndexOf("Behavior"));
-            this._subConfig = Activator.CreateInstance(Type.GetType(ty), Assets) as BehaviorConfigs;
+            var typeName = "BattleSystem." + ScriptType.Substring(0, ScriptType.LastIndexOf("Behavior"));
+            this._subConfig = Activator.CreateInstance(Type.GetType(typeName), Assets) as BehaviorConfigs;
             this._subConfig.FromCommonScript_mono(script, this, forcePassive);
             this._subConfig.FromScript_mono(script, forcePassive);
         }
@@ -454,9 +454,9 @@ namespace BattleSystem
             foreach (System.Security.SecurityElement item in x.Children)
             {
                 if (item.Tag != "特效") continue;
-                string na = item.Attribute("name");
-                this.AddEffect(na, MonoXmlUtils.ReadDouble(item, "delay"));
-                this.Assets.Add(na);
+                string effectName = item.Attribute("name");
+                this.AddEffect(effectName, MonoXmlUtils.ReadDouble(item, "delay"));
+                this.Assets.Add(effectName);
             }
         }
 
@@ -479,18 +479,18 @@ namespace BattleSystem
                 foreach (System.Security.SecurityElement item in x.Children)
                 {
                     if (item.Tag != "目标条件") continue;
-                    foreach (System.Security.SecurityElement item1 in item.Children)
+                    foreach (System.Security.SecurityElement condition in item.Children)
                     {
-                        switch (item1.Tag)
+                        switch (condition.Tag)
                         {
                             case "阵营类型":
-                                DirectivityConditions.RelationType = (BattleRoleDef.eRoleRelationType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eRoleRelationType));
+                                DirectivityConditions.RelationType = (BattleRoleDef.eRoleRelationType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eRoleRelationType));
                                 break;
-                            case "无视类型": this.DirectivityConditions.IgnoreType = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
-                            case "判定类型": this.DirectivityConditions.SelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eTargetSelectType)); break;
-                            case "排序方式": this.DirectivityConditions.SortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(item1, "value", typeof(BattleRoleDef.eSortType)); break;
-                            case "站位限定": this.DirectivityConditions.PosLimitMask = (uint)MonoXmlUtils.ReadEnumMask(item1, "value", typeof(BattleRoleDef.eRolePosType)); break;
-                            case "判定距离": this.DirectivityConditions.Distance = MonoXmlUtils.ReadDoubleLevel(item1, "value", forcePassive); break;
+                            case "无视类型": this.DirectivityConditions.IgnoreType = (uint)MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
+                            case "判定类型": this.DirectivityConditions.SelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eTargetSelectType)); break;
+                            case "排序方式": this.DirectivityConditions.SortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eSortType)); break;
+                            case "站位限定": this.DirectivityConditions.PosLimitMask = (uint)MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRolePosType)); break;
+                            case "判定距离": this.DirectivityConditions.Distance = MonoXmlUtils.ReadDoubleLevel(condition, "value", forcePassive); break;
                         }
                     }
                 }

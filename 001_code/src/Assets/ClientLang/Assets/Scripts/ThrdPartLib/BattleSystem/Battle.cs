@@ -10,7 +10,7 @@ namespace BattleSystem {
 	public static class Battle {
 
 		public static bool getIsInit () {
-			return ConfigManager.Instance.CheckIsRegists(eConfigType.BattleEffectConfig);
+			return ConfigManager.Instance.IsRegistered(eConfigType.BattleEffectConfig);
 		}
 		
 		private static bool IsInit = false;
@@ -21,11 +21,11 @@ namespace BattleSystem {
 					return;
 
 				// 注册配置类型
-				ConfigManager.Instance.RegistConfig(eConfigType.BattleEffectConfig, typeof(BattleEffectConfig));
-				ConfigManager.Instance.RegistConfig(eConfigType.SkillBehaviorConfig, typeof(SkillBehaviorConfig));
-				ConfigManager.Instance.RegistConfig(eConfigType.SkillLevelConfig, typeof(SkillLevelConfig));
-				ConfigManager.Instance.RegistConfig(eConfigType.BulletConfig, typeof(BulletConfig));
-				ConfigManager.Instance.RegistConfig(eConfigType.SkillSoundConfig, typeof(SkillSoundConfig));
+				ConfigManager.Instance.RegisterConfig(eConfigType.BattleEffectConfig, typeof(BattleEffectConfig));
+				ConfigManager.Instance.RegisterConfig(eConfigType.SkillBehaviorConfig, typeof(SkillBehaviorConfig));
+				ConfigManager.Instance.RegisterConfig(eConfigType.SkillLevelConfig, typeof(SkillLevelConfig));
+				ConfigManager.Instance.RegisterConfig(eConfigType.BulletConfig, typeof(BulletConfig));
+				ConfigManager.Instance.RegisterConfig(eConfigType.SkillSoundConfig, typeof(SkillSoundConfig));
 
 				ConfigManager.Instance.AddConfigSource_mono(eConfigType.SkillBehaviorConfig, dic[eConfigType.SkillBehaviorConfig]);
 				ConfigManager.Instance.AddConfigSource_mono(eConfigType.SkillLevelConfig, dic[eConfigType.SkillLevelConfig]);

@@ -129,7 +129,7 @@ namespace BattleSystem
                                 effect._cover = MonoXmlUtils.ReadString(item, "value") == "true" ? true : false;
                                 break;
                             case "角色状态":
-                                effect._effectStatusMask = (uint)MonoXmlUtils.ReadEnumMask(item, "value", typeof(BattleRole.eRoleStatus));
+                                effect._effectStatusMask = MonoXmlUtils.ReadEnumMask(item, "value", typeof(BattleRole.eRoleStatus));
                                 break;
 
                             case "觉醒暂停":
@@ -486,10 +486,10 @@ namespace BattleSystem
                             case "阵营类型":
                                 DirectivityConditions.RelationType = (BattleRoleDef.eRoleRelationType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eRoleRelationType));
                                 break;
-                            case "无视类型": this.DirectivityConditions.IgnoreType = (uint)MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
+                            case "无视类型": this.DirectivityConditions.IgnoreType = MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRoleUnitType)); break;
                             case "判定类型": this.DirectivityConditions.SelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eTargetSelectType)); break;
                             case "排序方式": this.DirectivityConditions.SortType = (BattleRoleDef.eSortType)MonoXmlUtils.ReadEnum(condition, "value", typeof(BattleRoleDef.eSortType)); break;
-                            case "站位限定": this.DirectivityConditions.PosLimitMask = (uint)MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRolePosType)); break;
+                            case "站位限定": this.DirectivityConditions.PosLimitMask = MonoXmlUtils.ReadEnumMask(condition, "value", typeof(BattleRoleDef.eRolePosType)); break;
                             case "判定距离": this.DirectivityConditions.Distance = MonoXmlUtils.ReadDoubleLevel(condition, "value", forcePassive); break;
                         }
                     }

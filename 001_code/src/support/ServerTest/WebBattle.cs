@@ -103,7 +103,7 @@ public class WebScene
         // 生成战报 record
         var fightCmd = Msg.getValue("fight_cmd") as ErlType;
         isIllegal = false;
-        var cmds = (fightCmd is ErlByteArray) ? getCmds(IsSafeMode, (fightCmd as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(IsSafeMode, fightCmd as ErlArray, uids, uidStr, out isIllegal); ;
+        var cmds = (fightCmd is ErlByteArray) ? getCmds(IsSafeMode, (fightCmd as ErlByteArray).Value, uids, uidStr, out isIllegal) : getCmds(IsSafeMode, fightCmd as ErlArray, uids, uidStr, out isIllegal);
         ErlArray format = (ErlArray)Msg.getValue("format");
 
         version = (Msg.getValue("battle_version") as ErlType).getValueString().ToInt();

@@ -114,7 +114,7 @@ namespace BattleSystem
         {
             BattleRoleData role;
             team = new BattleTeam(false);
-            team.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex], 0d);
+            team.Pos = new Vector2f(Scene.DB.birthPoint[CompanyIndex], 0d);
 
             for(int i =0;i<Scene.MyRoles[0][0].Length;i++)
             {
@@ -141,7 +141,7 @@ namespace BattleSystem
                 tmprole.Pos = teamPos;
             }
 
-            team.Pos = new Vector2f((double)Scene.DB.birthPoint[Scene.EnemyRoles.Length], 0d);
+            team.Pos = new Vector2f(Scene.DB.birthPoint[Scene.EnemyRoles.Length], 0d);
             team.Update();
             foreach (BattleRole item2 in Scene.RolesDic[0].Values)
             {
@@ -176,7 +176,7 @@ namespace BattleSystem
         {
             this.Scene.EnemyRolesCOunt = 0;
             BattleTeam enemyTeam = new BattleTeam(true);
-            enemyTeam.Pos = new Vector2f((double)Scene.DB.birthPoint[CompanyIndex + 1], 0d);
+            enemyTeam.Pos = new Vector2f(Scene.DB.birthPoint[CompanyIndex + 1], 0d);
             int i = 0;
             BattleRoleData role;
             for (; i < Scene.EnemyRoles[CompanyIndex][TeamIndex].Length; i++)
@@ -347,7 +347,7 @@ namespace BattleSystem
                         benchRoleData[0][i].NowProps[(int)BattleRoleDef.eRoleProp.MaxXp]);
 
                     BattleTeam tmpTeam = new BattleTeam(!(faction == 0));
-                    tmpTeam.Pos = new Vector2f((double)Scene.DB.birthPoint[faction == 0 ? CompanyIndex : CompanyIndex + 1], 0d);
+                    tmpTeam.Pos = new Vector2f(Scene.DB.birthPoint[faction == 0 ? CompanyIndex : CompanyIndex + 1], 0d);
                     tmpTeam.AddToTeam(benchRoleData[0][i].DB.id, benchRoleData[0][i].DB);
                     tmpTeam.Update();
                     Vector2f pos = tmpTeam.GetTeamPos(benchRoleData[0][i].DB.id);
@@ -413,8 +413,7 @@ namespace BattleSystem
                 {
                     foreach (BattleRole item in Scene.RolesDic[j].Values)
                     {
-                        BattleRole tmpRole = item;
-                        tmpRole.Data.Set(BattleRoleDef.eRoleProp.God, 15L, false);
+                        item.Data.Set(BattleRoleDef.eRoleProp.God, 15L, false);
                     }
                 }
 
@@ -422,10 +421,8 @@ namespace BattleSystem
                 {
                     foreach (BattleRole item in Scene.RolesDic[k].Values)
                     {
-                        BattleRole tmpRole = item;
-                        tmpRole.SetAIEnable(false);
-                        IdleBehavior tmpbev = new IdleBehavior();
-                        tmpRole.DoBehavior(tmpbev, false);
+                        item.SetAIEnable(false);
+                        item.DoBehavior(new IdleBehavior(), false);
                     }
                 }
             }
@@ -485,8 +482,7 @@ namespace BattleSystem
                
                 if (disposedRole.Faction == 0 || Scene.EnemyRoles.Length <= CompanyIndex + 1 && Scene.EnemyRoles[CompanyIndex].Length <= TeamIndex + 1)
                 {
-                    int rst = checkWin(disposedRole.Faction);
-                    Scene.GameOver(rst);
+                    Scene.GameOver(checkWin(disposedRole.Faction));
 
                     return;
                 }
@@ -592,18 +588,15 @@ namespace BattleSystem
         {
             int myCount = 0, enemyCount = 0, defeatCamp = 0;
 
-            foreach (BattleRole item in Scene.RolesDic[0].Values)
+            foreach (BattleRole role in Scene.RolesDic[0].Values)
             {
-                BattleRole role = item;
-
                 if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                 {
                     myCount++;
                 }
             }
-            foreach (BattleRole item in Scene.RolesDic[1].Values)
+            foreach (BattleRole role in Scene.RolesDic[1].Values)
             {
-                BattleRole role = item;
                 if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                 {
                     enemyCount++;
@@ -651,8 +644,8 @@ namespace BattleSystem
                                     startCd = 0;
                                     break;
                             }
-                            var tmpTime = startCd * item.Data.cdRatio[1][0] * item.CdFactor * item.Data.cdRatio[1][1];
-                            item.CdManager.SetCd((item.Data.Skills[2] as SkillBehaviorConfig).ID, tmpTime);
+                            var cd = startCd * item.Data.cdRatio[1][0] * item.CdFactor * item.Data.cdRatio[1][1];
+                            item.CdManager.SetCd((item.Data.Skills[2] as SkillBehaviorConfig).ID, cd);
                         }
                     }
                 }
@@ -775,9 +768,8 @@ namespace BattleSystem
                             int count = 0;
                             double hpRatio = 0.0;
                             BattleRoleData[][][] benchRoles;
-                            foreach (BattleRole item in Scene.RolesDic[i].Values)
+                            foreach (BattleRole battleRole in Scene.RolesDic[i].Values)
                             {
-                                BattleRole battleRole = item;
                                 if (!battleRole.Data.Sid.Equals("2000001") && battleRole.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
                                     count++;
@@ -819,9 +811,8 @@ namespace BattleSystem
                         else defeatCamp = 0;
                     }
 
-                    foreach (BattleRole item in Scene.RolesDic[defeatCamp].Values)
+                    foreach (BattleRole battleRole in Scene.RolesDic[defeatCamp].Values)
                     {
-                        BattleRole battleRole = item;
                         battleRole.ClearEffects(true, false, 0u);
                         battleRole.Data.Set(BattleRoleDef.eRoleProp.Hp, 0L, false);
                     }

@@ -58,7 +58,7 @@ namespace BattleSystem {
 			if (moraleErl != null) {
 				Liking = new int[moraleErl.Value.Length];
 				for (int i = 0; i < Liking.Length; i++) {
-					Liking[i] = ((ErlType)moraleErl.Value[i]).getValueString().ToInt();
+					Liking[i] = moraleErl.Value[i].getValueString().ToInt();
 				}
 			} else {
 				Liking = new int[]{erl.getValueString().ToInt()};
@@ -188,8 +188,7 @@ namespace BattleSystem {
 						string[] rows = cols[j].Split(',');
 						result[i][j] = new BattleRoleData[rows.Length];
 						for (int r = 0; r < rows.Length; r++) {
-							BattleRoleData br = parseRole(cdRatio, propAdditional, RoleDataInfo[rows[r]], configAssetCache, morale, i + j.ToString() + r, faction);
-							result[i][j][r] = br;
+							result[i][j][r] = parseRole(cdRatio, propAdditional, RoleDataInfo[rows[r]], configAssetCache, morale, i + j.ToString() + r, faction);
 						}
 					}
 				}
@@ -245,7 +244,7 @@ namespace BattleSystem {
 			for (int r = 0; r < erl_Attr.Value.Length; r++) {
 				var pro = (ErlArray)erl_Attr.Value[r];
 				propName = pro.Value[0].getValueString();
-				ErlType valueData = (ErlType)pro.Value[1];
+				ErlType valueData = pro.Value[1];
 				if (propName[0] == 'b') { // 初始化状态
 					string buffSid = propName.Substring(1);
 					object[] args = new object[(valueData as ErlArray).Value.Length];
@@ -321,8 +320,7 @@ namespace BattleSystem {
 						}
 						br.SkillLevels[j] = SLC_Level;
 						br.ExtraEffectLevels[j] = extraEffectLv;
-						foreach (string a in br.Skills[j].Assets) {
-							string assetName = a;
+						foreach (string assetName in br.Skills[j].Assets) {
 							skillAssets.Add(assetName);
 						}
 						SkillBehaviorConfig tSkill = ConfigManager.Instance.Get(skillType, SBCId, 1) as SkillBehaviorConfig;
@@ -330,8 +328,7 @@ namespace BattleSystem {
 							br.Skills[j + 1] = tSkill;
 							br.SkillLevels[j + 1] = SLC_Level;
 							br.ExtraEffectLevels[j + 1] = extraEffectLv;
-							foreach (string a in br.Skills[j + 1].Assets) {
-								string assetName = a;
+							foreach (string assetName in br.Skills[j + 1].Assets) {
 								skillAssets.Add(assetName);
 							}
 						}
@@ -351,8 +348,7 @@ namespace BattleSystem {
 								br.SkillUseLimit[j + 1] = limitNum;
 							}
 						}
-						foreach (string a in br.Skills[j + 1].Assets) {
-							string assetName = a;
+						foreach (string assetName in br.Skills[j + 1].Assets) {
 							skillAssets.Add(assetName);
 						}
 					}

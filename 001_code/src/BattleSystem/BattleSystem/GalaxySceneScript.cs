@@ -91,7 +91,7 @@ namespace BattleSystem
             BattleRole disposedRole = args[0] as BattleRole;
             foreach (BattleRole role in Scene.RolesDic[disposedRole.Faction].Values)
             {
-                if (!role.Data.Sid.Equals("2000001") && role.Active) 
+                if (!role.Data.Sid.Equals(BattleRole.DRAGON_ID) && role.Active) 
                 {
                     return;
                 }
@@ -177,12 +177,12 @@ namespace BattleSystem
                
                 foreach (BattleRole role in Scene.RolesDic[0].Values)
                 {
-                    if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                    if (!role.Data.Sid.Equals(BattleRole.DRAGON_ID) && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
                         myHpRoleNum++;
                 }
                 foreach (BattleRole role in Scene.RolesDic[1].Values)
                 {
-                    if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                    if (!role.Data.Sid.Equals(BattleRole.DRAGON_ID) && role.Data[BattleRoleDef.eRoleProp.Hp] > 0)
                         enemyHpRoleNum++;
                 }
                 if (myHpRoleNum > enemyHpRoleNum) GameOverCamps[CompanyIndex] = 1;

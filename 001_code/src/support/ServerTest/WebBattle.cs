@@ -246,7 +246,7 @@ public class WebScene
         BattleSystem.BattleRole role = (BattleSystem.BattleRole)args[0];
         BattleSystem.BattleBehavior behavior = (BattleSystem.BattleBehavior)args[1];
 
-        if ((role.Data.Sid == "1000001") && role.HulaoOffSceneSkill.ContainsKey(behavior.ID))
+        if ((role.Data.Sid == BattleRole.HULAO_OFF_ID) && role.HulaoOffSceneSkill.ContainsKey(behavior.ID))
         {
             uint skillID = behavior.ID;
             for (int i = 0; i < mSkillUseCount.Count; i++)
@@ -313,7 +313,7 @@ public class WebScene
         {
             try
             {
-                Scene.Update(0.03333333507180214);
+                Scene.Update(BattleDef.SecondsPerFrame);
                 if (Scene.GameOverDefeatCamp != -1)
                 {
                     onGameOver();

@@ -457,7 +457,7 @@ namespace BattleSystem
             foreach (var item in Scene.RolesDic[disposedRole.Faction].Values)
             {
                 //特殊角色白骑士
-                if (!item.Data.Sid.Equals("2000001") && item.Active)
+                if (!item.Data.Sid.Equals(BattleRole.DRAGON_ID) && item.Active)
                 {
                     return;
                 }
@@ -590,14 +590,14 @@ namespace BattleSystem
 
             foreach (BattleRole role in Scene.RolesDic[0].Values)
             {
-                if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                if (!role.Data.Sid.Equals(BattleRole.DRAGON_ID) && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                 {
                     myCount++;
                 }
             }
             foreach (BattleRole role in Scene.RolesDic[1].Values)
             {
-                if (!role.Data.Sid.Equals("2000001") && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                if (!role.Data.Sid.Equals(BattleRole.DRAGON_ID) && role.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                 {
                     enemyCount++;
                 }
@@ -620,7 +620,7 @@ namespace BattleSystem
             {
                 foreach (var item in Scene.RolesDic[i].Values)
                 {
-                    if (item.Data.Sid == "1000001" || item.Data.Sid == "2000001")
+                    if (item.Data.Sid == BattleRole.HULAO_OFF_ID || item.Data.Sid == BattleRole.DRAGON_ID)
                     {
                         item.CdManager.SetCd((item.Data.Skills[0] as SkillBehaviorConfig).ID, 99999);
                     }
@@ -631,13 +631,13 @@ namespace BattleSystem
                             double startCd = item.Scene.Random.NextDouble();
                             switch (item.Data.DB.PosTypeMask())
                             {
-                                case 1:
+                                case (uint)BattleRoleDef.eRolePosType.Near:
                                     startCd *= 2;
                                     break;
-                                case 2:
+                                case (uint)BattleRoleDef.eRolePosType.Middle:
                                     startCd = startCd * 1.5f + 2.5f;
                                     break;
-                                case 4:
+                                case (uint)BattleRoleDef.eRolePosType.Far:
                                     startCd = startCd * 1.5f + 4.5f;
                                     break;
                                 default:
@@ -679,7 +679,7 @@ namespace BattleSystem
                     }
                     else
                     {
-                        if (role.Data.Sid == "1000001")
+                        if (role.Data.Sid == BattleRole.HULAO_OFF_ID)
                         {
                             continue;
                         }
@@ -770,7 +770,7 @@ namespace BattleSystem
                             BattleRoleData[][][] benchRoles;
                             foreach (BattleRole battleRole in Scene.RolesDic[i].Values)
                             {
-                                if (!battleRole.Data.Sid.Equals("2000001") && battleRole.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                if (!battleRole.Data.Sid.Equals(BattleRole.DRAGON_ID) && battleRole.Data[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
                                     count++;
                                     hpRatio += (float)battleRole.Data[BattleRoleDef.eRoleProp.Hp] / (float)battleRole.Data[BattleRoleDef.eRoleProp.MaxHp];
@@ -779,7 +779,7 @@ namespace BattleSystem
                             benchRoles = i == 0 ? Scene.MyBenchRoles : Scene.EnemyBenchRoles;
                             foreach (BattleRoleData roleData in benchRoles[0][0])
                             {
-                                if (roleData != null && !usedBenchQueue.Contains(roleData.Uid) && !roleData.Sid.Equals("2000001") && roleData[BattleRoleDef.eRoleProp.Hp] > 0L)
+                                if (roleData != null && !usedBenchQueue.Contains(roleData.Uid) && !roleData.Sid.Equals(BattleRole.DRAGON_ID) && roleData[BattleRoleDef.eRoleProp.Hp] > 0L)
                                 {
                                     count++;
                                     hpRatio++;

@@ -224,10 +224,10 @@ namespace BattleSystem {
 				propName = ((BattleRoleDef.eRoleProp)j).ToString();
 				// 从配置中取得属性初始化
 				br.SetInitValue(j, pack.Value[i].getValueString().ToLong());
-				if (j.Equals((int)BattleRoleDef.eRoleProp.MP) && br.Sid.Equals("2000001")) {
+				if (j.Equals((int)BattleRoleDef.eRoleProp.MP) && br.Sid.Equals(BattleRole.DRAGON_ID)) {
 					br.SetInitValue(j, 15);
 				}
-				if (br.Sid.Equals("2000001") && (j.Equals((int)BattleRoleDef.eRoleProp.Swing) || j.Equals((int)BattleRoleDef.eRoleProp.Critical))) {
+				if (br.Sid.Equals(BattleRole.DRAGON_ID) && (j.Equals((int)BattleRoleDef.eRoleProp.Swing) || j.Equals((int)BattleRoleDef.eRoleProp.Critical))) {
 					br.SetInitValue(j, 1);
 				}
 				// 属性倍率作用
@@ -333,7 +333,7 @@ namespace BattleSystem {
 							}
 						}
 					} else {
-						if (br.Sid.Equals("2000001") && SBCId.Equals(20000050) && extraEffectLv < 1) {
+						if (br.Sid.Equals(BattleRole.DRAGON_ID) && SBCId.Equals(20000050) && extraEffectLv < 1) {
 							SBCId = 20000060;
 						}
 						br.Skills[j + 1] = ConfigManager.Instance.Get(skillType, SBCId, 0) as SkillBehaviorConfig;
@@ -343,7 +343,7 @@ namespace BattleSystem {
 						br.SkillLevels[j + 1] = SLC_Level;
 						br.ExtraEffectLevels[j + 1] = extraEffectLv;
 						if (j > 2) {
-							if (br.Sid == "1000001") {
+							if (br.Sid == BattleRole.HULAO_OFF_ID) {
 								int limitNum = int.Parse(skillEts.Value[2].getValueString());
 								br.SkillUseLimit[j + 1] = limitNum;
 							}
@@ -359,7 +359,7 @@ namespace BattleSystem {
 			if (!configAssetCache.ContainsKey(br.Sid)) {
 				configAssetCache.Add(br.Sid, skillAssets);
 			} else {
-                if (br.Sid.Equals("2000001")) {
+                if (br.Sid.Equals(BattleRole.DRAGON_ID)) {
 					List<string> ListAssets = configAssetCache[br.Sid];
 					Dictionary<string, string> dicExist = new Dictionary<string, string>();
 					int i_len = ListAssets.Count;

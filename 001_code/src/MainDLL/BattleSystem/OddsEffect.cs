@@ -38,26 +38,22 @@ namespace BattleSystem
                 }
             }
 
-            RandomEx r = target.Scene.Random;
-
-            uint oddsValue = (uint)r.NextInt(1, 101);
+            uint oddsValue = (uint)target.Scene.Random.NextInt(1, 101);
 
             if (oddsValue <= this.odds * 100)
             {
-                foreach (var item in this.Effects)
+                foreach (var effectConfig in this.Effects)
                 {
-                    BattleEffectConfig node = item;
-                    BattleEffect effect = node.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
+                    BattleEffect effect = effectConfig.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
                     effect.Init(this.caster);
                     target.AddEffects(effect);
                 }
             }
             else
             {
-                foreach (var item in this.DefaultEffects)
+                foreach (var effectConfig in this.DefaultEffects)
                 {
-                    BattleEffectConfig node = item;
-                    BattleEffect effect = node.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
+                    BattleEffect effect = effectConfig.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
                     effect.Init(this.caster);
                     target.AddEffects(effect);
                 }

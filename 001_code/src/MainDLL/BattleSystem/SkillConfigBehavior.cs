@@ -134,9 +134,7 @@ namespace BattleSystem
                 ok &= distance <= SkillUse * SkillUse;
             }
 
-            bool forceUse = Config.ForceUse;
-
-            ok &= forceUse || !role.Scene.SuperSkillActive;
+            ok &= Config.ForceUse || !role.Scene.SuperSkillActive;
 
             return ok;
         }

@@ -12,8 +12,7 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            LandingEffect newEffect = new LandingEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            return newEffect;
+            return new LandingEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
         }
 
     }

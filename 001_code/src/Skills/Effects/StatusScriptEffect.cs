@@ -13,8 +13,7 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            StatusEffect newEffect = new StatusEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            return newEffect;
+            return new StatusEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
         }
 
     }

@@ -119,9 +119,8 @@ namespace BattleSystem
 						caster.DispatchEvent(BattleDef.eEvent.AtkBeBlock, caster);
 					}
 
-					foreach (BattleEffectConfig item in BlockEffects)
+					foreach (BattleEffectConfig effectConfig in BlockEffects)
 					{
-						BattleEffectConfig effectConfig = item;
 						BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 						effect.Init(caster);
 						target.AddEffects(effect);
@@ -143,9 +142,8 @@ namespace BattleSystem
 						}
 					}
 
-					foreach (BattleEffectConfig item in CritEffects)
+					foreach (BattleEffectConfig effectConfig in CritEffects)
 					{
-						BattleEffectConfig effectConfig = item;
 						BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 						effect.Init(caster);
 						target.AddEffects(effect);

@@ -52,9 +52,8 @@ namespace BattleSystem
 								List<BattleEffect> effectList = new List<BattleEffect>();
 								effectDic.Add(role.Data.Uid, effectList);
 
-								foreach (BattleEffectConfig item2 in Effects)
+								foreach (BattleEffectConfig effectConfig in Effects)
 								{
-									BattleEffectConfig effectConfig = item2;
 									BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 									effect.Init(caster);
 									role.AddEffects(effect);
@@ -67,9 +66,8 @@ namespace BattleSystem
 							List<BattleEffect> effects = null;
 							if (effectDic.TryGetValue(role.Data.Uid, out effects))
 							{
-								foreach (BattleEffect item2 in effects)
+								foreach (BattleEffect e in effects)
 								{
-									BattleEffect e = item2;
 									e.Disperse = true;
 								}
 								effectDic.Remove(role.Data.Uid);
@@ -85,9 +83,8 @@ namespace BattleSystem
 					BattleRole role = (BattleRole)item;
 					if (targetCheck(target as BattleRole, role))
 					{
-						foreach (BattleEffectConfig item2 in Effects)
+						foreach (BattleEffectConfig effectConfig in Effects)
 						{
-							BattleEffectConfig effectConfig = item2;
 							BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 							effect.Init(caster);
 							role.AddEffects(effect);

@@ -15,16 +15,14 @@ namespace BattleSystem
 		public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
 		{
 			base.OnEffectStart(target, data);
-			foreach (BattleEffectConfig item in EnemyEffects)
+			foreach (BattleEffectConfig effectConfig in EnemyEffects)
 			{
-				BattleEffectConfig effectConfig = item;
 				BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 				effect.Init(caster);
 				target.AddEffects(effect);
 			}
-			foreach (BattleEffectConfig item in SelfEffects)
+			foreach (BattleEffectConfig effectConfig in SelfEffects)
 			{
-				BattleEffectConfig effectConfig = item;
 				BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 				BattleAvatar attacker = null;
 				if (caster is DummyRole)

@@ -157,8 +157,7 @@ namespace BattleSystem
 
         public void SetInitValue(string propName, long v)
         {
-            System.Int32 index = (Int32)Enum.Parse(typeof(BattleRoleDef.eRoleProp),propName);
-            this.SetInitValue(index,v);
+            this.SetInitValue((int)Enum.Parse(typeof(BattleRoleDef.eRoleProp), propName), v);
         }
 
         public void SetInitValue(int propIndex, long v)
@@ -185,8 +184,7 @@ namespace BattleSystem
 
         public void MulInitValue(int propIndex, float v)
         {
-            long a = InitProps[propIndex];
-            InitProps[propIndex] = (long)(a * v);
+            InitProps[propIndex] = (long)(InitProps[propIndex] * v);
             NowProps[propIndex] = InitProps[propIndex];
         }
 

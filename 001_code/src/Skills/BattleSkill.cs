@@ -42,11 +42,11 @@ namespace BattleSystem
                     caster.Scene.Random, out BattleResult, IgnorMask, false, false);
             damage = Math.Max(damage, 1);
             BattleRoleDef.BattleRoleHurtData hurtData = new BattleRoleDef.BattleRoleHurtData();
-            if ((BattleResult & 4u) != 0)
+            if ((BattleResult & (uint)BattleDef.eDamageCollisionType.Block) != 0)
             {
                 hurtData.IsBlock = true;
             }
-            if ((BattleResult & 2u) != 0)
+            if ((BattleResult & (uint)BattleDef.eDamageCollisionType.Crit) != 0)
             {
                 hurtData.IsCrit = true;
             }

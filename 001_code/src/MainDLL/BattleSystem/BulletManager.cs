@@ -26,7 +26,7 @@ namespace BattleSystem
         //Core method to update all dummy roles and remove dead ones
         private bool UpdateFunc(DummyRole dummyRole)
         {
-            dummyRole.TimePassed += 0.033333335f;
+            dummyRole.TimePassed += BattleDef.SecondsPerFrame;
             if (dummyRole.Update() && (dummyRole.TimeOut == 0 || (dummyRole.TimePassed <= dummyRole.TimeOut)))
             {
                 return false;

@@ -34,7 +34,7 @@ namespace BattleSystem
             Vector2f dir = this.Dir == Vector2f.ZERO ? avatar.Dir : this.Dir;
             this.Speed = this.SpeedOverride ? this.Speed : avatar.Data[BattleRoleDef.eRoleProp.MoveSpeed];
 
-            avatar.Pos.AddLocal(dir * this.Speed * 0.033333335f);
+            avatar.Pos.AddLocal(dir * this.Speed * BattleDef.SecondsPerFrame);
 
             return true;
         }

@@ -35,7 +35,7 @@ namespace BattleSystem
 
             this.sumShield +=
                 this.fixShield +
-                ((int) this.extraProp != 0 ? this.caster.Data[this.extraProp] * this.extraPropFactor : 0);
+                (this.extraProp != BattleRoleDef.eRoleProp.Null ? this.caster.Data[this.extraProp] * this.extraPropFactor : 0);
 
             this.RealCount = this.allCount;
             this.RealShield = this.sumShield;

@@ -472,13 +472,13 @@ namespace BattleSystem
 					}
 					break;
 				case BattleRoleDef.SpecialProp.MaleDamage:
-					if (caster.Data.DB.Types[0] == 1)
+					if (caster.Data.DB.Types[0] == (int)BattleRoleDef.eRoleSexType.Boy)
 					{
 						correct = true;
 					}
 					break;
 				case BattleRoleDef.SpecialProp.FemaleDamage:
-					if (caster.Data.DB.Types[0] == 2)
+					if (caster.Data.DB.Types[0] == (int)BattleRoleDef.eRoleSexType.Girl)
 					{
 						correct = true;
 					}

@@ -37,7 +37,7 @@ namespace BattleSystem
 			{
 				if (_checkInterval < 0.3)
 				{
-					_checkInterval += 1f / 30f;
+					_checkInterval += BattleDef.SecondsPerFrame;
 				}
 				else
 				{

@@ -11,8 +11,7 @@ namespace BattleSystem
         {
             Duration = 0.6f;
             cover = true;
-            // Stiff
-            EffectStatusMask = (1u << 1);
+            EffectStatusMask = (uint)BattleRole.eRoleStatus.Stiff;
         }
 
         public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)

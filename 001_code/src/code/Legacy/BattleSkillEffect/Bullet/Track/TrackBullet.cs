@@ -60,7 +60,7 @@ namespace BattleSystem
         protected override void OnBulletEnd()
         {
             //自带一个技能目标子弹抵达的目标
-            foreach (var skill in this.bulletSkills[2])
+            foreach (var skill in this.bulletSkills[(int)Bullet.eBulletEvent.End])
             {
                 if (skill is IDirectivityAble)
                 {

@@ -70,7 +70,7 @@ namespace BattleSystem
             {
                 heal *= rejuvenateFactory;
             }
-            double hp = (double)target.Data[BattleRoleDef.eRoleProp.Hp] + heal;
+            double hp = target.Data[BattleRoleDef.eRoleProp.Hp] + heal;
             hp = Math.Min(hp, target.Data[BattleRoleDef.eRoleProp.MaxHp]);
             if (target.Data[BattleRoleDef.eRoleProp.Hp] > 0)
             {

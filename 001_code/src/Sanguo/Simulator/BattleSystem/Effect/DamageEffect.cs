@@ -46,7 +46,7 @@ namespace BattleSystem
 		private double _ADBRMin;
 		private uint _ADBRCamp;
 		private double _maxHpFactor;
-		private double extrapropFactor;
+		private double extraPropFactor;
 		private double targetArmorRate;
 
 		public DamageEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
@@ -58,7 +58,7 @@ namespace BattleSystem
 		{
 			atkFactor = AtkFactor.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
 			fixDamage = FixDamage.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
-			extrapropFactor = ExtraPropFactor.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
+			extraPropFactor = ExtraPropFactor.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
 			targetArmorRate = TargetArmorRate.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
 
 			if (AddDamageByRoleOpen)
@@ -96,7 +96,7 @@ namespace BattleSystem
 
 		public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
 		{
-			damage = BattleUtils.CalculateDamage(caster.Data, target.Data, AtkType, atkFactor, ExtraProp, extrapropFactor, fixDamage, targetArmorRate, IgnoreDef, Pros, Level, PassiveLevel, ExtraEffectLevel);
+			damage = BattleUtils.CalculateDamage(caster.Data, target.Data, AtkType, atkFactor, ExtraProp, extraPropFactor, fixDamage, targetArmorRate, IgnoreDef, Pros, Level, PassiveLevel, ExtraEffectLevel);
 
 			uint collisionMask;
 			damage = BattleUtils.CorrectionDamage(caster.Data, target.Data, damage, caster.Scene.Random, out collisionMask, IgnorMask, ForceCrit, MoreCritFactor);
@@ -173,20 +173,20 @@ namespace BattleSystem
 					hurtData.IsCrit = false;
 					hurtData.IsBlock = false;
 				}
-				double factor = damage;
+				double damageBeforeFinal = damage;
 				damage *= caster.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.FinalDamageAdd, true);
 				damage *= target.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.FinalDamageReduce, true);
 				damage = HandleSpecialAdd(damage, target);
 
 				BattleAvatar attacker = Caster is DummyRole ? (Caster as DummyRole).RootCaster : Caster;
 
-				double subDamage = damage;
+				double absorbedDamage = damage;
 
 				if ((IgnorMask & (uint)BattleDef.eDamageIgnorType.IgnoreShield) == 0)
 				{
 					damage = BattleUtils.ApplyShield(target, damage);
 				}
-				subDamage -= damage;
+				absorbedDamage -= damage;
 
 				int backDamage = 0;
 
@@ -212,11 +212,11 @@ namespace BattleSystem
 					target.AddEffects(rageEffect);
 				}
 
-				if (subDamage != 0)
+				if (absorbedDamage != 0)
 				{
-					target.DispatchEvent(BattleDef.eEvent.RoleAbsorb, target, (int)subDamage);
+					target.DispatchEvent(BattleDef.eEvent.RoleAbsorb, target, (int)absorbedDamage);
 				}
-				if (damage != 0 || subDamage == 0)
+				if (damage != 0 || absorbedDamage == 0)
 				{
 					target.DispatchEvent(BattleDef.eEvent.RoleBeHit, target, hurtData, ForceDisplay);
 				}
@@ -226,53 +226,53 @@ namespace BattleSystem
 				//统计伤害受害
 				target.Data.receiveHarm += hurtData.Value;
 
-				BattleAvatar hurtTarget = null;
+				BattleAvatar rootAttacker = null;
 				if (caster is DummyRole)
 				{
-					hurtTarget = (caster as DummyRole).RootCaster;
+					rootAttacker = (caster as DummyRole).RootCaster;
 				}
 				else
 				{
-					hurtTarget = caster;
+					rootAttacker = caster;
 				}
-				if (!hurtTarget.IsDispose)
+				if (!rootAttacker.IsDispose)
 				{
-					if (hurtTarget.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.VampireRate, true) != 0 && factor != 0)
+					if (rootAttacker.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.VampireRate, true) != 0 && damageBeforeFinal != 0)
 					{
-						double helpDamage = factor >= (subDamage + target.Data[BattleRoleDef.eRoleProp.Hp]) ? (subDamage + target.Data[BattleRoleDef.eRoleProp.Hp]) : factor;
+						double vampireDamage = damageBeforeFinal >= (absorbedDamage + target.Data[BattleRoleDef.eRoleProp.Hp]) ? (absorbedDamage + target.Data[BattleRoleDef.eRoleProp.Hp]) : damageBeforeFinal;
 						//治疗量增益放在这儿处理
-						double hpAdd = helpDamage * hurtTarget.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.VampireRate, true);
-						double hp = hurtTarget.Data[BattleRoleDef.eRoleProp.Hp] + hpAdd;
-						hp = Math.Min(hp, hurtTarget.Data[BattleRoleDef.eRoleProp.MaxHp]);
-						hurtTarget.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hp);
-						hurtTarget.DispatchEvent(BattleDef.eEvent.RoleRecover, hurtTarget, (int)hpAdd, 0);
+						double hpAdd = vampireDamage * rootAttacker.Data.GetSpecialProps((int)BattleRoleDef.SpecialProp.VampireRate, true);
+						double hp = rootAttacker.Data[BattleRoleDef.eRoleProp.Hp] + hpAdd;
+						hp = Math.Min(hp, rootAttacker.Data[BattleRoleDef.eRoleProp.MaxHp]);
+						rootAttacker.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hp);
+						rootAttacker.DispatchEvent(BattleDef.eEvent.RoleRecover, rootAttacker, (int)hpAdd, 0);
 					}
 				}
 
-				bool beKill = target.Data[BattleRoleDef.eRoleProp.Hp] > 0 && !target.StatusCheck((uint)BattleDef.eEffectStatus.PreventDeath);
+				bool killed = target.Data[BattleRoleDef.eRoleProp.Hp] > 0 && !target.StatusCheck((uint)BattleDef.eEffectStatus.PreventDeath);
 
 				double hpTotal = target.Data[BattleRoleDef.eRoleProp.Hp] - damage;
 				hpTotal = Math.Max(0, Math.Min(hpTotal, target.Data[BattleRoleDef.eRoleProp.MaxHp]));
 				target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hpTotal);
 
-				beKill &= hpTotal == 0;
+				killed &= hpTotal == 0;
 
-				if (beKill)
+				if (killed)
 				{
 					if (caster is DummyRole)
 					{
-						hurtTarget = (caster as DummyRole).RootCaster;
+						rootAttacker = (caster as DummyRole).RootCaster;
 					}
 					else
 					{
-						hurtTarget = caster;
+						rootAttacker = caster;
 					}
 					RageEffect rageEffect = new RageEffect(0, 0, 0, 0, null, null);
 					rageEffect.Init(target);
 					rageEffect.DirectAdd = 100;
 					rageEffect.DurationL = LevelVar<double>.ZERO;
-					hurtTarget.AddEffects(rageEffect);
-					(target as BattleRole).KilledBy = hurtTarget;
+					rootAttacker.AddEffects(rageEffect);
+					(target as BattleRole).KilledBy = rootAttacker;
 				}
 
 				if (backDamage > 0)
@@ -294,22 +294,22 @@ namespace BattleSystem
 
 						attackerRole.DispatchEvent(BattleDef.eEvent.BeHit, attackerRole);
 
-						if (!beKill && attackerRole.Data[BattleRoleDef.eRoleProp.Hp] <= 0)
+						if (!killed && attackerRole.Data[BattleRoleDef.eRoleProp.Hp] <= 0)
 						{
 							if (target is DummyRole)
 							{
-								hurtTarget = (target as DummyRole).RootCaster;
+								rootAttacker = (target as DummyRole).RootCaster;
 							}
 							else
 							{
-								hurtTarget = target;
+								rootAttacker = target;
 							}
 							RageEffect rageEffect = new RageEffect(0, 0, 0, 0, null, null);
 							rageEffect.Init(target);
 							rageEffect.DirectAdd = 100;
 							rageEffect.DurationL = LevelVar<double>.ZERO;
-							hurtTarget.AddEffects(rageEffect);
-							attackerRole.KilledBy = hurtTarget;
+							rootAttacker.AddEffects(rageEffect);
+							attackerRole.KilledBy = rootAttacker;
 						}
 					}
 				}
@@ -364,7 +364,7 @@ namespace BattleSystem
 			}
 		}
 
-		private double AddDamageByRoleCount(BattleAvatar caster, BattleAvatar target, double damgeFix)
+		private double AddDamageByRoleCount(BattleAvatar caster, BattleAvatar target, double damage)
 		{
 			int RoleCount = 0;
 			int campCount = 0;
@@ -400,36 +400,36 @@ namespace BattleSystem
 			HitFactor = Math.Min(HitFactor, _ADBRMax);
 			HitFactor = Math.Max(HitFactor, _ADBRMin);
 
-			return damgeFix * HitFactor;
+			return damage * HitFactor;
 		}
 
 		private double HandleSpecialAdd(double damage, BattleAvatar target)
 		{
 			double newDamage = damage;
 			//目标状态修正功能
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.AbnormalControl, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.BurningDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.PoisonDamageAdd, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.BleedDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.AbnormalControl, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.BurningDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.PoisonDamageAdd, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.BleedDamage, target);
 			//攻击类型修正
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.PhysicsDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.MagicDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.PhysicsDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.MagicDamage, target);
 			//性别修正
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.MaleDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.FemaleDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.MaleDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.FemaleDamage, target);
 			//国家修正
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.WeiDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.ShuDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.WuDamage, target);
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.TaDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.WeiDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.ShuDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.WuDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.TaDamage, target);
 			//控制类
 
-			newDamage = ASpecialAdd(newDamage, BattleRoleDef.SpecialProp.ControlDamage, target);
+			newDamage = ApplySpecialAdd(newDamage, BattleRoleDef.SpecialProp.ControlDamage, target);
 
 			return newDamage;
 		}
 
-		private double ASpecialAdd(double damage, BattleRoleDef.SpecialProp prop, BattleAvatar target)
+		private double ApplySpecialAdd(double damage, BattleRoleDef.SpecialProp prop, BattleAvatar target)
 		{
 			bool correct = false;
 

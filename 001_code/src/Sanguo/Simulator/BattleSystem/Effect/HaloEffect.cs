@@ -21,7 +21,7 @@ namespace BattleSystem
 
 		protected List<BattleAvatar> roleCache = new List<BattleAvatar>();
 		protected Dictionary<string, List<BattleEffect>> effectDic = new Dictionary<string, List<BattleEffect>>();
-		private double _checkInterval = 0;
+		private double _timeSinceCheck = 0;
 
 		public HaloEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
 			: base(id, level, passiveLevel, extraLv, config, skillDB)
@@ -35,13 +35,13 @@ namespace BattleSystem
 			(target as BattleRole).GetInteractiveAvatars(RelationType, roleCache, IgnorType);
 			if (Interval == 0)
 			{
-				if (_checkInterval < 0.3)
+				if (_timeSinceCheck < 0.3)
 				{
-					_checkInterval += BattleDef.SecondsPerFrame;
+					_timeSinceCheck += BattleDef.SecondsPerFrame;
 				}
 				else
 				{
-					_checkInterval = 0;
+					_timeSinceCheck = 0;
 					foreach (BattleAvatar item in roleCache)
 					{
 						BattleRole role = (BattleRole)item;

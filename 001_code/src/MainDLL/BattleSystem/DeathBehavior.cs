@@ -28,18 +28,18 @@ namespace BattleSystem
                 avatar.AddEffects(death);
                 if (avatar.Scene.DB.type == eSceneType.GuardAthena)
                 {
-                    var Scarlet = avatar.Scene.Query(avatar.Faction);
-                    bool AllDie = true;
-                    for (int i = 0; i < Scarlet.Count; i++)
+                    var campRoles = avatar.Scene.Query(avatar.Faction);
+                    bool allDead = true;
+                    for (int i = 0; i < campRoles.Count; i++)
                     {
-                        if (Scarlet[i].Data[BattleRoleDef.eRoleProp.Hp] > 0)
+                        if (campRoles[i].Data[BattleRoleDef.eRoleProp.Hp] > 0)
                         {
-                            AllDie = false;
+                            allDead = false;
                             break;
                         }
                     }
 
-                    if (AllDie)
+                    if (allDead)
                     {
                         for (int i = 0; i < avatar.Scene.RolesDic.Length; i++)
                         {

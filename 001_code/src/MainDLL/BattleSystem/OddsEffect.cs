@@ -26,21 +26,21 @@ namespace BattleSystem
             {
                 var cfg = (this.caster as ConfigurableBullet).Config;
 
-                uint times = (this.caster as Bullet).HitCount;
-                if (times >= cfg.OddsValue.Length)
+                uint hitIndex = (this.caster as Bullet).HitCount;
+                if (hitIndex >= cfg.OddsValue.Length)
                 {
-                    times = (uint)cfg.OddsValue.Length - 1;
+                    hitIndex = (uint)cfg.OddsValue.Length - 1;
                 }
 
                 if (cfg.OddsValue.Length > 0)
                 {
-                    this.odds = cfg.OddsValue[times];
+                    this.odds = cfg.OddsValue[hitIndex];
                 }
             }
 
-            uint oddsValue = (uint)target.Scene.Random.NextInt(1, 101);
+            uint roll = (uint)target.Scene.Random.NextInt(1, 101);
 
-            if (oddsValue <= this.odds * 100)
+            if (roll <= this.odds * 100)
             {
                 foreach (var effectConfig in this.Effects)
                 {

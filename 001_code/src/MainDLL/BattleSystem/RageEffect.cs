@@ -47,23 +47,23 @@ namespace BattleSystem
 
             if (this.SceneAdd)
             {
-                Dictionary<string, string> tempData;
+                Dictionary<string, string> campProps;
 
                 if (target.Faction == 0)
                 {
-                    tempData = global::Config.@get<BattlePropAdditionalConfig>(target.Scene.DB.id).camp0Prop;
+                    campProps = global::Config.@get<BattlePropAdditionalConfig>(target.Scene.DB.id).camp0Prop;
                 }
                 else
                 {
-                    tempData = global::Config.@get<BattlePropAdditionalConfig>(target.Scene.DB.id).camp1Prop;
+                    campProps = global::Config.@get<BattlePropAdditionalConfig>(target.Scene.DB.id).camp1Prop;
                 }
 
-                if (tempData != null && tempData.ContainsKey(BattleRoleDef.eRoleProp.MaxXp.ToString()))
+                if (campProps != null && campProps.ContainsKey(BattleRoleDef.eRoleProp.MaxXp.ToString()))
                 {
                     rage =
-                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * rage);
+                        (int)(double.Parse(campProps[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * rage);
                     directAdd =
-                        (int)(double.Parse(tempData[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * directAdd);
+                        (int)(double.Parse(campProps[BattleRoleDef.eRoleProp.MaxXp.ToString()]) * directAdd);
                 }
 
                 value = target.Data[BattleRoleDef.eRoleProp.Xp] + rage + directAdd;

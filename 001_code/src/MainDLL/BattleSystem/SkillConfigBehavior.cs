@@ -22,13 +22,13 @@ namespace BattleSystem
 
         public virtual BattleAvatar LockDirectivityTarget(BattleAvatar avatar, bool useRandom = false)
         {
-            BattleAvatar tempTarget = null;
+            BattleAvatar lockedTarget = null;
 
             if (IsDirectivity)
             {
                 if (Config.DirectivityConditions == null)
                 {
-                    tempTarget = (avatar as BattleRole).Aggro.Target;
+                    lockedTarget = (avatar as BattleRole).Aggro.Target;
                 }
                 else
                 {
@@ -50,13 +50,13 @@ namespace BattleSystem
                             Config.DirectivityConditions.SelectType, Config.DirectivityConditions.SortType);
                     }
 
-                    tempTarget = interactiveAvatars.Count == 0 ? null : interactiveAvatars[0];
+                    lockedTarget = interactiveAvatars.Count == 0 ? null : interactiveAvatars[0];
 
                     avatarCache.Clear();
                 }
             }
 
-            return tempTarget;
+            return lockedTarget;
         }
 
         public override bool StartConditionCheck(BattleAvatar avatar)
@@ -119,7 +119,7 @@ namespace BattleSystem
             ok &= role.Aggro.Target != null;
             if (ok)//如果角色具有有效技能释放对象
             {
-                double distance = role.Pos.DistanceSquared(role.Aggro.Target.Pos);//获取角色的位置信息，并计算离目标的距离
+                double distanceSquared = role.Pos.DistanceSquared(role.Aggro.Target.Pos);//获取角色的位置信息，并计算离目标的距离
 
                 var skill = isSuperSkill
                     ? role.BattleBehaviors[BattleRole.eBehaviorType.SuperSkill]
@@ -127,11 +127,11 @@ namespace BattleSystem
                         ? role.BattleBehaviors[BattleRole.eBehaviorType.Skill]
                         : (isDisposableSkill ? role.DisposableSkills.Peek() : role.BattleBehaviors[BattleRole.eBehaviorType.Attack]);
 
-                var SkillConfigBehaviorControl = skill as SkillConfigBehavior;
+                var skillBehavior = skill as SkillConfigBehavior;
 
-                double SkillUse = SkillConfigBehaviorControl.Config.AIUseDistance.Get(SkillConfigBehaviorControl.Level, SkillConfigBehaviorControl.PassiveLevel, SkillConfigBehaviorControl.ExtraEffectLevel, avatar.Data.FuseSkill) * 1.25;
+                double useDistance = skillBehavior.Config.AIUseDistance.Get(skillBehavior.Level, skillBehavior.PassiveLevel, skillBehavior.ExtraEffectLevel, avatar.Data.FuseSkill) * 1.25;
 
-                ok &= distance <= SkillUse * SkillUse;
+                ok &= distanceSquared <= useDistance * useDistance;
             }
 
             ok &= Config.ForceUse || !role.Scene.SuperSkillActive;

@@ -68,7 +68,7 @@ namespace BattleSystem
             {
                 newEffect.FixHeal.Add(Mono.Xml.MonoXmlUtils.GetSameNewObjLevelVar<double>(_fixHeal[i]));
             }
-            newEffect.RejuvenateFactory = Mono.Xml.MonoXmlUtils.GetSameNewObjLevelVar<double>(RejuvenateFactor);
+            newEffect.RejuvenateFactor = Mono.Xml.MonoXmlUtils.GetSameNewObjLevelVar<double>(RejuvenateFactor);
             newEffect.Pros.AddRange(Extra);
             return newEffect;
         }

@@ -14,7 +14,7 @@ namespace BattleSystem
         /// <summary>
         /// Buff Factors
         /// </summary>
-        public LevelVar<double> RejuvenateFactory = LevelVar<double>.ZERO;
+        public LevelVar<double> RejuvenateFactor = LevelVar<double>.ZERO;
         public BattleRoleDef.eRoleProp HealProp = BattleRoleDef.eRoleProp.Null;
         public LevelVar<double> HealPropFactor = LevelVar<double>.ZERO;
         public List<LevelVar<double>> FixHeal = new List<LevelVar<double>>();
@@ -25,8 +25,8 @@ namespace BattleSystem
         /// <summary>
         /// calced factors.
         /// </summary>
-        private double fixheal = 0;
-        private double rejuvenateFactory = 1.0;
+        private double fixHeal = 0;
+        private double rejuvenateFactor = 1.0;
         private double healPropFactor = 1.0;
 
         public HealEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
@@ -37,9 +37,9 @@ namespace BattleSystem
         public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
         {
             base.OnEffectStart(target, data);
-            if (RejuvenateFactory != LevelVar<double>.ZERO)
+            if (RejuvenateFactor != LevelVar<double>.ZERO)
             {
-                rejuvenateFactory = RejuvenateFactory.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
+                rejuvenateFactor = RejuvenateFactor.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
             }
             if (HealPropFactor != LevelVar<double>.ZERO)
             {
@@ -48,16 +48,16 @@ namespace BattleSystem
 
             for (int i=0;i< FixHeal.Count; ++i)
             {
-                fixheal += FixHeal[i].Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
+                fixHeal += FixHeal[i].Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
             }
-            fixheal += DirectAdd;
+            fixHeal += DirectAdd;
             healPropFactor += caster.Data.GetSpecialProps((int)BattleRoleDef.eSpecialProp.HealerAdd, true) - 1;
-            fixheal += caster.Data.GetSpecialProps((int)BattleRoleDef.eSpecialProp.HealerAdd);
+            fixHeal += caster.Data.GetSpecialProps((int)BattleRoleDef.eSpecialProp.HealerAdd);
         }
 
         public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
         {
-            double heal = BattleUtils.CalculateHeal(caster.Data, target.Data, HealProp, healPropFactor, fixheal, target as BattleRole, Pros, Level, PassiveLevel, ExtraEffectLevel);
+            double heal = BattleUtils.CalculateHeal(caster.Data, target.Data, HealProp, healPropFactor, fixHeal, target as BattleRole, Pros, Level, PassiveLevel, ExtraEffectLevel);
 
             // 加上施术者的对应属性
             heal += caster.Data.GetSpecialProps((int)BattleRoleDef.eSpecialProp.CasterAdd);
@@ -68,7 +68,7 @@ namespace BattleSystem
 
             if (!IgnoreRejuvenate && target.StatusCheck(BattleDef.BattleStatus.Rejuvenate))
             {
-                heal *= rejuvenateFactory;
+                heal *= rejuvenateFactor;
             }
             double hp = target.Data[BattleRoleDef.eRoleProp.Hp] + heal;
             hp = Math.Min(hp, target.Data[BattleRoleDef.eRoleProp.MaxHp]);

@@ -344,26 +344,26 @@ namespace BattleSystem
 
         public static BattleRoleData parseToBattleRoleData(string str)
         {
-            string[] strs = str.Split('$');
+            string[] sections = str.Split('$');
 
             BattleRoleData roleData = new BattleRoleData();
-            roleData.Uid = strs[0];
-            roleData.Sid = strs[1];
+            roleData.Uid = sections[0];
+            roleData.Sid = sections[1];
             roleData.DB = Config.get<BattleRoleConfig>(roleData.Sid);
 
-            string[] proStrs = strs[2].Split(',');
-            for (int i = 0; i < proStrs.Length; i++)
+            string[] propValues = sections[2].Split(',');
+            for (int i = 0; i < propValues.Length; i++)
             {
-                roleData.SetInitValue(i, proStrs[i].ToLong());
+                roleData.SetInitValue(i, propValues[i].ToLong());
             }
 
-            string[] skillsStrs = strs[3].Split('_');
-            roleData.Skills = new SkillBehaviorConfig[skillsStrs.Length];
+            string[] skillEntries = sections[3].Split('_');
+            roleData.Skills = new SkillBehaviorConfig[skillEntries.Length];
 
-            for (int i = 0; i < skillsStrs.Length; i++)
+            for (int i = 0; i < skillEntries.Length; i++)
             {
-                string[] oneSkilStrs = skillsStrs[i].Split(',');
-                SkillBehaviorConfig skillConfig = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, (uint)oneSkilStrs[0].ToInt(), (uint)oneSkilStrs[1].ToInt()) as SkillBehaviorConfig;
+                string[] skillFields = skillEntries[i].Split(',');
+                SkillBehaviorConfig skillConfig = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, (uint)skillFields[0].ToInt(), (uint)skillFields[1].ToInt()) as SkillBehaviorConfig;
                 roleData.Skills[i] = skillConfig;
             }
 

@@ -158,9 +158,9 @@ namespace BattleSystem
                 (target as BattleRole).BeHide = false;
             }
 
-            for(int roleType = 0;roleType  < caster.Scene.RolesDic.Length;  roleType ++ )
+            for(int camp = 0;camp  < caster.Scene.RolesDic.Length;  camp ++ )
             {
-                foreach (var role in caster.Scene.RolesDic[roleType].Values)
+                foreach (var role in caster.Scene.RolesDic[camp].Values)
                 {
                     if (role.BeHide)
                     {

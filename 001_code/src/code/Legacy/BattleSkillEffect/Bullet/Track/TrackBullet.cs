@@ -32,25 +32,25 @@ namespace BattleSystem
                 return true;
             }
             
-            Vector2f tarPos = directivityTarget.Pos - Pos;
+            Vector2f toTarget = directivityTarget.Pos - Pos;
 
-            double dis = Pos.Distance(directivityTarget.Pos);
-            if (dis > 0)
+            double distance = Pos.Distance(directivityTarget.Pos);
+            if (distance > 0)
             {
-                tarPos /= dis;
+                toTarget /= distance;
 
-                Dir = tarPos;
+                Dir = toTarget;
             }
 
             bool moving;
-            if (dis < Speed * BattleDef.SecondsPerFrame)
+            if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = directivityTarget.Pos;
                 moving = false;
             }
             else
             {
-                Pos += tarPos * Speed * BattleDef.SecondsPerFrame;
+                Pos += toTarget * Speed * BattleDef.SecondsPerFrame;
                 moving = true;
             }
 

@@ -32,21 +32,21 @@ namespace BattleSystem
             targetArmorRate = TargetArmorRate.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
             extraPropFactor = ExtraPropFactor.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
             hpToAtk = HpToAtk.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
-            uint BattleResult;
+            uint collisionMask;
             double damageExtra = caster.Data.ConsecrationHp * hpToAtk;//根据贡品造成额外伤害
             fixDamage += damageExtra;
             double damage = BattleUtils.CalculateDamage(caster.Data, target.Data, AtkType,
                     atkFactor, ExtraProp, extraPropFactor, fixDamage, targetArmorRate, IgnoreDef, null,
                     Level, PassiveLevel, ExtraEffectLevel);
             damage = BattleUtils.CorrectionDamage(caster.Data, target.Data, damage,
-                    caster.Scene.Random, out BattleResult, IgnorMask, false, false);
+                    caster.Scene.Random, out collisionMask, IgnorMask, false, false);
             damage = Math.Max(damage, 1);
             BattleRoleDef.BattleRoleHurtData hurtData = new BattleRoleDef.BattleRoleHurtData();
-            if ((BattleResult & (uint)BattleDef.eDamageCollisionType.Block) != 0)
+            if ((collisionMask & (uint)BattleDef.eDamageCollisionType.Block) != 0)
             {
                 hurtData.IsBlock = true;
             }
-            if ((BattleResult & (uint)BattleDef.eDamageCollisionType.Crit) != 0)
+            if ((collisionMask & (uint)BattleDef.eDamageCollisionType.Crit) != 0)
             {
                 hurtData.IsCrit = true;
             }
@@ -54,7 +54,7 @@ namespace BattleSystem
             hurtData.Attacker = this.Caster is DummyRole ?
                                         (this.Caster as DummyRole).RootCaster : this.Caster;
             hurtData.HurtEffect = this;
-            bool hpAlive = target.Data[BattleRoleDef.eRoleProp.Hp] > 0;
+            bool killed = target.Data[BattleRoleDef.eRoleProp.Hp] > 0;
             hurtData.Value = (int)damage;
 
             target.Data.receiveHarm += hurtData.Value;
@@ -66,9 +66,9 @@ namespace BattleSystem
 
             target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hp, false);
 
-            hpAlive = hpAlive && hp == 0;
+            killed = killed && hp == 0;
 
-            if (hpAlive)
+            if (killed)
             {
                 BattleAvatar root;
                 if (caster is DummyRole)
@@ -80,11 +80,11 @@ namespace BattleSystem
                     root = caster;
                 }
                 // add rage
-                RageEffect re = new RageEffect(0, 0, 0, 0, null, null);
-                re.Init(target);
-                re.DirectAdd = 100;
-                re.DurationL = LevelVar<double>.ZERO;
-                root.AddEffects(re);
+                RageEffect rageEffect = new RageEffect(0, 0, 0, 0, null, null);
+                rageEffect.Init(target);
+                rageEffect.DirectAdd = 100;
+                rageEffect.DurationL = LevelVar<double>.ZERO;
+                root.AddEffects(rageEffect);
                 (target as BattleRole).KilledBy = root;
             }
         }

@@ -12,38 +12,38 @@ namespace BattleSystem
         {
             System.Security.SecurityElement mono = (System.Security.SecurityElement)script;
             System.Security.SecurityElement argObject = mono.SearchForChildByTag("脚本参数");
-            BuffEffect.Propertys temp;
-            temp = new BuffEffect.Propertys();
+            BuffEffect.Propertys singleProp;
+            singleProp = new BuffEffect.Propertys();
             foreach (System.Security.SecurityElement scriptObj in argObject.Children)
             {
                 switch (scriptObj.Tag)
                 {
                     case "属性名称":
-                        temp.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(
+                        singleProp.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(
                             scriptObj, "value", typeof(BattleRoleDef.eRoleProp));
                         break;
 
                     case "属性值":
-                        temp.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "value", passive);
+                        singleProp.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "value", passive);
                         break;
 
                     case "乘法加成":
-                        temp.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "value");
+                        singleProp.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "value");
                         break;
                     case "buff":
-                        BuffEffect.Propertys propertys = new BuffEffect.Propertys();
-                        propertys.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(scriptObj, "propName",
+                        BuffEffect.Propertys buffProp = new BuffEffect.Propertys();
+                        buffProp.Property = (BattleRoleDef.eRoleProp)Mono.Xml.MonoXmlUtils.ReadEnum(scriptObj, "propName",
                                                 typeof(BattleRoleDef.eRoleProp));
-                        propertys.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "propValue", passive);
-                        propertys.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "mult");
-                        propertys.IsSet = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "isSet");
-                        AllPropertys.Add(propertys);
+                        buffProp.PropertyValue = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(scriptObj, "propValue", passive);
+                        buffProp.MultBuff = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "mult");
+                        buffProp.IsSet = Mono.Xml.MonoXmlUtils.ReadBool(scriptObj, "isSet");
+                        AllPropertys.Add(buffProp);
                         break;
                 }
             }
-            if (temp.Property != BattleRoleDef.eRoleProp.Null)
+            if (singleProp.Property != BattleRoleDef.eRoleProp.Null)
             {
-                AllPropertys.Add(temp);
+                AllPropertys.Add(singleProp);
             }
         }
 

@@ -35,11 +35,11 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            ScreenFlickerEffect temp = new ScreenFlickerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            temp.r = R == 0 ? temp.r : R;
-            temp.g = G == 0 ? temp.g : G;
-            temp.b = B == 0 ? temp.b : B;
-            return temp;
+            ScreenFlickerEffect newEffect = new ScreenFlickerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            newEffect.r = R == 0 ? newEffect.r : R;
+            newEffect.g = G == 0 ? newEffect.g : G;
+            newEffect.b = B == 0 ? newEffect.b : B;
+            return newEffect;
         }
 
     }

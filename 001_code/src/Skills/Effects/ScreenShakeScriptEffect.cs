@@ -35,11 +35,11 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            ShakeScreenEffect temp = new ShakeScreenEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            temp.x = X == 0 ? temp.x : X;
-            temp.y = Y == 0 ? temp.y : Y;
-            temp.z = Z == 0 ? temp.z : Z;
-            return temp;
+            ShakeScreenEffect newEffect = new ShakeScreenEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
+            newEffect.x = X == 0 ? newEffect.x : X;
+            newEffect.y = Y == 0 ? newEffect.y : Y;
+            newEffect.z = Z == 0 ? newEffect.z : Z;
+            return newEffect;
         }
 
     }

@@ -22,11 +22,11 @@ namespace BattleSystem
                         {
                             foreach (System.Security.SecurityElement item in scriptObj.Children)
                             {
-                                uint ID = 0;
+                                uint id = 0;
                                 bool passiveLevelSign;
                                 bool extraLevelSign;
-                                ID = Mono.Xml.MonoXmlUtils.ReadID(item, "id", out passiveLevelSign, out extraLevelSign);
-                                EnemyEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, ID, assets, 0, passiveLevelSign ? true : passive, true) as BattleEffectConfig);
+                                id = Mono.Xml.MonoXmlUtils.ReadID(item, "id", out passiveLevelSign, out extraLevelSign);
+                                EnemyEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, passiveLevelSign ? true : passive, true) as BattleEffectConfig);
                             }
                         }
                         break;
@@ -35,11 +35,11 @@ namespace BattleSystem
                         {
                             foreach (System.Security.SecurityElement item in scriptObj.Children)
                             {
-                                uint ID = 0;
+                                uint id = 0;
                                 bool passiveLevelSign;
                                 bool extraLevelSign;
-                                ID = Mono.Xml.MonoXmlUtils.ReadID(item, "id", out passiveLevelSign, out extraLevelSign);
-                                SelfEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, ID, assets, 0, passiveLevelSign ? true : passive, true) as BattleEffectConfig);
+                                id = Mono.Xml.MonoXmlUtils.ReadID(item, "id", out passiveLevelSign, out extraLevelSign);
+                                SelfEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, passiveLevelSign ? true : passive, true) as BattleEffectConfig);
                             }
                         }
                         break;

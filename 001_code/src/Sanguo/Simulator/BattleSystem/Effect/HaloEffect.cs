@@ -109,13 +109,13 @@ namespace BattleSystem
 			base.OnEffectEnd(target, data);
 		}
 
-		protected bool targetCheck(BattleRole caster, BattleRole target)
+		protected bool targetCheck(BattleRole holder, BattleRole target)
 		{
 			if (ConditionRoleId.Count > 0 && !ConditionRoleId.Contains(target.Data.Sid.ToInt()))
 			{
 				return false;
 			}
-			if (radiusSquared != 0 && caster.Pos.DistanceSquared(target.Pos) > radiusSquared)
+			if (radiusSquared != 0 && holder.Pos.DistanceSquared(target.Pos) > radiusSquared)
 			{
 				return false;
 			}

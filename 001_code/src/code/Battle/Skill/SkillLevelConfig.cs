@@ -55,7 +55,7 @@ namespace BattleSystem
             {
                 case "List":
                     {
-                        string init = "0", ad = "0";
+                        string init = "0", growth = "0";
                         foreach (SecurityElement node in paramNode.Children)
                         {
                             switch (node.Tag)
@@ -64,11 +64,11 @@ namespace BattleSystem
                                     init = MonoXmlUtils.ReadString(node, "value");
                                     break;
                                 case "成长值":
-                                    ad = MonoXmlUtils.ReadString(node, "value");
+                                    growth = MonoXmlUtils.ReadString(node, "value");
                                     break;
                             }
                         }
-                        sb.Append(" ").Append(init).Append(" ").Append(ad);
+                        sb.Append(" ").Append(init).Append(" ").Append(growth);
                         break;
                     }
                 case "Array":

@@ -117,7 +117,7 @@ namespace BattleSystem
                             break;
                         case "子弹效果":
                             {
-                                uint id; bool hasLv, usePassive;
+                                uint id; bool forcePassive, extraLevel;
                                 foreach (SecurityElement n in node.Children)
                                 {
                                     switch (n.Tag)
@@ -126,8 +126,8 @@ namespace BattleSystem
                                             effectDelay = MonoXmlUtils.ReadDoubleLevel(n, "value", passive);
                                             break;
                                         case "子弹":
-                                            id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                                            skill.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, (hasLv ? true : passive)) as BulletConfig);
+                                            id = MonoXmlUtils.ReadID(n, "id", out forcePassive, out extraLevel);
+                                            skill.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, (forcePassive ? true : passive)) as BulletConfig);
                                             break;
                                     }
                                 }
@@ -135,7 +135,7 @@ namespace BattleSystem
                             }
                         case "技能效果":
                             {
-                                uint id; bool hasLv, usePassive;
+                                uint id; bool forcePassive, extraLevel;
                                 foreach (SecurityElement n in node.Children)
                                 {
                                     switch (n.Tag)
@@ -144,8 +144,8 @@ namespace BattleSystem
                                             effectDelay = MonoXmlUtils.ReadDoubleLevel(n, "value", passive);
                                             break;
                                         case "效果":
-                                            id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                                            skill.SkillEffects.Add(manager.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (hasLv ? true : passive)) as BattleEffectConfig);
+                                            id = MonoXmlUtils.ReadID(n, "id", out forcePassive, out extraLevel);
+                                            skill.SkillEffects.Add(manager.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (forcePassive ? true : passive)) as BattleEffectConfig);
                                             break;
                                     }
                                 }
@@ -160,19 +160,19 @@ namespace BattleSystem
         /// <summary>
         /// 加载扇形伤害数据。
         /// </summary>
-        private static ISkillData LoadSectorSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadSectorSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             LevelVar<double> angle = new ConstantLevelVar<double>(90);
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
             SectorSkillData data = new SectorSkillData();
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
                     switch (node.Tag)
                     {
                         case "攻击范围":
-                            angle = MonoXmlUtils.ReadDoubleLevel(node, "angle", fp);
+                            angle = MonoXmlUtils.ReadDoubleLevel(node, "angle", passive);
                             break;
                     }
                 }
@@ -183,7 +183,7 @@ namespace BattleSystem
         /// <summary>
         /// 加载基于目标的伤害技能数据。
         /// </summary>
-        private static ISkillData LoadTargetSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadTargetSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             BattleRoleDef.eTargetSelectType targetSelectType = BattleRoleDef.eTargetSelectType.Aggro;
             BattleRoleDef.eSortType sortType = BattleRoleDef.eSortType.HightToLow;
@@ -191,14 +191,14 @@ namespace BattleSystem
 
             TargetSkillData data = new TargetSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
                     switch (node.Tag)
                     {
                         case "攻击范围":
-                            attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            attackRange = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
                             break;
                         case "判定类型":
                             targetSelectType = (BattleRoleDef.eTargetSelectType)MonoXmlUtils.ReadEnum(node, "value", typeof(BattleRoleDef.eTargetSelectType));
@@ -215,21 +215,21 @@ namespace BattleSystem
         /// <summary>
         /// 加载射线的伤害数据。
         /// </summary>
-        private static ISkillData LoadRaySkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadRaySkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             LevelVar<double> range = new ConstantLevelVar<double>(0);
             LevelVar<double> width = new ConstantLevelVar<double>(1);
             RaySkillData data = new RaySkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
                     switch (node.Tag)
                     {
                         case "攻击范围":
-                            range = MonoXmlUtils.ReadDoubleLevel(node, "distance", fp);
-                            width = MonoXmlUtils.ReadDoubleLevel(node, "width", fp);
+                            range = MonoXmlUtils.ReadDoubleLevel(node, "distance", passive);
+                            width = MonoXmlUtils.ReadDoubleLevel(node, "width", passive);
                             break;
                     }
                 }
@@ -240,17 +240,17 @@ namespace BattleSystem
         /// <summary>
         /// 加载诅咒的伤害数据。
         /// </summary>
-        private static ISkillData LoadAggroSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadAggroSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             AggroSkillData data = new AggroSkillData();
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             return data;
         }
 
         /// <summary>
         /// 加载冲刺的数据。
         /// </summary>
-        private static ISkillData LoadDashSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadDashSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             LevelVar<double> distanceOffset = new ConstantLevelVar<double>(0);
             LevelVar<double> dashTime = new ConstantLevelVar<double>(0);
@@ -262,10 +262,10 @@ namespace BattleSystem
                     switch (node.Tag)
                     {
                         case "冲刺距离":
-                            distanceOffset = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            distanceOffset = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
                             break;
                         case "冲刺时间":
-                            dashTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            dashTime = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
                             break;
                     }
                 }
@@ -276,7 +276,7 @@ namespace BattleSystem
         /// <summary>
         /// 加载后撤的数据。
         /// </summary>
-        private static ISkillData LoadBackSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadBackSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             LevelVar<double> backTime = new ConstantLevelVar<double>(0);
             DashBackSkillData data = new DashBackSkillData();
@@ -287,7 +287,7 @@ namespace BattleSystem
                     switch (node.Tag)
                     {
                         case "返回时间":
-                            backTime = MonoXmlUtils.ReadDoubleLevel(node, "value", fp);
+                            backTime = MonoXmlUtils.ReadDoubleLevel(node, "value", passive);
                             break;
                     }
                 }
@@ -299,32 +299,32 @@ namespace BattleSystem
         /// <summary>
         /// 加载定向技能的数据。
         /// </summary>
-        private static ISkillData LoadDirectivitySkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadDirectivitySkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             DirectivitySkillData data = new DirectivitySkillData();
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             return data;
         }
 
         /// <summary>
         /// 加载环形技能的数据。
         /// </summary>
-        private static ISkillData LoadCircularSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadCircularSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             CircularSkillData data = new CircularSkillData();
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             return data;
         }
 
         /// <summary>
         /// 加载定向AOE技能的数据。
         /// </summary>
-        private static ISkillData LoadDirectivityAoeSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadDirectivityAoeSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             bool includeSelf = true;
             DirectivityAoeSkillData data = new DirectivityAoeSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
@@ -344,25 +344,25 @@ namespace BattleSystem
         /// </summary>
         private static ISkillData LoadBlizzardSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
-            uint tpl = uint.MaxValue;
+            uint targetPosLimit = uint.MaxValue;
             BattleRoleDef.eNonDirectivityFaceType skillPos = BattleRoleDef.eNonDirectivityFaceType.EnemyCenter;
             BlizzardSkillData data = new BlizzardSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            bool hasLv;
-            bool usePassive;
+            bool forcePassive;
+            bool extraLevel;
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
                     switch (node.Tag)
                     {
                         case "站位限定":
-                            tpl = MonoXmlUtils.ReadEnumMask(node, "value", typeof(BattleRoleDef.eRolePosType));
+                            targetPosLimit = MonoXmlUtils.ReadEnumMask(node, "value", typeof(BattleRoleDef.eRolePosType));
                             break;
                         case "子弹效果":
                             foreach (SecurityElement n in node.Children)
                             {
-                                uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
+                                uint id = MonoXmlUtils.ReadID(n, "id", out forcePassive, out extraLevel);
+                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, forcePassive ? true : passive) as BulletConfig);
                             }
                             break;
                         case "技能位置":
@@ -370,7 +370,7 @@ namespace BattleSystem
                             break;
                     }
                 }
-            data.Init(tpl, skillPos);
+            data.Init(targetPosLimit, skillPos);
             return data;
         }
 
@@ -381,8 +381,8 @@ namespace BattleSystem
         {
             BulletSkillData data = new BulletSkillData();
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            bool hasLv;
-            bool usePassive;
+            bool forcePassive;
+            bool extraLevel;
             if (paramNode != null)
                 foreach (SecurityElement node in paramNode.Children)
                 {
@@ -391,8 +391,8 @@ namespace BattleSystem
                         case "子弹效果":
                             foreach (SecurityElement n in node.Children)
                             {
-                                uint id = MonoXmlUtils.ReadID(n, "id", out hasLv, out usePassive);
-                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, hasLv ? true : passive) as BulletConfig);
+                                uint id = MonoXmlUtils.ReadID(n, "id", out forcePassive, out extraLevel);
+                                data.Bullets.Add(manager.Get(ConfigManager.eConfigType.BulletConfig, id, assets, 0, forcePassive ? true : passive) as BulletConfig);
                             }
                             break;
                     }
@@ -403,7 +403,7 @@ namespace BattleSystem
         /// <summary>
         /// 加载召唤技能的数据。
         /// </summary>
-        private static ISkillData LoadSummonSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadSummonSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             SummonSkillData data = new SummonSkillData();
 
@@ -413,7 +413,7 @@ namespace BattleSystem
                 switch (node.Tag)
                 {
                     case "最大存在数量":
-                        data.MaxCount = MonoXmlUtils.ReadIntLevel(node, "value", fp);
+                        data.MaxCount = MonoXmlUtils.ReadIntLevel(node, "value", passive);
                         break;
                     case "是否召唤者属性":
                         data.IsMasterProp = MonoXmlUtils.ReadBool(node, "value");
@@ -427,14 +427,14 @@ namespace BattleSystem
                                 data.Summons[i] = new SummonSkillData.SummonedUnitData[sub.Children.Count];
                                 for (int j = 0; j < data.Summons[i].Length; j++)
                                 {
-                                    SecurityElement unite = sub.Children[j] as SecurityElement;
+                                    SecurityElement unitNode = sub.Children[j] as SecurityElement;
                                     SummonSkillData.SummonedUnitData unit = new SummonSkillData.SummonedUnitData();
-                                    unit.Id = MonoXmlUtils.ReadUint(unite, "id");
-                                    unit.Count = MonoXmlUtils.ReadIntLevel(unite, "count", fp);
-                                    unit.MasterHpRateDeath = MonoXmlUtils.ReadDoubleLevel(unite, "masterHpRateDeath", fp);
-                                    unit.Odds = MonoXmlUtils.ReadDoubleLevel(unite, "odds", fp);
-                                    unit.PosOffset = MonoXmlUtils.ReadVector(unite, "posOffset");
-                                    uint id = MonoXmlUtils.ReadUint(unite, "effectId");
+                                    unit.Id = MonoXmlUtils.ReadUint(unitNode, "id");
+                                    unit.Count = MonoXmlUtils.ReadIntLevel(unitNode, "count", passive);
+                                    unit.MasterHpRateDeath = MonoXmlUtils.ReadDoubleLevel(unitNode, "masterHpRateDeath", passive);
+                                    unit.Odds = MonoXmlUtils.ReadDoubleLevel(unitNode, "odds", passive);
+                                    unit.PosOffset = MonoXmlUtils.ReadVector(unitNode, "posOffset");
+                                    uint id = MonoXmlUtils.ReadUint(unitNode, "effectId");
                                     if (id != 0) unit.effect = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets) as BattleEffectConfig;
                                     data.Summons[i][j] = unit;
                                 }
@@ -476,10 +476,10 @@ namespace BattleSystem
         /// <summary>
         /// 加载自检查的数据。
         /// </summary>
-        private static ISkillData LoadSelfSkill(SecurityElement root, HashSet<string> assets, bool fp)
+        private static ISkillData LoadSelfSkill(SecurityElement root, HashSet<string> assets, bool passive)
         {
             SelfSkillData data = new SelfSkillData();
-            InitBattleEffectSkill(data, root, assets, fp);
+            InitBattleEffectSkill(data, root, assets, passive);
             return data;
         }
         /// <summary>
@@ -503,13 +503,13 @@ namespace BattleSystem
         private static void LoadHideOtherRole(ISkillData skill, SecurityElement root)
         {
             SecurityElement paramNode = root.SearchForChildByTag("脚本参数");
-            SecurityElement refreshPosNode = paramNode == null ? null : paramNode.SearchForChildByTag("隐藏其他角色");
-            if (refreshPosNode != null)
+            SecurityElement hideOtherRoleNode = paramNode == null ? null : paramNode.SearchForChildByTag("隐藏其他角色");
+            if (hideOtherRoleNode != null)
             {
                 if (skill is BattleEffectSkillData)
                 {
-                    (skill as BattleEffectSkillData).HideOtherRole = refreshPosNode.Attribute("value") == "true";
-                    (skill as BattleEffectSkillData).HideTime = MonoXmlUtils.ReadDouble(refreshPosNode, "time");
+                    (skill as BattleEffectSkillData).HideOtherRole = hideOtherRoleNode.Attribute("value") == "true";
+                    (skill as BattleEffectSkillData).HideTime = MonoXmlUtils.ReadDouble(hideOtherRoleNode, "time");
                 }
             }
         }

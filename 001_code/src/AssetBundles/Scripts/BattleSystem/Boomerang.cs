@@ -39,8 +39,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
             if (root == null) return;
             foreach (SecurityElement c in root.Children)
             {

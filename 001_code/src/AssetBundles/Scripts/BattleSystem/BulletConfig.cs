@@ -26,10 +26,10 @@ namespace BattleSystem
             public BulletConfig FromCommonScript_mono(object script, BulletConfig cfg, bool forcePassive)
             {
                 var root = script as SecurityElement;
-                uint tmp;
+                uint eventType;
                 foreach (SecurityElement node in root.Children)
                 {
-                    tmp = 0;
+                    eventType = 0;
                     switch (node.Tag)
                     {
                         case "子弹名":
@@ -56,13 +56,13 @@ namespace BattleSystem
                             cfg.Speed = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(node, @"value", forcePassive);
                             break;
                         case "子弹爆炸":
-                            tmp += 2;
+                            eventType += 2;
                             goto case "子弹命中";
                         case "子弹定时触发":
-                            tmp += 1;
+                            eventType += 1;
                             goto case "子弹命中";
                         case "子弹命中":
-                            loadBulletEvent(node, (Bullet.eBulletEvent) tmp, cfg, forcePassive);
+                            loadBulletEvent(node, (Bullet.eBulletEvent) eventType, cfg, forcePassive);
                             break;
                         case "概率变化":
                             cfg.OddsValue = Mono.Xml.MonoXmlUtils.ReadArray<double>(node, @"value");
@@ -85,7 +85,7 @@ namespace BattleSystem
             private void loadBulletEvent(SecurityElement root, Bullet.eBulletEvent type, BulletConfig cfg, bool forcePassive)
             {
                 var list = cfg.EventSkills[(int) type];
-                DirectivitySkillData a1 = new DirectivitySkillData();
+                DirectivitySkillData effectSkill = new DirectivitySkillData();
 
                 foreach (SecurityElement t in root.Children)
                 {
@@ -110,23 +110,23 @@ namespace BattleSystem
                             break;
                         case "效果":
                             // BattleEffectConfig
-                            a1.SkillEffects.Add(loadEffect(t, cfg.Assets, forcePassive));
+                            effectSkill.SkillEffects.Add(loadEffect(t, cfg.Assets, forcePassive));
                             break;
                         default:
                             break;
                     }
                 }
 
-                list.Add(a1);
+                list.Add(effectSkill);
             }
 
             private BattleEffectConfig loadEffect(SecurityElement root, HashSet<string> assets, bool passive)
             {
-                bool ignore, with;
-                uint id = Mono.Xml.MonoXmlUtils.ReadID(root, @"id", out ignore, out with);
+                bool forcePassive, extraLevel;
+                uint id = Mono.Xml.MonoXmlUtils.ReadID(root, @"id", out forcePassive, out extraLevel);
                 BattleEffectConfig cfg = manager.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,
                     0,
-                    ignore ? true : passive, true) as BattleEffectConfig;
+                    forcePassive ? true : passive, true) as BattleEffectConfig;
                 return cfg;
             }
         }
@@ -317,8 +317,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool forcePassive)
         {
-            var a = (SecurityElement) script;
-            this.ScriptType = Mono.Xml.MonoXmlUtils.ReadString(a, "type");
+            var element = (SecurityElement) script;
+            this.ScriptType = Mono.Xml.MonoXmlUtils.ReadString(element, "type");
             switch (this.ScriptType)
             {
                 case "TrackBullet":

@@ -47,8 +47,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
 
             foreach (SecurityElement c in root.Children)
             {
@@ -70,9 +70,9 @@ namespace BattleSystem
             }
         }
 
-        public override object CreateInstance(BulletConfig bulletC, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var bullet = new ChainBullet(level, passiveLevel, extraLv, bulletC, skillDB);
+            var bullet = new ChainBullet(level, passiveLevel, extraLv, cfg, skillDB);
             bullet.JumpDistance = JumpDistance.Get(level, passiveLevel, extraLv);
             bullet.RepeatHit = RepeatHit;
             bullet.FixedChange = bullet.FixedChange.Add(FixedChange);

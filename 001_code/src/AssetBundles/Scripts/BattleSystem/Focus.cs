@@ -13,9 +13,9 @@ namespace BattleSystem
         {
         }
 
-        public override object CreateInstance(BulletConfig bulletC, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var instance = new FocusBullet(level, passiveLevel, extraLv, bulletC, skillDB);
+            var instance = new FocusBullet(level, passiveLevel, extraLv, cfg, skillDB);
             return instance;
         }
     }

@@ -28,8 +28,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
 
             foreach (SecurityElement c in root.Children)
             {
@@ -39,9 +39,9 @@ namespace BattleSystem
                         rotationSpeed = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(c, @"value", passive);
                         break;
                     case "次级子弹":
-                        bool ignore, with;
-                        var id = Mono.Xml.MonoXmlUtils.ReadID(c, @"id", out ignore, out with);
-                        SubBullet = manager.Get(ConfigManager.eConfigType.Bullet, id, assets, 0, ignore ? true : passive, true) as BulletConfig;
+                        bool forcePassive, extraLevel;
+                        var id = Mono.Xml.MonoXmlUtils.ReadID(c, @"id", out forcePassive, out extraLevel);
+                        SubBullet = manager.Get(ConfigManager.eConfigType.Bullet, id, assets, 0, forcePassive ? true : passive, true) as BulletConfig;
                         break;
                     default:
                         break;
@@ -49,9 +49,9 @@ namespace BattleSystem
             }
         }
 
-        public override object CreateInstance(BulletConfig bulletC, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var instance = new FrozenOrbBullet(level, passiveLevel, extraLv, bulletC, skillDB);
+            var instance = new FrozenOrbBullet(level, passiveLevel, extraLv, cfg, skillDB);
             instance.RotationSpeedL = instance.RotationSpeedL.Add(RotationSpeed);
             instance.SubBullet = this.subBullet;
             return instance;

@@ -20,8 +20,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
             foreach (SecurityElement c in root.Children)
             {
                 switch (c.Tag)

@@ -29,8 +29,8 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
             if (root != null)
                 foreach (SecurityElement c in root.Children)
                 {
@@ -46,9 +46,9 @@ namespace BattleSystem
                 }
         }
 
-        public override object CreateInstance(BulletConfig bulletC, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
+        public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var bullet = new PunctureBullet(level, passiveLevel, extraLv, bulletC, skillDB);
+            var bullet = new PunctureBullet(level, passiveLevel, extraLv, cfg, skillDB);
             bullet.FixedChange = bullet.FixedChange.Add(FixedChange);
             bullet.FactorChange = bullet.FactorChange.Add(FactorChange);
             return bullet;

@@ -7,7 +7,7 @@ namespace BattleSystem
     {
         private LevelVar<double> height;
 
-        private LevelVar<double> shootDic = LevelVar<double>.ZERO;
+        private LevelVar<double> shootDis = LevelVar<double>.ZERO;
 
         public LevelVar<double> Height
         {
@@ -15,9 +15,9 @@ namespace BattleSystem
             private set { height = value; }
         }
 
-        public LevelVar<double> ShootDic
+        public LevelVar<double> ShootDis
         {
-            get { return shootDic; }
+            get { return shootDis; }
         }
 
         public Rove(HashSet<string> assets) : base(assets)
@@ -27,14 +27,14 @@ namespace BattleSystem
 
         public override void FromScript_mono(object script, bool passive)
         {
-            var a = script as SecurityElement;
-            var root = a.SearchForChildByTag("脚本参数");
+            var element = script as SecurityElement;
+            var root = element.SearchForChildByTag("脚本参数");
             foreach (SecurityElement c in root.Children)
             {
                 switch (c.Tag)
                 {
                     case "射程":
-                        shootDic = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(c, @"value", passive);
+                        shootDis = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(c, @"value", passive);
                         break;
                     case "高度":
                         Height = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(c, @"value", passive);
@@ -48,7 +48,7 @@ namespace BattleSystem
         public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
             var instance = new RoveBullet(level, passiveLevel, extraLv, cfg, skillDB);
-            instance.ShootDis = instance.ShootDis.Add(ShootDic);
+            instance.ShootDis = instance.ShootDis.Add(ShootDis);
             instance.HeightL = instance.HeightL.Add(Height);
             return instance;
         }

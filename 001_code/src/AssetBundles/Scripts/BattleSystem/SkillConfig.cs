@@ -43,12 +43,12 @@ namespace BattleSystem
             }
         }
 
-        private void FormSkillTimes(SecurityElement x, bool forcePassive)
+        private void FormSkillTimes(SecurityElement node, bool forcePassive)
         {
             ISkillData impl = null;
 
             List<ISkillData> list = null;
-            foreach (SecurityElement child in x.Children)
+            foreach (SecurityElement child in node.Children)
             {
                 // 兼容新的写法
                 var type = child.Attribute("type");
@@ -69,19 +69,19 @@ namespace BattleSystem
 
         public override object CreateInstance(SkillBehaviorConfig behavior, uint level, uint passiveLevel, uint extraEffectLevel)
         {
-            var wishData = new SkillConfigBehavior(behavior.ID, level, passiveLevel, extraEffectLevel, behavior);
-            wishData.DurationL = wishData.DurationL.Add(this.Duration);
-            wishData.IsDirectivity = behavior.IsDirectivity;
-            wishData.Rage = wishData.Rage.Add(behavior.Rage);
+            var skillBehavior = new SkillConfigBehavior(behavior.ID, level, passiveLevel, extraEffectLevel, behavior);
+            skillBehavior.DurationL = skillBehavior.DurationL.Add(this.Duration);
+            skillBehavior.IsDirectivity = behavior.IsDirectivity;
+            skillBehavior.Rage = skillBehavior.Rage.Add(behavior.Rage);
             foreach (var n in this.SkillAdded)
             {
                 foreach (var v in n.Value.ToArray())
                 {
-                    wishData.AddSkills(n.Key, new IBattleSkill[] {v.GetInstance(level, passiveLevel, extraEffectLevel)});
+                    skillBehavior.AddSkills(n.Key, new IBattleSkill[] {v.GetInstance(level, passiveLevel, extraEffectLevel)});
                 }
             }
 
-            return wishData;
+            return skillBehavior;
         }
     }
 }

@@ -18,8 +18,8 @@ namespace BattleSystem
         public void Cast(BattleAvatar caster, ConfigurableBehavior skillDB)
         {
             //按路径长度移动
-            Vector2f offestVector = (directivityTarget.Pos - caster.Pos).NormalizeLocal();
-            Vector2f desPos = directivityTarget.Pos - offestVector * DistanceOffset;
+            Vector2f offsetVector = (directivityTarget.Pos - caster.Pos).NormalizeLocal();
+            Vector2f desPos = directivityTarget.Pos - offsetVector * DistanceOffset;
             caster.DispatchEvent(BattleDef.eEvent.RoleViewMove,desPos, DashTime);
             directivityTarget = null;
         }

@@ -19,9 +19,9 @@ namespace BattleSystem
         protected override void TargetCheck(BattleAvatar caster, List<BattleAvatar> targets)
         {
             // 带有对应标志的目标
-            targets.BubbleSort((a1,a2)=> {
-                bool isHave1 = (a1 as BattleRole).CheckEffectMark(EffectMask);
-                bool isHave2 = (a2 as BattleRole).CheckEffectMark(EffectMask);
+            targets.BubbleSort((target1,target2)=> {
+                bool isHave1 = (target1 as BattleRole).CheckEffectMark(EffectMask);
+                bool isHave2 = (target2 as BattleRole).CheckEffectMark(EffectMask);
                 int ret = Math.Sign((isHave1?0:1) - (isHave2 ? 0 : 1));
                 return ret;
             });    

@@ -20,9 +20,9 @@ namespace BattleSystem
             targets.RemoveAll(target =>
             {
                 var distance = caster.Pos.Distance(target.Pos);
-                var distance01 = target.Pos - caster.Pos;
-                distance01 /= distance;
-                var cosT = Math.Min(caster.Dir.Dot(distance01), 1);
+                var direction = target.Pos - caster.Pos;
+                direction /= distance;
+                var cosT = Math.Min(caster.Dir.Dot(direction), 1);
 
                 if (cosT>0)
                 {

@@ -27,9 +27,9 @@ namespace BattleSystem
             targets.RemoveAll(target =>
             {
                 var distanceSquared = caster.Pos.DistanceSquared(target.Pos);
-                var distance=target.Pos-caster.Pos;
-                distance.NormalizeLocal();//单位化distance
-                var cosIntersection = caster.Dir.Dot(distance);//求cos
+                var direction=target.Pos-caster.Pos;
+                direction.NormalizeLocal();//单位化direction
+                var cosIntersection = caster.Dir.Dot(direction);//求cos
                 var cosTheta = Math.Cos(angleRadian / 2.0);
 
                 return !(attackRangeSquared == 0 || distanceSquared < attackRangeSquared) || !(cosIntersection > cosTheta);

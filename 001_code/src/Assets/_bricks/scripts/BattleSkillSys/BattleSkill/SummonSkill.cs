@@ -13,8 +13,8 @@ namespace BattleSystem
         public override void Cast(BattleAvatar caster, ConfigurableBehavior skillDB)
         {
             base.Cast(caster, skillDB);
-            var caster1 = caster as BattleRole;
-            var casterSummonSys = caster1.Summon;
+            var casterRole = caster as BattleRole;
+            var casterSummonSys = casterRole.Summon;
                 casterSummonSys.Call(this);
         }
     }

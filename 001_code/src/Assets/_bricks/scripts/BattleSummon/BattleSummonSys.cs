@@ -25,36 +25,36 @@ namespace BattleSystem
         public void Call(SummonSkill skill)
         {
             var db = skill.Config as SummonSkillData;
-            var db1 = db.Summons[Scene.Random.NextInt(0,db.Summons.Length)];
+            var summonUnits = db.Summons[Scene.Random.NextInt(0,db.Summons.Length)];
 
             uint skillID = Role.CurrentBehavior.ID;
             if (!SummonedUnitDics.ContainsKey(skillID))
                 SummonedUnitDics.Add(skillID, new List<BattleSummonedUnit>());
 
-            for (int i = 0; i < db1.Length; i++)
+            for (int i = 0; i < summonUnits.Length; i++)
             {
-                if (Scene.Random.NextDouble(0, 1) > db1[i].Odds.Get(skill.Level, skill.PassiveLevel, skill.ExtraEffectLevel,Role.Data.FuseSkill))
+                if (Scene.Random.NextDouble(0, 1) > summonUnits[i].Odds.Get(skill.Level, skill.PassiveLevel, skill.ExtraEffectLevel,Role.Data.FuseSkill))
                     continue;
-                for (int i1 = 0; i1 < db1[i].Count.Get(skill.Level, skill.PassiveLevel, skill.ExtraEffectLevel, Role.Data.FuseSkill); i1++)
+                for (int j = 0; j < summonUnits[i].Count.Get(skill.Level, skill.PassiveLevel, skill.ExtraEffectLevel, Role.Data.FuseSkill); j++)
                 {
-                    var curSummonConfig = Config.get<BattleSummonConfig>(db1[i].Id.ToString());
+                    var curSummonConfig = Config.get<BattleSummonConfig>(summonUnits[i].Id.ToString());
                     if (curSummonConfig == null)
                     {
-                        throw new System.Exception("cannot find summon Config : " + db1[i].Id);
+                        throw new System.Exception("cannot find summon Config : " + summonUnits[i].Id);
                     }
-                    var tmpPos = Role.Pos;
-                    tmpPos.y += -i1;
-                    tmpPos.x += Role.Faction == 0 ? db1[i].PosOffset.x : -db1[i].PosOffset.x;
-                    tmpPos.y += db1[i].PosOffset.y;
+                    var summonPos = Role.Pos;
+                    summonPos.y += -j;
+                    summonPos.x += Role.Faction == 0 ? summonUnits[i].PosOffset.x : -summonUnits[i].PosOffset.x;
+                    summonPos.y += summonUnits[i].PosOffset.y;
 
-                    var summonedUnit = BattleSummonedUnit.create(getProps((SummonSkillData)skill.Config, Role), Role, curSummonConfig, skill, tmpPos, (i1)+","+ Scene.Frame);
+                    var summonedUnit = BattleSummonedUnit.create(getProps((SummonSkillData)skill.Config, Role), Role, curSummonConfig, skill, summonPos, (j)+","+ Scene.Frame);
                     summonedUnit.LifeTime = curSummonConfig.lifeTime[0];
                     Scene.AddSummon(summonedUnit);
                     (summonedUnit.AI as BattleAI).SetDestination((Role.AI as BattleAI).Destination);
 
-                    if (db1[i].effect != null)
+                    if (summonUnits[i].effect != null)
                     {
-                        var addEffect = db1[i].effect.CreateInstance(skill.Level, skill.PassiveLevel,skill.ExtraEffectLevel,null) as BattleEffect;
+                        var addEffect = summonUnits[i].effect.CreateInstance(skill.Level, skill.PassiveLevel,skill.ExtraEffectLevel,null) as BattleEffect;
                         addEffect.Init(summonedUnit);
                         summonedUnit.AddEffects(addEffect);
                     }

@@ -15,18 +15,18 @@ namespace BattleSystem
         public BattleRole Master;
         public static BattleSummonedUnit create(Dictionary<string, long> props, BattleRole master, BattleSummonConfig db, SummonSkill skill, Vector2f pos,string index)
         {
-            BattleSummonedUnit obj = new BattleSummonedUnit();
-            obj.DB = db;
-            obj.Master = master;
-            obj.StartTime = master.Scene.Time;
-            obj.Pos = pos;
+            BattleSummonedUnit unit = new BattleSummonedUnit();
+            unit.DB = db;
+            unit.Master = master;
+            unit.StartTime = master.Scene.Time;
+            unit.Pos = pos;
 
             var roleData = new BattleRoleData();
             roleData.Uid = "S:" + db.roleId + "," + index + "|" + master.Data.Uid;
             roleData.Sid = db.roleId;
             roleData.LV = (int)skill.Level;
             roleData.DB = Config.get<BattleRoleConfig>(db.roleId);
-            roleData.Role = obj;
+            roleData.Role = unit;
             roleData.cdRatio = master.Data.cdRatio;
             roleData.Morale = master.Data.Morale;
 
@@ -35,8 +35,8 @@ namespace BattleSystem
                 for (int i = 1; i < (int)BattleRoleDef.eRoleProp.LENGTH; i++)
                 {
                     long newProp = 0;
-                    var obj1 = (Dictionary<string, string[]>)(typeof(BattleSummonConfig).GetField(((BattleRoleDef.eRoleProp)i).ToString()).GetValue(db));
-                    foreach (var prop in obj1)
+                    var propFormulas = (Dictionary<string, string[]>)(typeof(BattleSummonConfig).GetField(((BattleRoleDef.eRoleProp)i).ToString()).GetValue(db));
+                    foreach (var prop in propFormulas)
                     {
                         try
                         {
@@ -64,18 +64,18 @@ namespace BattleSystem
             {
                 roleData.Skills[i] = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig,uint.Parse( db.skills[s]),(uint)0);
                 roleData.SkillLevels[i] = skill.Level;
-                var obj1 = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[s]), (uint)1) as SkillBehaviorConfig;
-                if (obj1 != null)
+                var extraSkill = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[s]), (uint)1) as SkillBehaviorConfig;
+                if (extraSkill != null)
                 {
                     i++;
-                    roleData.Skills[i] = obj1;
+                    roleData.Skills[i] = extraSkill;
                     roleData.SkillLevels[i] = skill.Level;
                     roleData.ExtraEffectLevels[i] = skill.ExtraEffectLevel;
                 }
             }
 
-            obj.Init(master.Scene, roleData, master.Faction);
-            return obj;
+            unit.Init(master.Scene, roleData, master.Faction);
+            return unit;
         }
 
         public virtual BattleRole Init(BattleScene scene, BattleRoleData roleData, int faction)

@@ -138,12 +138,12 @@ namespace BattleSystem
         private EnemyDetectedChecker EDChecker;
         private AttackRangeChecker FARChecker;
         private AttackRangeChecker NARChecker;
-        private AttackRangeChecker FSkillFChecker;
+        private AttackRangeChecker FSkillChecker;
         private AttackRangeChecker FSuperSkillChecker;
-        private AttackRangeChecker NSkillFChecker;
+        private AttackRangeChecker NSkillChecker;
         private AttackRangeChecker NSuperSkillChecker;
-        private AttackRangeChecker FOpenSkillFChecker;
-        private AttackRangeChecker NOpenSkillFChecker;
+        private AttackRangeChecker FOpenSkillChecker;
+        private AttackRangeChecker NOpenSkillChecker;
 
         #endregion
 
@@ -157,12 +157,12 @@ namespace BattleSystem
             FARChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
             NARChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
             DAChecker = new DestinationArrivalChecker(role, role.Pos.x, role.Pos.y);
-            FSkillFChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
+            FSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
             FSuperSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
-            NSkillFChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
+            NSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
             NSuperSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
-            FOpenSkillFChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
-            NOpenSkillFChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
+            FOpenSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.OutMaxRange);
+            NOpenSkillChecker = new AttackRangeChecker(role, 1f, 2f, AttackRangeChecker.eCheckMode.lessMinRange);
 
             SetStatusChecker(ABS_ENEMY_DETECTED, EDChecker);
             SetStatusChecker(ABS_OUT_OF_MAX_RANGE, FARChecker);
@@ -172,66 +172,66 @@ namespace BattleSystem
             SetStatusChecker(ABS_SUPER_SKILL_CHARGED, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.SuperSkill));
             SetStatusChecker(ABS_ROLE_IN_CONTROLLED, new RoleStatusChecker(role));
             SetStatusChecker(ABS_DESTINATION_ARRIVAL, DAChecker);
-            SetStatusChecker(ABS_SKILL_OUT_OF_MAX_RANGE, FSkillFChecker);
+            SetStatusChecker(ABS_SKILL_OUT_OF_MAX_RANGE, FSkillChecker);
             SetStatusChecker(ABS_SUPERSKILL_OUT_OF_MAX_RANGE, FSuperSkillChecker);
-            SetStatusChecker(ABS_SKILL_OUT_OF_MIN_RANGE, NSkillFChecker);
+            SetStatusChecker(ABS_SKILL_OUT_OF_MIN_RANGE, NSkillChecker);
             SetStatusChecker(ABS_SUPERSKILL_OUT_OF_MIN_RANGE, NSuperSkillChecker);
-            SetStatusChecker(ABS_OPENSKILL_OUT_OF_MAX_RANGE, FOpenSkillFChecker);
-            SetStatusChecker(ABS_OPENSKILL_OUT_OF_MIN_RANGE, NOpenSkillFChecker);
+            SetStatusChecker(ABS_OPENSKILL_OUT_OF_MAX_RANGE, FOpenSkillChecker);
+            SetStatusChecker(ABS_OPENSKILL_OUT_OF_MIN_RANGE, NOpenSkillChecker);
             SetStatusChecker(ABS_OPENSKILL_Is_Drain, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.OpenSkill));
 
-            AICondition cd1 = new AICondition();
-            cd1.Negative.Add(ABS_ENEMY_DETECTED);
-            cd1.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            cd1.Negative.Add(ABS_DESTINATION_ARRIVAL);
-            AddDecisions(ABD_ADVANCE, 1, 0f, cd1);
+            AICondition advanceCondition = new AICondition();
+            advanceCondition.Negative.Add(ABS_ENEMY_DETECTED);
+            advanceCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            advanceCondition.Negative.Add(ABS_DESTINATION_ARRIVAL);
+            AddDecisions(ABD_ADVANCE, 1, 0f, advanceCondition);
 
-            AICondition cd2 = new AICondition();
-            cd2.Positive.Add(ABS_ENEMY_DETECTED);
-            cd2.Negative.Add(ABS_OUT_OF_MAX_RANGE);
-            cd2.Negative.Add(ABS_LESS_THAN_MIN_RANGE);
-            cd2.Negative.Add(ABS_ATTACK_IN_CD);
-            cd2.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            cd2.Positive.Add(ABS_OPENSKILL_Is_Drain);
-            AddDecisions(ABD_ATTACK, 1, 0f, cd2);
+            AICondition attackCondition = new AICondition();
+            attackCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            attackCondition.Negative.Add(ABS_OUT_OF_MAX_RANGE);
+            attackCondition.Negative.Add(ABS_LESS_THAN_MIN_RANGE);
+            attackCondition.Negative.Add(ABS_ATTACK_IN_CD);
+            attackCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            attackCondition.Positive.Add(ABS_OPENSKILL_Is_Drain);
+            AddDecisions(ABD_ATTACK, 1, 0f, attackCondition);
 
-            AICondition cd3 = new AICondition();
-            cd3.Positive.Add(ABS_ENEMY_DETECTED);
-            cd3.Negative.Add(ABS_SKILL_OUT_OF_MAX_RANGE);
-            cd3.Negative.Add(ABS_SKILL_OUT_OF_MIN_RANGE);
-            cd3.Negative.Add(ABS_SKILL_IN_CD);
-            cd3.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            cd3.Positive.Add(ABS_OPENSKILL_Is_Drain);
-            AddDecisions(ABD_SKILL, 5f, 0f, cd3);
+            AICondition skillCondition = new AICondition();
+            skillCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            skillCondition.Negative.Add(ABS_SKILL_OUT_OF_MAX_RANGE);
+            skillCondition.Negative.Add(ABS_SKILL_OUT_OF_MIN_RANGE);
+            skillCondition.Negative.Add(ABS_SKILL_IN_CD);
+            skillCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            skillCondition.Positive.Add(ABS_OPENSKILL_Is_Drain);
+            AddDecisions(ABD_SKILL, 5f, 0f, skillCondition);
 
-            AICondition cd4 = new AICondition();
-            cd4.Positive.Add(ABS_ENEMY_DETECTED);
-            cd4.Negative.Add(ABS_SUPERSKILL_OUT_OF_MAX_RANGE);
-            cd4.Negative.Add(ABS_SUPERSKILL_OUT_OF_MIN_RANGE);
-            cd4.Positive.Add(ABS_SUPER_SKILL_CHARGED);
-            cd4.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            cd4.Positive.Add(ABS_OPENSKILL_Is_Drain);
-            AddDecisions(ABD_SUPER_SKILL, 10f, 0f, cd4);
+            AICondition superSkillCondition = new AICondition();
+            superSkillCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            superSkillCondition.Negative.Add(ABS_SUPERSKILL_OUT_OF_MAX_RANGE);
+            superSkillCondition.Negative.Add(ABS_SUPERSKILL_OUT_OF_MIN_RANGE);
+            superSkillCondition.Positive.Add(ABS_SUPER_SKILL_CHARGED);
+            superSkillCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            superSkillCondition.Positive.Add(ABS_OPENSKILL_Is_Drain);
+            AddDecisions(ABD_SUPER_SKILL, 10f, 0f, superSkillCondition);
 
-            AICondition cd5 = new AICondition();
-            cd5.Positive.Add(ABS_ENEMY_DETECTED);
-            cd5.Positive.Add(ABS_OUT_OF_MAX_RANGE);
-            cd5.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_GET_CLOSE, 1f, 0f, cd5);
+            AICondition getCloseCondition = new AICondition();
+            getCloseCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            getCloseCondition.Positive.Add(ABS_OUT_OF_MAX_RANGE);
+            getCloseCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_GET_CLOSE, 1f, 0f, getCloseCondition);
 
-            AICondition cd6 = new AICondition();
-            cd6.Positive.Add(ABS_ENEMY_DETECTED);
-            cd6.Positive.Add(ABS_LESS_THAN_MIN_RANGE);
-            cd6.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_KEEP_AWAY, 1f, 0f, cd6);
+            AICondition keepAwayCondition = new AICondition();
+            keepAwayCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            keepAwayCondition.Positive.Add(ABS_LESS_THAN_MIN_RANGE);
+            keepAwayCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_KEEP_AWAY, 1f, 0f, keepAwayCondition);
 
-            AICondition cd7 = new AICondition();
-            cd7.Positive.Add(ABS_ENEMY_DETECTED);
-            cd7.Negative.Add(ABS_OPENSKILL_OUT_OF_MAX_RANGE);
-            cd7.Negative.Add(ABS_OPENSKILL_OUT_OF_MIN_RANGE);
-            cd7.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            cd7.Negative.Add(ABS_OPENSKILL_Is_Drain);
-            AddDecisions(ABD_OPEN_SKILL, 1f, 0f, cd7);
+            AICondition openSkillCondition = new AICondition();
+            openSkillCondition.Positive.Add(ABS_ENEMY_DETECTED);
+            openSkillCondition.Negative.Add(ABS_OPENSKILL_OUT_OF_MAX_RANGE);
+            openSkillCondition.Negative.Add(ABS_OPENSKILL_OUT_OF_MIN_RANGE);
+            openSkillCondition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            openSkillCondition.Negative.Add(ABS_OPENSKILL_Is_Drain);
+            AddDecisions(ABD_OPEN_SKILL, 1f, 0f, openSkillCondition);
 
 
 
@@ -255,40 +255,40 @@ namespace BattleSystem
         /// <summary>
         /// 设置寻路目标点
         /// </summary>
-        /// <param name="v"></param>
-        public void SetDestination(Vector2f v)
+        /// <param name="destination"></param>
+        public void SetDestination(Vector2f destination)
         {
-            Destination = v;
-            DAChecker.SetDestination(v.x, v.y);
+            Destination = destination;
+            DAChecker.SetDestination(destination.x, destination.y);
         }
 
-        public void SetAlertRange(double v)
+        public void SetAlertRange(double range)
         {
-            EDChecker.SetAlertRange(v);
+            EDChecker.SetAlertRange(range);
         }
 
-        public void SetAttackRange(double v)
+        public void SetAttackRange(double range)
         {
-            FARChecker.SetAttackRange(0, v);
-            NARChecker.SetAttackRange(0, v);
+            FARChecker.SetAttackRange(0, range);
+            NARChecker.SetAttackRange(0, range);
         }
 
-        public void SetSkillRange(double v)
+        public void SetSkillRange(double range)
         {
-            FSkillFChecker.SetAttackRange(0, v);
-            NSkillFChecker.SetAttackRange(0, v);
+            FSkillChecker.SetAttackRange(0, range);
+            NSkillChecker.SetAttackRange(0, range);
         }
 
-        public void SetOpenSkillRange(double v)
+        public void SetOpenSkillRange(double range)
         {
-            FOpenSkillFChecker.SetAttackRange(0, v);
-            NOpenSkillFChecker.SetAttackRange(0, v);
+            FOpenSkillChecker.SetAttackRange(0, range);
+            NOpenSkillChecker.SetAttackRange(0, range);
         }
 
-        public void SetSuperSkillRange(double v)
+        public void SetSuperSkillRange(double range)
         {
-            FSuperSkillChecker.SetAttackRange(0, v);
-            NSuperSkillChecker.SetAttackRange(0, v);
+            FSuperSkillChecker.SetAttackRange(0, range);
+            NSuperSkillChecker.SetAttackRange(0, range);
         }
 
         #endregion
@@ -322,12 +322,12 @@ namespace BattleSystem
             }
             else
             {
-                MoveBehavior mb = new MoveBehavior();
-                mb.Dir = (Destination - Role.Pos).NormalizeLocal();
-                mb.Speed = 3;
-                mb.SpeedOverride = true;
-                mb.TurnRound = true;
-                Role.DoBehavior(mb);
+                MoveBehavior moveBehavior = new MoveBehavior();
+                moveBehavior.Dir = (Destination - Role.Pos).NormalizeLocal();
+                moveBehavior.Speed = 3;
+                moveBehavior.SpeedOverride = true;
+                moveBehavior.TurnRound = true;
+                Role.DoBehavior(moveBehavior);
             }
 
         }
@@ -408,40 +408,40 @@ namespace BattleSystem
             }
             else
             {
-                MoveBehavior mb = new MoveBehavior();
-                mb.Dir = Role.Aggro.Target.Pos - Role.Pos;
-                mb.Dir.NormalizeLocal();
-                mb.Speed = 3;
-                mb.SpeedOverride = true;
-                mb.TurnRound = true;
+                MoveBehavior moveBehavior = new MoveBehavior();
+                moveBehavior.Dir = Role.Aggro.Target.Pos - Role.Pos;
+                moveBehavior.Dir.NormalizeLocal();
+                moveBehavior.Speed = 3;
+                moveBehavior.SpeedOverride = true;
+                moveBehavior.TurnRound = true;
 
-                Role.DoBehavior(mb);
+                Role.DoBehavior(moveBehavior);
             }
         }
 
         public void OnKeepAwayDecisionDone()
         {
-            MoveBehavior mb = new MoveBehavior();
-            mb.Dir = Role.Aggro.Target.Pos - Role.Pos;
-            mb.Dir.NormalizeLocal();
-            mb.Speed = -3.6f;
-            mb.SpeedOverride = true;
-            mb.TurnRound = true;
-            Role.DoBehavior(mb);
+            MoveBehavior moveBehavior = new MoveBehavior();
+            moveBehavior.Dir = Role.Aggro.Target.Pos - Role.Pos;
+            moveBehavior.Dir.NormalizeLocal();
+            moveBehavior.Speed = -3.6f;
+            moveBehavior.SpeedOverride = true;
+            moveBehavior.TurnRound = true;
+            Role.DoBehavior(moveBehavior);
         }
 
         public void OnOpenSkillDecisionDone()
         {
             if (Role.DisposableSkills.Count > 0)
             {
-                BattleBehavior bb = Role.DisposableSkills.Peek();
-                if (Role.DoBehavior(bb))
+                BattleBehavior openSkill = Role.DisposableSkills.Peek();
+                if (Role.DoBehavior(openSkill))
                 {
                     Role.DisposableSkills.Dequeue();
                     if (Role.DisposableSkills.Count > 0)
                     {
-                        var sb = Role.DisposableSkills.Peek() as ConfigurableBehavior;
-                        SetOpenSkillRange(sb.Config.AIUseDistance.Get(sb.Level));
+                        var nextOpenSkill = Role.DisposableSkills.Peek() as ConfigurableBehavior;
+                        SetOpenSkillRange(nextOpenSkill.Config.AIUseDistance.Get(nextOpenSkill.Level));
                     }
                 }
                 else

@@ -6,7 +6,7 @@ namespace BattleSystem
     {
         public LevelVar<double> AttackRang = LevelVar<double>.ZERO;
         public BattleRoleDef.eRoleRelationType RelationType = BattleRoleDef.eRoleRelationType.Allies;
-        private double attackRang;
+        private double attackRange;
         public List<BattleEffectConfig> Effects = new List<BattleEffectConfig> ();
 
         public DeadEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
@@ -17,7 +17,7 @@ namespace BattleSystem
         public override void OnEffectStart (BattleAvatar target, BattleRoleData data)
         {
             base.OnEffectStart (target, data);
-            attackRang = AttackRang.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
+            attackRange = AttackRang.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
         }
 
         public override bool OnEffectTrigger (BattleAvatar target, BattleRoleData data)
@@ -25,7 +25,7 @@ namespace BattleSystem
             if(target.StatusCheck(1u) && !target.StatusCheck(16777216u))
             {
                 CircularSkill circularSkill = new CircularSkill (Level, PassiveLevel, ExtraEffectLevel, null);
-                circularSkill.AttackRange = attackRang;
+                circularSkill.AttackRange = attackRange;
                 circularSkill.RelationType = RelationType;
                 circularSkill.AddSkillEffects(Effects.ToArray ());
                 circularSkill.Cast (target, SkillDB);

@@ -62,9 +62,9 @@ namespace BattleSystem
             roleData.ExtraEffectLevels = new uint[roleData.Skills.Length];
             for (int i = 0, s = 0; s < db.skills.Length; i++, s++)
             {
-                roleData.Skills[i] = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig,uint.Parse( db.skills[s]),(uint)0);
+                roleData.Skills[i] = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig,uint.Parse( db.skills[s]),0u);
                 roleData.SkillLevels[i] = skill.Level;
-                var extraSkill = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[s]), (uint)1) as SkillBehaviorConfig;
+                var extraSkill = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, uint.Parse(db.skills[s]), 1u) as SkillBehaviorConfig;
                 if (extraSkill != null)
                 {
                     i++;

@@ -124,10 +124,9 @@ namespace BattleSystem
             {
                 bool forcePassive, extraLevel;
                 uint id = Mono.Xml.MonoXmlUtils.ReadID(root, @"id", out forcePassive, out extraLevel);
-                BattleEffectConfig cfg = manager.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,
+                return manager.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,
                     0,
                     forcePassive ? true : passive, true) as BattleEffectConfig;
-                return cfg;
             }
         }
 

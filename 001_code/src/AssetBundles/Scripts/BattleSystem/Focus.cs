@@ -15,8 +15,7 @@ namespace BattleSystem
 
         public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var instance = new FocusBullet(level, passiveLevel, extraLv, cfg, skillDB);
-            return instance;
+            return new FocusBullet(level, passiveLevel, extraLv, cfg, skillDB);
         }
     }
 }

@@ -15,8 +15,7 @@ namespace BattleSystem
 
         public override object CreateInstance(BulletConfig cfg, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var instance = new TrackBullet(level, passiveLevel, extraLv, cfg, skillDB);
-            return instance;
+            return new TrackBullet(level, passiveLevel, extraLv, cfg, skillDB);
         }
     }
 }

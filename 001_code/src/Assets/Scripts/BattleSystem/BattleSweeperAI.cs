@@ -51,10 +51,9 @@ namespace BattleSystem
 				Role.Aggro.Target.Data.DB.RoleFlagType == mAtkChecker.CheckFlag)
 			{
 				base.OnAttackDecisionDone ();
-                CallBack action = null;
-                Role.Scene.DelayFrameRun.AddSeconds(Role.BattleBehaviors[BattleRole.eBehaviorType.Attack].Duration + 0.1f, action ?? (action = () => {
+                Role.Scene.DelayFrameRun.AddSeconds(Role.BattleBehaviors[BattleRole.eBehaviorType.Attack].Duration + 0.1f, () => {
                     killMe();
-                }));
+                });
             }else
 				Role.DoBehavior (new IdleBehavior ());
 
@@ -97,8 +96,7 @@ namespace BattleSystem
 			}
 			public bool Check ()
 			{
-				bool isSucess = Role.Aggro.Target != null && Role.Aggro.Target.Data [BattleRoleDef.eRoleProp. Hp] > 0;
-				return isSucess;
+				return Role.Aggro.Target != null && Role.Aggro.Target.Data [BattleRoleDef.eRoleProp. Hp] > 0;
 			}
 		}
 	}

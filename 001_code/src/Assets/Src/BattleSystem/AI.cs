@@ -206,8 +206,6 @@ namespace BattleSystem
 
         private DecisionInfo getDecision()
         {
-            DecisionInfo result = null;
-
             // 调整状态缓存
             if (statusChanged)
             {
@@ -227,9 +225,7 @@ namespace BattleSystem
             }
 
             // 根据权重概率做决策
-            result = calculateWeight(decisionCache);
-
-            return result;
+            return calculateWeight(decisionCache);
         }
 
         /// <summary>

@@ -24,8 +24,7 @@ namespace BattleSystem
             {
                 foreach (BattleEffectConfig effectConfig in Effects)
                 {
-                    var newEffectConfig = effectConfig as BattleEffectConfig;
-                    var effect = newEffectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
+                    var effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
                     effect.Init(caster);
                     target.AddEffects(effect);
                 }
@@ -34,8 +33,7 @@ namespace BattleSystem
             {
                 foreach (BattleEffectConfig effectConfig in LoseEffects)
                 {
-                    var newEffectConfig = effectConfig as BattleEffectConfig;
-                    var effect = newEffectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
+                    var effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
                     effect.Init(caster);
                     target.AddEffects(effect);
                 }

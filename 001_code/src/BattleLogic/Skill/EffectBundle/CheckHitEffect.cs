@@ -28,8 +28,7 @@ namespace BattleSystem
                 }
                 foreach (BattleEffectConfig effectConfig in DodgeEffects)
                 {
-                    var newEffectConfig = effectConfig as BattleEffectConfig;
-                    var effect = newEffectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
+                    var effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
                     effect.Init(caster);
                     target.AddEffects(effect);
                 }
@@ -37,8 +36,7 @@ namespace BattleSystem
             }
             foreach (BattleEffectConfig effectConfig in Effects)
             {
-                var newEffectConfig = effectConfig as BattleEffectConfig;
-                var effect = newEffectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
+                var effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
                 effect.Init(caster);
                 target.AddEffects(effect);
             }

@@ -22,8 +22,7 @@ namespace BattleSystem
             targets.BubbleSort((target1,target2)=> {
                 bool isHave1 = (target1 as BattleRole).CheckEffectMark(EffectMask);
                 bool isHave2 = (target2 as BattleRole).CheckEffectMark(EffectMask);
-                int ret = Math.Sign((isHave1?0:1) - (isHave2 ? 0 : 1));
-                return ret;
+                return Math.Sign((isHave1?0:1) - (isHave2 ? 0 : 1));
             });    
         }
     }

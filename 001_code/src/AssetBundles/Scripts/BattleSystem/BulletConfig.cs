@@ -289,7 +289,7 @@ namespace BattleSystem
             this.ForceEndHeight = LevelVar<double>.ZERO;
             this.PosLimitMask = uint.MaxValue;
             this.EventSkills = new List<List<ISkillData>>();
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < (int)Bullet.eBulletEvent.Count; i++)
             {
                 this.EventSkills.Add(new List<ISkillData>());
             }
@@ -308,7 +308,7 @@ namespace BattleSystem
             this.ForceEndHeight = LevelVar<double>.ZERO;
             this.PosLimitMask = uint.MaxValue;
             this.EventSkills = new List<List<ISkillData>>();
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < (int)Bullet.eBulletEvent.Count; i++)
             {
                 this.EventSkills.Add(new List<ISkillData>());
             }

@@ -338,7 +338,7 @@ namespace BattleSystem
             SkillConfigBehavior atkConfigBehavior = Role.BattleBehaviors[BattleRole.eBehaviorType.Attack] as SkillConfigBehavior;
             SkillConfigBehavior atkExConfigBehavior = Role.BattleBehaviors[BattleRole.eBehaviorType.AttackEx] as SkillConfigBehavior;
 
-            if (Role.Data.Sid == "1000001" || Role.Data.Sid == "2000001")
+            if (Role.Data.Sid == BattleRole.HULAO_OFF_ID || Role.Data.Sid == BattleRole.DRAGON_ID)
             {
                 Role.DoBehavior(Role.BattleBehaviors[BattleRole.eBehaviorType.Idle]);
             }

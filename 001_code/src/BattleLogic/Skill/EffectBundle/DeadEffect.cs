@@ -22,7 +22,7 @@ namespace BattleSystem
 
         public override bool OnEffectTrigger (BattleAvatar target, BattleRoleData data)
         {
-            if(target.StatusCheck(1u) && !target.StatusCheck(16777216u))
+            if(target.StatusCheck((uint)BattleRole.eRoleStatus.Death) && !target.StatusCheck((uint)BattleRole.eRoleStatus.Revive))
             {
                 CircularSkill circularSkill = new CircularSkill (Level, PassiveLevel, ExtraEffectLevel, null);
                 circularSkill.AttackRange = attackRange;

@@ -6,7 +6,7 @@ namespace BattleSystem
 		{
 			DurationL = LevelVar<double>.ZERO;
 			cover = true;
-			EffectStatusMask = 1u;
+			EffectStatusMask = (uint)BattleRole.eRoleStatus.Death;
 		}
 		
 		public override void OnEffectStart( BattleAvatar target ,BattleRoleData data)

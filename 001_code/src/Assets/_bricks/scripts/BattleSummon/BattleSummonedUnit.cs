@@ -99,7 +99,7 @@ namespace BattleSystem
 
             if (LifeTime>0 && Scene.SuperSkillActive)
             {
-                LifeTime += 0.03333333507180214;
+                LifeTime += BattleDef.SecondsPerFrame;
                 return;
             }
 

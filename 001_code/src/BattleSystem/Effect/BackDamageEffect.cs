@@ -15,8 +15,8 @@ namespace BattleSystem
 		public LevelVar<double> BackDamageRateL = LevelVar<double>.ZERO;
 		public LevelVar<double> BearDamageRateL = LevelVar<double>.ZERO;
 
-		public BackDamageEffect(UInt32 id, uint level, uint passiveLevel, uint exxtraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
-			: base(id, level, passiveLevel,exxtraLv, config, skillDB)
+		public BackDamageEffect(UInt32 id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
+			: base(id, level, passiveLevel,extraLv, config, skillDB)
 		{
 		}
 

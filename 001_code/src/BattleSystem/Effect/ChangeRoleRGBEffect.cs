@@ -48,13 +48,13 @@ namespace BattleSystem
 			}
 			var role = (BattleAvatar)args[0];
 			var count = (int)args[2];
-			var testr = R * Math.Min(Strength * count, 1);
-			var testg = G * Math.Min(Strength * count, 1);
-			var testb = B * Math.Min(Strength * count, 1);
+			var red = R * Math.Min(Strength * count, 1);
+			var green = G * Math.Min(Strength * count, 1);
+			var blue = B * Math.Min(Strength * count, 1);
 
 			if (!role.IsDispose)
 			{ 
-				role.DispatchEvent(BattleDef.eBattleAvatarEvent.RgbChanged, testr, testg, testb);
+				role.DispatchEvent(BattleDef.eBattleAvatarEvent.RgbChanged, red, green, blue);
 			}
 		}
 	}

@@ -38,9 +38,9 @@ namespace BattleSystem
 			return false;
 		}
 
-		private bool CheckRoleType(BattleRoleDef.eRoleUnitType RoleType,BattleRole target)
+		private bool CheckRoleType(BattleRoleDef.eRoleUnitType roleType,BattleRole target)
 		{
-			if (target.Data.DB.RoleUnitType == RoleType)
+			if (target.Data.DB.RoleUnitType == roleType)
 				return true;
 			return false;
 		}

@@ -10,7 +10,7 @@ namespace BattleSystem
 	{
 		private double hpFactor;
 		public LevelVar<double> HpFactor = LevelVar<double>.ZERO;
-		private double Hp = 0;
+		private double consecrationHp = 0;
 
 		public ConsecrationEffect(UInt32 id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
 			: base(id, level, passiveLevel,extraLv, config, skillDB)
@@ -21,10 +21,10 @@ namespace BattleSystem
 		{
 			hpFactor = HpFactor.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
 			base.OnEffectStart(target, data);
-			Hp = target.Data[BattleRoleDef.eRoleProp.Hp] * hpFactor;
-			var hps = target.Data[BattleRoleDef.eRoleProp.Hp] - Hp;
-			target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)hps);
-			data.ConsecrationHp = Hp;
+			consecrationHp = target.Data[BattleRoleDef.eRoleProp.Hp] * hpFactor;
+			var remainingHp = target.Data[BattleRoleDef.eRoleProp.Hp] - consecrationHp;
+			target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)remainingHp);
+			data.ConsecrationHp = consecrationHp;
 		}
 
 		public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)

@@ -27,16 +27,16 @@ namespace BattleSystem
 			hpFactor = HpFactor.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
 			double hp = target.Data[BattleRoleDef.eRoleProp.Hp];
 			var maxHp = target.Data[BattleRoleDef.eRoleProp.MaxHp];
-			var deadlien = hp / maxHp;
+			var hpRatio = hp / maxHp;
 			if (More)
 			{
-				if (IsEqual == false && deadlien > hpFactor || IsEqual == true && deadlien >= hpFactor)
+				if (IsEqual == false && hpRatio > hpFactor || IsEqual == true && hpRatio >= hpFactor)
 				{} else
 					return ;
 			}
 			else
 			{
-				if (IsEqual == false && deadlien < hpFactor || IsEqual == true && deadlien <= hpFactor)
+				if (IsEqual == false && hpRatio < hpFactor || IsEqual == true && hpRatio <= hpFactor)
 				{} else
 					return ;
 			}

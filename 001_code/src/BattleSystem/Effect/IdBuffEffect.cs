@@ -43,20 +43,20 @@ namespace BattleSystem
 					for(int i =0;i<AllPropertys.Count;i++)
 					{
 						Propertys it = AllPropertys[i];
-						var pM = it.PropertyValue.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
+						var value = it.PropertyValue.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
 						if (CountAdd)
 						{
-							pM = pM * _count;
+							value = value * _count;
 						}
 						if (it.Property != BattleRoleDef.eRoleProp.Hp && it.Property != BattleRoleDef.eRoleProp.Xp)
 						{
 							if (it.MultBuff)
 							{
-								data.BuffFactor[(int)it.Property] +=  pM - (CountAdd ? _count : 1);
+								data.BuffFactor[(int)it.Property] +=  value - (CountAdd ? _count : 1);
 							}
 							else
 							{
-								target.Data.NowProps[(int)it.Property] += (int)( pM);
+								target.Data.NowProps[(int)it.Property] += (int)( value);
 							}
 						}
 						special(it, data);
@@ -88,21 +88,21 @@ namespace BattleSystem
 				{
 					foreach (var it in AllPropertys)
 					{
-						var Value = it.PropertyValue.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
+						var value = it.PropertyValue.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
 						if (CountAdd)
 						{
-							Value = Value * _count;
+							value = value * _count;
 						}
 						if (it.Property != BattleRoleDef.eRoleProp.Hp && it.Property != BattleRoleDef.eRoleProp.Xp)
 						{
 							if (it.MultBuff)
 							{
-								data.BuffFactor[(int)it.Property] -= Value - (CountAdd ? _count : 1);
+								data.BuffFactor[(int)it.Property] -= value - (CountAdd ? _count : 1);
 
 							}
 							else
 							{
-								target.Data.NowProps[(int)it.Property] -= (int)Value;
+								target.Data.NowProps[(int)it.Property] -= (int)value;
 							}
 							special(it, data);
 						}

@@ -48,25 +48,25 @@ namespace BattleSystem
 		public override bool OnEffectTrigger(BattleAvatar target, BattleRoleData data)
 		{
 			double realDamage = 0;
-			double damagemp = 0;
+			double effectiveArmor = 0;
 
 			damage = target.Data[Type] * atkFactor;
 
 			switch (AtkType)
 			{
 				case BattleRoleDef.eRoleAtkType.Physical:
-					damagemp = IgnoreDef? 0: target.Data[BattleRoleDef.eRoleProp.PArmor] - Caster.Data[BattleRoleDef.eRoleProp.PPiercing];
+					effectiveArmor = IgnoreDef? 0: target.Data[BattleRoleDef.eRoleProp.PArmor] - Caster.Data[BattleRoleDef.eRoleProp.PPiercing];
 
 					realDamage = damage;
-					realDamage /= 1 + damagemp / Caster.Data[BattleRoleDef.eRoleProp.PAttackStrength];
+					realDamage /= 1 + effectiveArmor / Caster.Data[BattleRoleDef.eRoleProp.PAttackStrength];
 					realDamage = MathEx.Max(realDamage, 1);
 					break;
 				case BattleRoleDef.eRoleAtkType.Magic:
 					//同理法术
-					damagemp = IgnoreDef? 0 : target.Data[BattleRoleDef.eRoleProp.MArmor] - Caster.Data[BattleRoleDef.eRoleProp.MPiercing];
+					effectiveArmor = IgnoreDef? 0 : target.Data[BattleRoleDef.eRoleProp.MArmor] - Caster.Data[BattleRoleDef.eRoleProp.MPiercing];
 
 					realDamage = damage;
-					realDamage /= 1 + damagemp / Caster.Data[BattleRoleDef.eRoleProp.MAttackStrength];
+					realDamage /= 1 + effectiveArmor / Caster.Data[BattleRoleDef.eRoleProp.MAttackStrength];
 					realDamage = Math.Max(realDamage, 1);
 					break;
 			}
@@ -85,11 +85,11 @@ namespace BattleSystem
 			var block = false;
 			if ((IgnorMask & 4) == 0)
 			{
-				double totalHit = target.Data[BattleRoleDef.eRoleProp.Block] - Caster.Data[BattleRoleDef.eRoleProp.BreakHit];
+				double totalBlock = target.Data[BattleRoleDef.eRoleProp.Block] - Caster.Data[BattleRoleDef.eRoleProp.BreakHit];
 
-				totalHit /= (target.Data[BattleRoleDef.eRoleProp.Block] + 1);
-				totalHit = Math.Min(totalHit, 0.66f);
-				block = Caster.Scene.Random.NextDouble() <= totalHit;
+				totalBlock /= (target.Data[BattleRoleDef.eRoleProp.Block] + 1);
+				totalBlock = Math.Min(totalBlock, 0.66f);
+				block = Caster.Scene.Random.NextDouble() <= totalBlock;
 			}
 
 
@@ -110,8 +110,8 @@ namespace BattleSystem
 			hurt.HurtEffect = this;
 			target.DispatchEvent(BattleDef.eEvent.RoleBeHit, target, hurt);
 
-			var Hp = target.Data[BattleRoleDef.eRoleProp.Hp] - realDamage;
-			target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)Hp);
+			var remainingHp = target.Data[BattleRoleDef.eRoleProp.Hp] - realDamage;
+			target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)remainingHp);
 
 			return Duration != 0;
 

@@ -59,33 +59,33 @@ namespace BattleSystem
 
             bool isDead = target.Data[BattleRoleDef.eRoleProp.Hp] > 0;
 
-            double renew = target.Data[BattleRoleDef.eRoleProp.Hp] - value;
-            renew = Math.Max(0, Math.Min(renew, target.Data[BattleRoleDef.eRoleProp.MaxHp]));
-            target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)renew);
+            double newHp = target.Data[BattleRoleDef.eRoleProp.Hp] - value;
+            newHp = Math.Max(0, Math.Min(newHp, target.Data[BattleRoleDef.eRoleProp.MaxHp]));
+            target.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)newHp);
 
-            isDead &= renew == 0;
+            isDead &= newHp == 0;
             if (isDead)
             {
-                BattleAvatar anotherCaster;
+                BattleAvatar rootCaster;
                 if (caster is DummyRole)
-                    anotherCaster = (caster as DummyRole).RootCaster;
+                    rootCaster = (caster as DummyRole).RootCaster;
                 else
-                    anotherCaster = caster;
-                if (!anotherCaster.IsDispose)
+                    rootCaster = caster;
+                if (!rootCaster.IsDispose)
                 {
-                    double renewHp = target.Data[BattleRoleDef.eRoleProp.MaxHp] * healFactor;
-                    double renewHp1 = anotherCaster.Data[BattleRoleDef.eRoleProp.Hp] + renewHp;
-                    renewHp1 = Math.Min(renewHp1, anotherCaster.Data[BattleRoleDef.eRoleProp.MaxHp]);
-                    anotherCaster.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)renewHp1);
+                    double healHp = target.Data[BattleRoleDef.eRoleProp.MaxHp] * healFactor;
+                    double casterHp = rootCaster.Data[BattleRoleDef.eRoleProp.Hp] + healHp;
+                    casterHp = Math.Min(casterHp, rootCaster.Data[BattleRoleDef.eRoleProp.MaxHp]);
+                    rootCaster.Data.Set(BattleRoleDef.eRoleProp.Hp, (long)casterHp);
 
-                    anotherCaster.DispatchEvent(BattleDef.eEvent.RoleRecover, anotherCaster, (int)renewHp, 0);
-                    RageEffect rageeffect = new RageEffect(0, 0, 0, 0, null, null);
-                    rageeffect.Init(target);
-                    rageeffect.DirectAdd = 100;
-                    rageeffect.DurationL = LevelVar<double>.ZERO;
-                    anotherCaster.AddEffects(rageeffect);
+                    rootCaster.DispatchEvent(BattleDef.eEvent.RoleRecover, rootCaster, (int)healHp, 0);
+                    RageEffect rageEffect = new RageEffect(0, 0, 0, 0, null, null);
+                    rageEffect.Init(target);
+                    rageEffect.DirectAdd = 100;
+                    rageEffect.DurationL = LevelVar<double>.ZERO;
+                    rootCaster.AddEffects(rageEffect);
 
-                    (target as BattleRole).KilledBy = anotherCaster;
+                    (target as BattleRole).KilledBy = rootCaster;
                 }
 
             }

@@ -20,7 +20,7 @@ namespace BattleSystem
         public List<BattleEffectConfig> Effects = new List<BattleEffectConfig>();
         public BattleRoleDef.eRoleRelationType RelationType = BattleRoleDef.eRoleRelationType.All;
         protected List<BattleAvatar> roleCache = new List<BattleAvatar>();
-        protected List<List<BattleEffect>> number = new List<List<BattleEffect>>();
+        protected List<List<BattleEffect>> addedEffects = new List<List<BattleEffect>>();
 
         public RoleOverlayEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB) : base(id, level, passiveLevel, extraLv, config, skillDB)
         {
@@ -49,7 +49,7 @@ namespace BattleSystem
             for (; count < Math.Min(roleCache.Count, maxCount); count++)
             {
                 var list = new List<BattleEffect>();
-                number.Add(list);
+                addedEffects.Add(list);
                 foreach (BattleEffectConfig config in this.Effects)
                 {
                     var effect = config.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, this.SkillDB) as BattleEffect;
@@ -58,9 +58,9 @@ namespace BattleSystem
                     list.Add(effect);
                 }
             }
-            for (; count > Math.Min(roleCache.Count, maxCount); number.RemoveAt(number.Count - 1), count--)
+            for (; count > Math.Min(roleCache.Count, maxCount); addedEffects.RemoveAt(addedEffects.Count - 1), count--)
             {
-                foreach (var item in number[number.Count - 1])
+                foreach (var item in addedEffects[addedEffects.Count - 1])
                 {
                     var temp = item;
                     temp.Disperse = true;

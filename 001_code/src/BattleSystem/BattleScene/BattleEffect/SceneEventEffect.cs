@@ -9,7 +9,7 @@ namespace BattleSystem
         private List<BattleAvatar> _queryCache;
         private BattleAvatar _role;
         private uint _triggerCount;
-        private uint _maxTriggerCount;
+        private uint _remainingTriggerCount;
         public LevelVar<uint> MaxTriggerCount = LevelVar<uint>.ZERO;
         public List<BattleEffectConfig> Effects = new List<BattleEffectConfig>();
         public string Param;
@@ -34,7 +34,7 @@ namespace BattleSystem
             this.hpScale = this.HpScale.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
 
             this._role = target;
-            this._maxTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this._remainingTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
             this.maxTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
 
             switch (EventType)
@@ -248,8 +248,8 @@ namespace BattleSystem
                     target.AddEffects(effect);
                 }
                 _triggerCount--;
-                _maxTriggerCount--;
-                if (this.maxTriggerCount != 0 && _maxTriggerCount == 0)
+                _remainingTriggerCount--;
+                if (this.maxTriggerCount != 0 && _remainingTriggerCount == 0)
                 {
                     return false;
                 }

@@ -22,23 +22,23 @@ namespace BattleSystem
         public override void OnEffectEnd(BattleAvatar target, BattleRoleData data)
         {
             base.OnEffectEnd(target, data);
-            BattleAvatar caster = this.caster;
+            BattleAvatar skillCaster = this.caster;
             if (this.OverridePos)
             {
-                caster = new DummyRole();
-                (caster as DummyRole).Init(base.caster);
-                caster.Pos = target.Pos;
-                caster.Dir = target.Dir;
+                skillCaster = new DummyRole();
+                (skillCaster as DummyRole).Init(base.caster);
+                skillCaster.Pos = target.Pos;
+                skillCaster.Dir = target.Dir;
             }
             if (!UserIsSelf)
             {
-                caster = target;
+                skillCaster = target;
             }
             foreach (IBattleSkill skill in Skills)
             {
                 if (!(skill is IDirectivityAble))
                 {
-                    skill.Cast(caster, this.SkillDB);
+                    skill.Cast(skillCaster, this.SkillDB);
                 }
             }
         }

@@ -21,34 +21,34 @@ namespace BattleSystem
             if (LastTriggerPassed == 0 && Interval > 0)
                 return true;
 
-            VisibleRole role = Config.AEffect as VisibleRole;
+            VisibleRole visibleRole = Config.AEffect as VisibleRole;
             List<BattleAvatar> targets = new List<BattleAvatar>();
-            if (role.Self)
+            if (visibleRole.Self)
                 targets.Add(Caster is DummyRole ? (Caster as DummyRole).RootCaster : Caster);
 
-            if (role.MyFactions != BattleRoleDef.eRolePosType.None)
+            if (visibleRole.MyFactions != BattleRoleDef.eRolePosType.None)
             {
                 foreach (BattleRole avatar in Caster.Scene.RolesDic[Caster.Faction].Values)
                 {
                     if (avatar == Caster)
                         continue;
                     var t = avatar as BattleAvatar;
-                    if (((uint)role.MyFactions & t.Data.DB.PosTypeMask()) != 0)
+                    if (((uint)visibleRole.MyFactions & t.Data.DB.PosTypeMask()) != 0)
                         targets.Add(t);
                 }
             }
-            if (role.EnemyFactions != BattleRoleDef.eRolePosType.None)
+            if (visibleRole.EnemyFactions != BattleRoleDef.eRolePosType.None)
             {
                 foreach (BattleRole avatar in Caster.Scene.RolesDic[Caster.Faction != 0 ? 0 : 1].Values)
                 {
                     var t = avatar as BattleAvatar;
-                    if (((uint)role.EnemyFactions & t.Data.DB.PosTypeMask()) != 0)
+                    if (((uint)visibleRole.EnemyFactions & t.Data.DB.PosTypeMask()) != 0)
                         targets.Add(t);
                 }
             }
             for (int i = 0; i < targets.Count; i++)
                 if (targets[i].Data[BattleRoleDef.eRoleProp.Hp] > 0 || (targets[i] as BattleRole).CheckEffectMark(16777216u))
-                    targets[i].DispatchEvent(BattleDef.eEvent.RoleVisible, role.IsShow);
+                    targets[i].DispatchEvent(BattleDef.eEvent.RoleVisible, visibleRole.IsShow);
             return false;
         }
     }

@@ -30,7 +30,7 @@ namespace BattleSystem
     {
         public override bool checkCondition(BattleScene battleScene)
         {
-             float maxHpSum = 0; float hpSum = 0;float ret =0;
+             float maxHpSum = 0; float hpSum = 0;float hpRatio =0;
 
             BattleRoleData[] roles= battleScene.MyRoles[0][0];
             for (int i = 0; i < roles.Length; i++)
@@ -46,9 +46,9 @@ namespace BattleSystem
                 hpSum += benchRoles[i].Role.Data[BattleRoleDef.eRoleProp.Hp];
             }
 
-            ret = hpSum / maxHpSum;
+            hpRatio = hpSum / maxHpSum;
 
-           return ret >= config.SurvivalRoleHP;
+           return hpRatio >= config.SurvivalRoleHP;
         }
     }
 
@@ -70,7 +70,7 @@ namespace BattleSystem
     {
         public override bool checkCondition(BattleScene battleScene)
         {
-            float maxHpSum = 0; float hpSum = 0; float ret=0;
+            float maxHpSum = 0; float hpSum = 0; float hpRatio=0;
             Dictionary<string, BattleRole> roleDic = battleScene.RolesDic[0];
             foreach (var kv in roleDic)
             {
@@ -83,14 +83,14 @@ namespace BattleSystem
                             maxHpSum += kv.Value.Data[BattleRoleDef.eRoleProp.MaxHp];
                             hpSum += kv.Value.Data[BattleRoleDef.eRoleProp.Hp];
 
-                            ret = hpSum / maxHpSum;
+                            hpRatio = hpSum / maxHpSum;
                         }
                     }
                 }
 
             }
 
-            return ret >= config.RoleOverplusHp;
+            return hpRatio >= config.RoleOverplusHp;
         }
     }
 
@@ -111,14 +111,14 @@ namespace BattleSystem
                 }
 
 
-                float hpSum1 = 0;
-                Dictionary<string, BattleRole> roleDic1 = battleScene.RolesDic[1];
-                foreach (var kv in roleDic1)
+                float enemyHpSum = 0;
+                Dictionary<string, BattleRole> enemyRoleDic = battleScene.RolesDic[1];
+                foreach (var kv in enemyRoleDic)
                 {
-                    hpSum1 += kv.Value.Data[BattleRoleDef.eRoleProp.Hp];
+                    enemyHpSum += kv.Value.Data[BattleRoleDef.eRoleProp.Hp];
                 }
 
-                if (hpSum > 0 && hpSum1 == 0)
+                if (hpSum > 0 && enemyHpSum == 0)
                 {
                     return true;
                 }

@@ -10,38 +10,38 @@ namespace BattleSystem
             BattleLevelConditionConfig config = Config.get<BattleLevelConditionConfig>(id);
             if (config != null)
             {
-                List<BattleCondition> condtions = new List<BattleCondition>();
+                List<BattleCondition> conditions = new List<BattleCondition>();
                 foreach (var it in config.winType)
                 {
                     switch ((eBattleLevelCondtionType)it)
                     {
                         case eBattleLevelCondtionType.FightEndRoleNum:
-                            condtions.Add( new FightEndRoleNum { config = config });
+                            conditions.Add( new FightEndRoleNum { config = config });
                             break;
                         case eBattleLevelCondtionType.SurvivalRoleHP:
-                            condtions.Add( new SurvivalRoleHP { config = config });
+                            conditions.Add( new SurvivalRoleHP { config = config });
                             break;
                         case eBattleLevelCondtionType.PassTime:
-                            condtions.Add(new PassTime { config = config });
+                            conditions.Add(new PassTime { config = config });
                             break;
                         case eBattleLevelCondtionType.RoleOverplusHp:
-                            condtions.Add(new RoleOverplusHp { config = config });
+                            conditions.Add(new RoleOverplusHp { config = config });
                             break;
                         case eBattleLevelCondtionType.SurvivalTime:
-                            condtions.Add( new SurvivalTime { config = config });
+                            conditions.Add( new SurvivalTime { config = config });
                             break;
                         case eBattleLevelCondtionType.UserSkillNum:
-                            condtions.Add( new UserSkillNum { config = config });
+                            conditions.Add( new UserSkillNum { config = config });
                             break;
                         case eBattleLevelCondtionType.UserSuperSkillNum:
-                            condtions.Add( new UsedSuperSkillNum { config = config });
+                            conditions.Add( new UsedSuperSkillNum { config = config });
                             break;
                         default:
                             break;
                     }
                 }
 
-                return condtions;
+                return conditions;
             }
             else
             {

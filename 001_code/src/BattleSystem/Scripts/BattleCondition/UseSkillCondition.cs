@@ -14,12 +14,12 @@ namespace BattleSystem
 
 	public class EnemyRoleHP : SkillCondition
     {
-        public string conditin;
+        public string condition;
         public override bool checkCondition(BattleScene battleScene,string skillId,int camp)
         {
-            float maxHpSum = 0; float hpSum = 0; float ret = 0;
+            float maxHpSum = 0; float hpSum = 0; float hpRatio = 0;
           
-            string[] conditions = conditin.Split('%');
+            string[] conditions = condition.Split('%');
             float conditionNum = int.Parse (conditions [0])*1.0f/100.0f;
             BattleRoleData[] roles = camp.Equals(0) ? battleScene.EnemyRoles[0][0]: battleScene.MyRoles[0][0];
             for (int i = 0; i < roles.Length; i++)
@@ -35,8 +35,8 @@ namespace BattleSystem
                 hpSum += benchRoles[i].Role.Data[BattleRoleDef.eRoleProp.Hp];
             }
 
-            ret = hpSum / maxHpSum;
-            return ret <= conditionNum;
+            hpRatio = hpSum / maxHpSum;
+            return hpRatio <= conditionNum;
         }
     }
 
@@ -47,21 +47,21 @@ namespace BattleSystem
             SkillConditionConfig config = Config.get<SkillConditionConfig>(skillId);
             if (config != null)
             {
-                List<SkillCondition> condtions = new List<SkillCondition>();
+                List<SkillCondition> conditions = new List<SkillCondition>();
                 for(int i = 0;i < config.skillConditions.Length; i++)
                 {
-                    eUseSkillCondtionType atcionType = (eUseSkillCondtionType)int.Parse(config.skillConditions[i][0]);
-                    switch (atcionType)
+                    eUseSkillCondtionType conditionType = (eUseSkillCondtionType)int.Parse(config.skillConditions[i][0]);
+                    switch (conditionType)
                     {
                         case eUseSkillCondtionType.eEnemyPerHp:
-                            condtions.Add(new EnemyRoleHP { config = config, conditin = config.skillConditions[i][1]});
+                            conditions.Add(new EnemyRoleHP { config = config, condition = config.skillConditions[i][1]});
                             break;
                         default:
                             break;
                     }
                 }
 
-                return condtions;
+                return conditions;
             }
             else
                 return null;

@@ -9,7 +9,7 @@ namespace BattleSystem
 
         private BattleRoleDef.eRoleRelationType _relationType = BattleRoleDef.eRoleRelationType.Allies;
 
-        private LevelVar<double> _attackRang = LevelVar<double>.ZERO;
+        private LevelVar<double> _attackRange = LevelVar<double>.ZERO;
 
         public List<BattleEffectConfig> Effects
         {
@@ -23,7 +23,7 @@ namespace BattleSystem
 
         public LevelVar<double> AttackRang
         {
-            get { return _attackRang; }
+            get { return _attackRange; }
         }
 
         public Dead(HashSet<string> assets)
@@ -42,7 +42,7 @@ namespace BattleSystem
                 {
                     case "攻击范围":
                         {
-                            _attackRang = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(type, "radius", passive);
+                            _attackRange = Mono.Xml.MonoXmlUtils.ReadDoubleLevel(type, "radius", passive);
                         }
                         break;
                     case "阵营类型":

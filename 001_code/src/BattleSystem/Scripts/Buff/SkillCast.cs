@@ -25,7 +25,7 @@ namespace BattleSystem
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv,
             ConfigurableBehavior skillDB)
         {
-            var rst = new SkillCastEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            var instance = new SkillCastEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
             {
                 OverridePos = OverridePos,
                 UserIsSelf = UserIsSelf
@@ -33,9 +33,9 @@ namespace BattleSystem
 
             foreach (var skillData in Skills)
             {
-                rst.Skills.Add(skillData.GetInstance(level, passiveLevel, extraLv));
+                instance.Skills.Add(skillData.GetInstance(level, passiveLevel, extraLv));
             }
-            return rst;
+            return instance;
         }
 
         public override void FromScript_mono(object script, bool passive)

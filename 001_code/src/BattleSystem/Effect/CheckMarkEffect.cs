@@ -35,10 +35,9 @@ namespace BattleSystem
 			{
 				foreach (var unit in Effects)
 				{
-					var ins = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB);
-					var bue = (ins as BattleEffect);
-					bue.Init(caster);
-					target.AddEffects(bue);
+					var effect = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB) as BattleEffect;
+					effect.Init(caster);
+					target.AddEffects(effect);
 				}
 			}
 		}

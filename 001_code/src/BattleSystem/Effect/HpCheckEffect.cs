@@ -43,13 +43,12 @@ namespace BattleSystem
 
 			foreach (var unit in Effects)
 			{
-				var ins = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB);
-				var bue = (ins as BattleEffect);
-				bue.Init(caster);
+				var effect = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB) as BattleEffect;
+				effect.Init(caster);
 				if (NYSelf)
-					caster.AddEffects(bue);
+					caster.AddEffects(effect);
 				else
-					target.AddEffects(bue);
+					target.AddEffects(effect);
 			}
 		}
 	

@@ -73,8 +73,7 @@ namespace BattleSystem
 			if (Follow)
 			{
 				var count = 0;
-				var Continue = (target as BattleRole).CheckEffectById(TriggerId, out count);
-				return Continue;
+				return (target as BattleRole).CheckEffectById(TriggerId, out count);
 			}
 			else
 				return base.OnEffectTrigger(target, data);

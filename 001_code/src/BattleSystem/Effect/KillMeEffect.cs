@@ -40,8 +40,7 @@ namespace BattleSystem
 			{
 				var roles = target.Scene.RolesDic[j];
 				//获取faction并且目标在范围内的角色
-				var values = roles.Values;
-				foreach (var role in values)
+				foreach (var role in roles.Values)
 				{
 					if (role.Faction == Faction && (PosType == 0 || (target.Data.DB.PosTypeMask() & PosType) != 0)
 						&& BattleUtils.checkDisAtk(ref role.Pos, ref target.Pos, ref this.Range, false))

@@ -62,8 +62,7 @@ namespace BattleSystem
             {
                 foreach (var item in addedEffects[addedEffects.Count - 1])
                 {
-                    var temp = item;
-                    temp.Disperse = true;
+                    item.Disperse = true;
                 }
             }
             this.roleCache.Clear();

@@ -161,9 +161,7 @@ namespace BattleSystem
         private void OnCheckAlliesRemain(object[] args)
         {
             ((BattleRole)_role).GetInteractiveAvatars(BattleRoleDef.eRoleRelationType.Allies, this._queryCache);
-            var lessMin = 0;
-            lessMin = _countForAlliesRemain;
-            if (lessMin >= this._queryCache.Count)
+            if (_countForAlliesRemain >= this._queryCache.Count)
             {
                 _triggerCount++;
             }

@@ -32,18 +32,16 @@ namespace BattleSystem
                 {
                     if (avatar == Caster)
                         continue;
-                    var t = avatar as BattleAvatar;
-                    if (((uint)visibleRole.MyFactions & t.Data.DB.PosTypeMask()) != 0)
-                        targets.Add(t);
+                    if (((uint)visibleRole.MyFactions & avatar.Data.DB.PosTypeMask()) != 0)
+                        targets.Add(avatar);
                 }
             }
             if (visibleRole.EnemyFactions != BattleRoleDef.eRolePosType.None)
             {
                 foreach (BattleRole avatar in Caster.Scene.RolesDic[Caster.Faction != 0 ? 0 : 1].Values)
                 {
-                    var t = avatar as BattleAvatar;
-                    if (((uint)visibleRole.EnemyFactions & t.Data.DB.PosTypeMask()) != 0)
-                        targets.Add(t);
+                    if (((uint)visibleRole.EnemyFactions & avatar.Data.DB.PosTypeMask()) != 0)
+                        targets.Add(avatar);
                 }
             }
             for (int i = 0; i < targets.Count; i++)

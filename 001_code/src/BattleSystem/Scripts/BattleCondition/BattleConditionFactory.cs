@@ -6,8 +6,7 @@ namespace BattleSystem
     {
         public static List<BattleCondition>  CreateCondition(BattleScene scene)
         {
-            var id = scene.DB.id;
-            BattleLevelConditionConfig config = Config.get<BattleLevelConditionConfig>(id);
+            BattleLevelConditionConfig config = Config.get<BattleLevelConditionConfig>(scene.DB.id);
             if (config != null)
             {
                 List<BattleCondition> conditions = new List<BattleCondition>();

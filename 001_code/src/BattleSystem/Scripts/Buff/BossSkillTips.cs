@@ -24,8 +24,7 @@ namespace BattleSystem
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv,
             ConfigurableBehavior skillDB)
         {
-            var instance = new BossSkillTipsEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            return instance;
+            return new BossSkillTipsEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
         }
     }
 }

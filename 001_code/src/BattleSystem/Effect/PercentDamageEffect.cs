@@ -73,7 +73,7 @@ namespace BattleSystem
 
 			//暴击
 			var crit = false;
-			if ((IgnorMask & 2) == 0)
+			if ((IgnorMask & (uint)BattleDef.eDamageCollisionType.Crit) == 0)
 			{
 				double totalCrit = Caster.Data[BattleRoleDef.eRoleProp.Crit] - target.Data[BattleRoleDef.eRoleProp.ResistCrit];
 				totalCrit /= (target.Data[BattleRoleDef.eRoleProp.ResistCrit] + 1);
@@ -83,7 +83,7 @@ namespace BattleSystem
 
 			//格挡
 			var block = false;
-			if ((IgnorMask & 4) == 0)
+			if ((IgnorMask & (uint)BattleDef.eDamageCollisionType.Block) == 0)
 			{
 				double totalBlock = target.Data[BattleRoleDef.eRoleProp.Block] - Caster.Data[BattleRoleDef.eRoleProp.BreakHit];
 

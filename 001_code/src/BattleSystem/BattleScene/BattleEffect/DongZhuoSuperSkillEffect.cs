@@ -39,12 +39,12 @@ namespace BattleSystem
 
             value = Math.Max(value, 1);
             BattleRoleDef.BattleRoleHurtData hurt = new BattleRoleDef.BattleRoleHurtData();
-            if ((corrections & 4u) != 0)
+            if ((corrections & (uint)BattleDef.eDamageCollisionType.Block) != 0)
             {
                 hurt.IsBlock = true;
             }
 
-            if ((corrections & 2u) != 0)
+            if ((corrections & (uint)BattleDef.eDamageCollisionType.Crit) != 0)
             {
                 hurt.IsCrit = true;
             }

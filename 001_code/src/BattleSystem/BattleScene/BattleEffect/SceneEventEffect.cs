@@ -229,7 +229,7 @@ namespace BattleSystem
             bool result = base.OnEffectTrigger(target, data);
             if (_timeIn > 0)
             {
-                _timeIn -= 0.03333333507180214;
+                _timeIn -= BattleDef.SecondsPerFrame;
                 if (_timeIn <= 0)
                 {
                     target.DispatchEvent(BattleDef.eEvent.IntervalGo);

@@ -19,7 +19,7 @@ namespace BattleSystem
 
         public override bool checkCondition(BattleScene battleScene)
         {
-            return battleScene.RolesDic[0].Values.Count >= battleScene.MyRolesCount - config.FightEndRoleNum;
+            return battleScene.RolesDic[BattleDef.eAvatarCamp.Self].Values.Count >= battleScene.MyRolesCount - config.FightEndRoleNum;
         }
     }
 
@@ -71,7 +71,7 @@ namespace BattleSystem
         public override bool checkCondition(BattleScene battleScene)
         {
             float maxHpSum = 0; float hpSum = 0; float hpRatio=0;
-            Dictionary<string, BattleRole> roleDic = battleScene.RolesDic[0];
+            Dictionary<string, BattleRole> roleDic = battleScene.RolesDic[BattleDef.eAvatarCamp.Self];
             foreach (var kv in roleDic)
             {
                 if (config.needSids.Length > 0)
@@ -104,7 +104,7 @@ namespace BattleSystem
             if (battleScene.Time < config.SurvivalTime)
             {
                 float hpSum = 0;
-                Dictionary<string, BattleRole> roleDic = battleScene.RolesDic[0];
+                Dictionary<string, BattleRole> roleDic = battleScene.RolesDic[BattleDef.eAvatarCamp.Self];
                 foreach (var kv in roleDic)
                 {
                     hpSum += kv.Value.Data[BattleRoleDef.eRoleProp.Hp];
@@ -112,7 +112,7 @@ namespace BattleSystem
 
 
                 float enemyHpSum = 0;
-                Dictionary<string, BattleRole> enemyRoleDic = battleScene.RolesDic[1];
+                Dictionary<string, BattleRole> enemyRoleDic = battleScene.RolesDic[BattleDef.eAvatarCamp.Enemy];
                 foreach (var kv in enemyRoleDic)
                 {
                     enemyHpSum += kv.Value.Data[BattleRoleDef.eRoleProp.Hp];

@@ -21,14 +21,14 @@ namespace BattleSystem
           
             string[] conditions = condition.Split('%');
             float conditionNum = int.Parse (conditions [0])*1.0f/100.0f;
-            BattleRoleData[] roles = camp.Equals(0) ? battleScene.EnemyRoles[0][0]: battleScene.MyRoles[0][0];
+            BattleRoleData[] roles = camp.Equals(BattleDef.eAvatarCamp.Self) ? battleScene.EnemyRoles[0][0]: battleScene.MyRoles[0][0];
             for (int i = 0; i < roles.Length; i++)
             {
                 maxHpSum += roles[i].Role.Data[BattleRoleDef.eRoleProp.MaxHp];
                 hpSum += roles[i].Role.Data[BattleRoleDef.eRoleProp.Hp];
             }
 
-            BattleRoleData[] benchRoles = camp.Equals(0) ? battleScene.EnemyBenchRoles[0][0]: battleScene.MyBenchRoles[0][0];
+            BattleRoleData[] benchRoles = camp.Equals(BattleDef.eAvatarCamp.Self) ? battleScene.EnemyBenchRoles[0][0]: battleScene.MyBenchRoles[0][0];
             for (int i = 0; i < benchRoles.Length; i++)
             {
                 maxHpSum += benchRoles[i].Role.Data[BattleRoleDef.eRoleProp.MaxHp];

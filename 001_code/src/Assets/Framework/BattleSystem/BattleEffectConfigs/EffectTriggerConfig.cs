@@ -10,24 +10,24 @@ namespace BattleSystem
 
         public List<Condition> OrConditions
         {
-            get { return this.eu; }
-            private set { this.eu = value; }
+            get { return this._orConditions; }
+            private set { this._orConditions = value; }
         }
-        private List<Condition> eu;
+        private List<Condition> _orConditions;
 
         public List<Condition> AndConditions
         {
-            get { return this.ev; }
-            private set { this.ev = value; }
+            get { return this._andConditions; }
+            private set { this._andConditions = value; }
         }
-        private List<Condition> ev;
+        private List<Condition> _andConditions;
 
         public BattleEffectConfig[] AddEffects
         {
-            get { return this.ew; }
-            private set { this.ew = value; }
+            get { return this._addEffects; }
+            private set { this._addEffects = value; }
         }
-        private BattleEffectConfig[] ew;
+        private BattleEffectConfig[] _addEffects;
 
         public EffectTrigger(HashSet<string> assets)
             : base(assets)

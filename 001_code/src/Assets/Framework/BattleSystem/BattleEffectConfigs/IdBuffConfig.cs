@@ -16,24 +16,24 @@ namespace BattleSystem
 
         public uint TriggerId
         {
-            get { return this.ey; }
-            private set { this.ey = value; }
+            get { return this._triggerId; }
+            private set { this._triggerId = value; }
         }
-        private uint ey;
+        private uint _triggerId;
 
         public bool Follow
         {
-            get { return this.ez; }
-            private set { this.ez = value; }
+            get { return this._follow; }
+            private set { this._follow = value; }
         }
-        private bool ez;
+        private bool _follow;
 
         public bool CountAdd
         {
-            get { return this.fa; }
-            private set { this.fa = value; }
+            get { return this._countAdd; }
+            private set { this._countAdd = value; }
         } 
-        private bool fa;
+        private bool _countAdd;
 
         public IdBuff(HashSet<string> assets)
             : base(assets)

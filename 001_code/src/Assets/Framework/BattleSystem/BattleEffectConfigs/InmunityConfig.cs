@@ -9,17 +9,17 @@ namespace BattleSystem
 
         public Inmunity.EffectInfo[] Effects
         {
-            get { return this.es; }
-            private set { this.es = value; }
+            get { return this._effects; }
+            private set { this._effects = value; }
         }
-        private Inmunity.EffectInfo[] es;
+        private Inmunity.EffectInfo[] _effects;
 
         public BattleEffectConfig[] AddEffects
         {
-            get { return this.et; }
-            private set { this.et = value; }
+            get { return this._addEffects; }
+            private set { this._addEffects = value; }
         } 
-        private BattleEffectConfig[] et;
+        private BattleEffectConfig[] _addEffects;
 
         public Inmunity(HashSet<string> assets)
             : base(assets)

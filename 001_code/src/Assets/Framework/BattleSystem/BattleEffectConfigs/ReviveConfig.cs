@@ -10,24 +10,24 @@ namespace BattleSystem
 
         public List<LevelVar<double>> HpFactor
         {
-            get { return this.fb; }
-            private set { this.fb = value; }
+            get { return this._hpFactor; }
+            private set { this._hpFactor = value; }
         }
-        private List<LevelVar<double>> fb;
+        private List<LevelVar<double>> _hpFactor;
 
         public List<LevelVar<double>> XpFactor
         {
-            get { return this.fc; }
-            private set { this.fc = value; }
+            get { return this._xpFactor; }
+            private set { this._xpFactor = value; }
         } 
-        private List<LevelVar<double>> fc;
+        private List<LevelVar<double>> _xpFactor;
 
         public bool UseOldXp
         {
-            get { return this.fd; }
-            private set { this.fd = value; }
+            get { return this._useOldXp; }
+            private set { this._useOldXp = value; }
         } 
-        private bool fd;
+        private bool _useOldXp;
 
         public Revive(HashSet<string> assets)
             : base(assets)

@@ -10,31 +10,31 @@ namespace BattleSystem
 
         public LevelVar<int> MaxCount
         {
-            get { return this.fe; }
-            private set { this.fe = value; }
+            get { return this._maxCount; }
+            private set { this._maxCount = value; }
         }
-        private LevelVar<int> fe;
+        private LevelVar<int> _maxCount;
 
         public BattleRoleDef.eRoleRelationType RelationType
         {
-            get { return this.ff; }
-            protected set { this.ff = value; }
+            get { return this._relationType; }
+            protected set { this._relationType = value; }
         }
-        private BattleRoleDef.eRoleRelationType ff;
+        private BattleRoleDef.eRoleRelationType _relationType;
 
         public LevelVar<double> Radius
         {
-            get { return this.fg; }
-            protected set { this.fg = value; }
+            get { return this._radius; }
+            protected set { this._radius = value; }
         }
-        private LevelVar<double> fg;
+        private LevelVar<double> _radius;
 
         public uint PosMask
         {
-            get { return this.fh; }
-            protected set { this.fh = value; }
+            get { return this._posMask; }
+            protected set { this._posMask = value; }
         }
-        private uint fh;
+        private uint _posMask;
 
 
 

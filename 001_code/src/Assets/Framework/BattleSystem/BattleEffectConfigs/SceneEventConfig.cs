@@ -9,24 +9,24 @@ namespace BattleSystem
 
         public LevelVar<uint> MaxTriggerCount
         {
-            get { return this.fj; }
-            protected set { this.fj = value; }
+            get { return this._maxTriggerCount; }
+            protected set { this._maxTriggerCount = value; }
         }
-        private LevelVar<uint> fj;
+        private LevelVar<uint> _maxTriggerCount;
 
         public SceneEventEffect.eEventType EventType
         {
-            get { return this.fk; }
-            protected set { this.fk = value; }
+            get { return this._eventType; }
+            protected set { this._eventType = value; }
         }
-        private SceneEventEffect.eEventType fk;
+        private SceneEventEffect.eEventType _eventType;
 
         public string Param
         {
-            get { return this.fl; }
-            private set { this.fl = value; }
+            get { return this._param; }
+            private set { this._param = value; }
         }
-        private string fl;
+        private string _param;
 
         public LevelVar<double> ParamValue
         {

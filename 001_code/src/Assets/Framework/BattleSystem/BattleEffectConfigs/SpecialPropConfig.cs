@@ -10,10 +10,10 @@ namespace BattleSystem
 
         public BattleRoleDef.SpecialProp Prop
         {
-            get { return this.fi; }
-            private set { this.fi = value; }
+            get { return this._prop; }
+            private set { this._prop = value; }
         }
-        private BattleRoleDef.SpecialProp fi;
+        private BattleRoleDef.SpecialProp _prop;
 
         public LevelVar<double> SpecialFactorValue
         {

@@ -71,10 +71,10 @@ namespace BattleSystem
                         var index = 0;
                         foreach (SecurityElement addnode in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(addnode, "id", out back, out isLevel);
-                            AddEffects[index] = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back?true: passive) as BattleEffectConfig;
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(addnode, "id", out passiveLevel, out extraLevel);
+                            AddEffects[index] = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel?true: passive) as BattleEffectConfig;
                             index++;
                         }
                         break;

@@ -65,10 +65,10 @@ namespace BattleSystem
                     case "指定ID":
                         foreach (SecurityElement node in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
-                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out passiveLevel, out extraLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel ? true : passive) as BattleEffectConfig);
                         }
                         break;
                     case "半径范围":

@@ -23,10 +23,10 @@ namespace BattleSystem
                 switch (child.Tag) {
                 case "指定ID":
                     foreach (SecurityElement idNode in child.Children) {
-                        bool canAssign;
-                        bool trans;
-                        uint id = Mono.Xml.MonoXmlUtils.ReadID(idNode, "id", out canAssign, out trans);
-                        BattleEffectConfig eff = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (canAssign || passive), true) as BattleEffectConfig;
+                        bool passiveLevel;
+                        bool extraLevel;
+                        uint id = Mono.Xml.MonoXmlUtils.ReadID(idNode, "id", out passiveLevel, out extraLevel);
+                        BattleEffectConfig eff = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (passiveLevel || passive), true) as BattleEffectConfig;
                         Effects.Add(eff);
                     }
                     break;

@@ -25,10 +25,10 @@ namespace BattleSystem
                 {
                 case "指定ID":
                     foreach (SecurityElement idNode in child.Children) {
-                        bool canAssign;
-                        bool trans;
-                        uint id = Mono.Xml.MonoXmlUtils.ReadID(idNode, "id", out canAssign, out trans);
-                        Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (canAssign || passive), true) as BattleEffectConfig);
+                        bool passiveLevel;
+                        bool extraLevel;
+                        uint id = Mono.Xml.MonoXmlUtils.ReadID(idNode, "id", out passiveLevel, out extraLevel);
+                        Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (passiveLevel || passive), true) as BattleEffectConfig);
                     }
                     break;
                 case "判断标记":

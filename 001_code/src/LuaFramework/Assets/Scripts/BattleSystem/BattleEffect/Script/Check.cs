@@ -96,18 +96,18 @@ namespace BattleSystem
                         foreach (SecurityElement key in item.Children)
                         {
                             uint id =
-                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out bool instance, out bool self);
+                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out bool passiveLevel, out bool extraLevel);
                             Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id,
-                                assets, 0, instance || passive, true) as BattleEffectConfig);
+                                assets, 0, passiveLevel || passive, true) as BattleEffectConfig);
                         }
                         break;
                     case "失败ID":
                         foreach (SecurityElement key in item.Children)
                         {
                             uint id =
-                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out bool instance, out bool self);
+                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out bool passiveLevel, out bool extraLevel);
                             LoseEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id,
-                                assets, 0, instance || passive, true) as BattleEffectConfig);
+                                assets, 0, passiveLevel || passive, true) as BattleEffectConfig);
                         }
                         break;
                     case "指定状态": //指定状态

@@ -28,21 +28,21 @@ namespace BattleSystem
                     case "指定ID": //指定ID
                         foreach (SecurityElement key in item.Children)
                         {
-                            bool instance, self;
+                            bool passiveLevel, extraLevel;
                             uint id =
-                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out instance, out self);
+                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out passiveLevel, out extraLevel);
                             Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id,
-                                assets, 0, instance || passive, true) as BattleEffectConfig);
+                                assets, 0, passiveLevel || passive, true) as BattleEffectConfig);
                         }
                         break;
                     case "默认效果":
                         foreach (SecurityElement key in item.Children)
                         {
-                            bool instance, self;
+                            bool passiveLevel, extraLevel;
                             uint id =
-                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out instance, out self);
+                                Mono.Xml.MonoXmlUtils.ReadID(key, "id", out passiveLevel, out extraLevel);
                             DefaultEffects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id,
-                                assets, 0, instance || passive, true) as BattleEffectConfig);
+                                assets, 0, passiveLevel || passive, true) as BattleEffectConfig);
                         }
                         break;
                     case "概率":

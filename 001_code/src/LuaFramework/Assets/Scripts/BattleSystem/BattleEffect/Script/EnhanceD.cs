@@ -131,7 +131,7 @@ namespace BattleSystem
             enhance.OpenLimit = OpenLimit;
             enhance.OtherFactor = enhance.OtherFactor.Add(OtherFactor);
             enhance.OtherId = enhance.OtherId.Add(OtherId);
-            enhance.Otherclean = OtherClean;
+            enhance.OtherClean = OtherClean;
             return enhance;
         }
     }

@@ -16,7 +16,7 @@ namespace BattleSystem
         private double _min;
         public LevelVar<uint> OtherId = LevelVar<uint>.ZERO;
         public LevelVar<double> OtherFactor = LevelVar<double>.ZERO;
-        public bool Otherclean = false;
+        public bool OtherClean = false;
         private uint _otherId;
         private double _otherFactor;
         public EnhanceDEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB) : base(id, level, passiveLevel, extraLv, config, skillDB)
@@ -38,10 +38,10 @@ namespace BattleSystem
             double buffFactor = 0;
             if (_otherId != 0)
             {
-                int findindex;
-                (caster as BattleRole).CheckEffectById(_otherId, out findindex);
-                buffFactor = findindex * _otherFactor;
-                if (Otherclean)
+                int count;
+                (caster as BattleRole).CheckEffectById(_otherId, out count);
+                buffFactor = count * _otherFactor;
+                if (OtherClean)
                 {
                     (caster as BattleRole).ClearEffect(_otherId);
                 }

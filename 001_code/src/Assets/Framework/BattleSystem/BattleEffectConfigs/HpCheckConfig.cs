@@ -104,9 +104,9 @@ namespace BattleSystem
             inst.HpFactor = inst.HpFactor.Add(_hpFactor);
             inst.Cover = false;
             inst.NYSelf = NySelf;
-            foreach (var effe in Effects)
+            foreach (var effectConfig in Effects)
             {
-                inst.Effects.Add(effe);
+                inst.Effects.Add(effectConfig);
             }
             return inst;
         }

@@ -32,20 +32,20 @@ namespace BattleSystem
             var effect = se.SearchForChildByTag("脚本参数");
             foreach (SecurityElement ele in effect.Children)
             {
-                var inde = 0;
+                var index = 0;
                 switch (ele.Tag)
                 {
                     case "全部效果":
                         Effects = new EffectInfo[ele.Children.Count];
                         foreach (SecurityElement node in ele.Children)
                         {
-                            Effects[inde] = new EffectInfo()
+                            Effects[index] = new EffectInfo()
                             {
                                 ScriptName = MonoXmlUtils.ReadString(node, "效果脚本名"),
                                 id = MonoXmlUtils.ReadUint(node, "效果ID"),
                                 roleState= MonoXmlUtils.ReadEnumMask(node, "角色状态", typeof(BattleRole.eRoleStatus))
                             };
-                            inde++;
+                            index++;
                         }
                         break;
                 }

@@ -84,13 +84,12 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var inst = new EffectTriggerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            return new EffectTriggerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
             {
                 AndConditions = this.AndConditions.ToArray(),
                 OrConditions = this.OrConditions.ToArray(),
                 AddEffects = this.AddEffects
             };
-            return inst;
         }
 
         public struct Condition

@@ -18,8 +18,7 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv,ConfigurableBehavior skillDB)
         {
-            var inst = new FascinateEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
-            return inst;
+            return new FascinateEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
         }
 
     }	

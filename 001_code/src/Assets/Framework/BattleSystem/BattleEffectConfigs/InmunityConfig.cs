@@ -54,11 +54,10 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var inst = new InmunityEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            return new InmunityEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
             {
                 Effects = Effects
             };
-            return inst;
         }
 
         public struct EffectInfo

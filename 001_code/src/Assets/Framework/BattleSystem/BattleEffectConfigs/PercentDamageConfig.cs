@@ -87,8 +87,7 @@ namespace BattleSystem
                         _type = (BattleRoleDef.eRoleProp)ele.ReadEnum("type",typeof(BattleRoleDef.eRoleProp));
                         break;
                     case "判定忽略":
-                        var ignor = ele.ReadEnumMask("value",typeof(IgnorMasks));
-                        _ignorMask = ignor;
+                        _ignorMask = ele.ReadEnumMask("value",typeof(IgnorMasks));
                         _ignoreDef = ((_ignorMask & (uint)IgnorMasks.Def) == (uint)IgnorMasks.Def);
                         break;
                 }

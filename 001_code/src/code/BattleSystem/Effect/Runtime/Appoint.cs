@@ -26,8 +26,7 @@ namespace BattleSystem
                         bool passiveLevel;
                         bool extraLevel;
                         uint id = Mono.Xml.MonoXmlUtils.ReadID(idNode, "id", out passiveLevel, out extraLevel);
-                        BattleEffectConfig eff = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (passiveLevel || passive), true) as BattleEffectConfig;
-                        Effects.Add(eff);
+                        Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets, 0, (passiveLevel || passive), true) as BattleEffectConfig);
                     }
                     break;
                 }

@@ -179,9 +179,8 @@ namespace BattleSystem
                             Mono.Xml.MonoXmlUtils.ReadDoubleLevel(item, "factor", passive);
                         break;
                     case "判定忽略": //判定忽略
-                        uint igmask = Mono.Xml.MonoXmlUtils.ReadEnumMask(item, "value",
+                        _ignorMask = Mono.Xml.MonoXmlUtils.ReadEnumMask(item, "value",
                             typeof(IgnorMasks));
-                        _ignorMask = igmask;
                         _ignoreDef = (_ignorMask & ((uint)IgnorMasks.Def)) == ((uint)IgnorMasks.Def);
                         break;
                     case "生命攻击"://生命攻击

@@ -26,8 +26,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {

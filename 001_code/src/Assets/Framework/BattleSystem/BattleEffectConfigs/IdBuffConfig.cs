@@ -46,10 +46,10 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
+            var parameter = se.SearchForChildByTag("脚本参数");
             bool needAdd = false;
             IdBuffEffect.Propertys single = new IdBuffEffect.Propertys();
-            foreach (SecurityElement ele in effect.Children)
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {

@@ -65,7 +65,7 @@ namespace BattleSystem
 			{
 				distance = Pos.Distance(Caster.Pos);
 			}
-			double deltaTime = 0.03333333507180214;
+			double deltaTime = BattleDef.SecondsPerFrame;
 			double moveDistance = Speed * deltaTime + 0.5 * a * deltaTime * deltaTime;
 			this.Speed += a * deltaTime;
 				

@@ -49,7 +49,7 @@ namespace BattleSystem
 			dir /= distance;
 			Dir = dir;
 
-			if (distance < Speed * 0.03333333507180214)
+			if (distance < Speed * BattleDef.SecondsPerFrame)
 			{
 				Pos = directivityTarget.Pos;
 				OnBulletHit(directivityTarget);				
@@ -87,7 +87,7 @@ namespace BattleSystem
 			}
 			else
 			{
-				Pos += dir * Speed * 0.03333333507180214;
+				Pos += dir * Speed * BattleDef.SecondsPerFrame;
 			}
 			avatarCache.Clear();
 			

@@ -38,13 +38,13 @@ namespace BattleSystem
                 Dir = dir;
             }
 
-            if (distance < Speed * 0.03333333507180214)
+            if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = directivityTarget.Pos;
             }
             else
             {
-                Pos += dir * Speed * 0.03333333507180214;
+                Pos += dir * Speed * BattleDef.SecondsPerFrame;
             }
             
             return base.Update();

@@ -47,7 +47,7 @@ namespace BattleSystem
                 return true;
             }
 
-            Pos += MoveDir * Speed * 0.03333333507180214;
+            Pos += MoveDir * Speed * BattleDef.SecondsPerFrame;
             Dir.Set(Math.Cos(TimePassed * RotationSpeed), Math.Sin(TimePassed * RotationSpeed));
             
             return base.Update();

@@ -29,14 +29,14 @@ namespace BattleSystem
             dir /= distance;
             Dir = dir;
 
-            if (distance < Speed * 0.03333333507180214)
+            if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = targetPos;
                 flag = false;
             }
             else
             {
-                Pos += dir * Speed * 0.03333333507180214;
+                Pos += dir * Speed * BattleDef.SecondsPerFrame;
                 flag = true;
             }
 			

@@ -20,7 +20,7 @@ namespace BattleSystem
         public double[] PosOffset;
         public bool IsLookEnemy;
 
-        public BattleRoleDef.eRoleUnitType RoleUnitType { get { return parseUintType(Types[2]); } }
+        public BattleRoleDef.eRoleUnitType RoleUnitType { get { return parseUnitType(Types[2]); } }
         public BattleRoleDef.eRolePosType RolePosType { get { return parsePosType(Types[3]); } }
         public int RoleFlagType { get { return Types[1]; } }
         public BattleRoleDef.eRoleSexType RoleSexType { get { return parseSexType(Types[0]); } }
@@ -51,7 +51,7 @@ namespace BattleSystem
             }
         }
 
-        private static BattleRoleDef.eRoleUnitType parseUintType(int value)
+        private static BattleRoleDef.eRoleUnitType parseUnitType(int value)
         {
             switch (value)
             {

@@ -14,13 +14,13 @@ namespace BattleSystem
 
 		protected BattleAvatar directivityTarget;
 
-		private double a;
+		private double acceleration;
 
 		private double offset;
 
 		private double fixDistance;
 
-		private bool _backFrist = true;
+		private bool _backFirst = true;
 
 		public BoomerangBullet(uint level, uint passiveLevel, uint extraLv, BulletConfig config, ConfigurableBehavior skillDB) : base(level, passiveLevel, extraLv, config, skillDB)
 		{
@@ -39,7 +39,7 @@ namespace BattleSystem
 				return true;
 			}
 			
-			bool overFlag = true;
+			bool stillFlying = true;
 			
 			double distance;
 			if (Speed < 0)
@@ -55,10 +55,10 @@ namespace BattleSystem
 					dir /= distance;
 				}
 
-				if (_backFrist)
+				if (_backFirst)
 				{
 					hitChecker.Clear();
-					_backFrist = false;
+					_backFirst = false;
 				}				
 			}
 			else
@@ -66,18 +66,18 @@ namespace BattleSystem
 				distance = Pos.Distance(Caster.Pos);
 			}
 			double deltaTime = BattleDef.SecondsPerFrame;
-			double moveDistance = Speed * deltaTime + 0.5 * a * deltaTime * deltaTime;
-			this.Speed += a * deltaTime;
+			double moveDistance = Speed * deltaTime + 0.5 * acceleration * deltaTime * deltaTime;
+			this.Speed += acceleration * deltaTime;
 				
 			this.Pos += dir * moveDistance;
 			
 			if (distance < Math.Abs(moveDistance) && Speed < 0)
 			{
 				Pos = Caster.Pos;
-				overFlag = false;
+				stillFlying = false;
 			}
 
-			return overFlag & base.Update();
+			return stillFlying & base.Update();
 		}
 
 		public override void OnDummyRoleStart ()
@@ -95,11 +95,11 @@ namespace BattleSystem
 			dis += offset;
 			if (fixDistance != 0)
 			{
-				a = -1.0 * Speed * Speed / (2.0 * fixDistance);
+				acceleration = -1.0 * Speed * Speed / (2.0 * fixDistance);
 			}
 			else
 			{
-				a = -1.0 * Speed * Speed / (2.0 * dis);
+				acceleration = -1.0 * Speed * Speed / (2.0 * dis);
 			}
 		}
 

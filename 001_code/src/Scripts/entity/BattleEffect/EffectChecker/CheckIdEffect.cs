@@ -22,17 +22,17 @@ namespace BattleSystem
 		{
 			base.OnEffectStart(target, data);
 
-			bool check;
+			bool hasEffect;
 			if (CheckTarget)
 			{
-				check = (caster as BattleRole).CheckEffectById(TriggerId, out _count);
+				hasEffect = (caster as BattleRole).CheckEffectById(TriggerId, out _count);
 			}
 			else
 			{
-				check = (target as BattleRole).CheckEffectById(TriggerId, out _count);
+				hasEffect = (target as BattleRole).CheckEffectById(TriggerId, out _count);
 			}
 
-			if (check)
+			if (hasEffect)
 			{
 				foreach (var effect in Effects)
 				{

@@ -23,7 +23,7 @@ namespace BattleSystem
             {
                 return true;
             }
-            bool flag;
+            bool stillFlying;
             Vector2f dir = targetPos - Pos;
             double distance = Pos.Distance(targetPos);
             dir /= distance;
@@ -32,15 +32,15 @@ namespace BattleSystem
             if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = targetPos;
-                flag = false;
+                stillFlying = false;
             }
             else
             {
                 Pos += dir * Speed * BattleDef.SecondsPerFrame;
-                flag = true;
+                stillFlying = true;
             }
 			
-            return flag & base.Update();
+            return stillFlying & base.Update();
         }
 
         public override void OnDummyRoleStart ()

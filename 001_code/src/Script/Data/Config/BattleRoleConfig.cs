@@ -104,13 +104,13 @@ namespace BattleSystem
         {
             if(RolePosType == BattleRoleDef.eRolePosType.NearNpc )
             {
-                return 1u;
+                return (UInt32)BattleRoleDef.eRolePosType.Near;
             }else if (RolePosType == BattleRoleDef.eRolePosType.MiddleNpc)
             {
-                return 2u;
+                return (UInt32)BattleRoleDef.eRolePosType.Middle;
             }else if (RolePosType == BattleRoleDef.eRolePosType.FarNpc)
             {
-                return 4u;
+                return (UInt32)BattleRoleDef.eRolePosType.Far;
             }
             return (UInt32)this.RolePosType;
         }

@@ -25,10 +25,9 @@ namespace BattleSystem
 			{
 				foreach (var unit in Effects)
 				{
-					var ins = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB);
-					var bue = (ins as BattleEffect);
-					bue.Init(caster);
-					target.AddEffects(bue); 	
+					var effect = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB) as BattleEffect;
+					effect.Init(caster);
+					target.AddEffects(effect); 	
 				}
 				
 			}
@@ -38,9 +37,9 @@ namespace BattleSystem
 			return false;
 		}
 
-		private bool CheckRoleType(BattleRoleDef.eRoleUnitType RoleType,BattleRole target)
+		private bool CheckRoleType(BattleRoleDef.eRoleUnitType roleType,BattleRole target)
 		{
-			if (target.Data.DB.RoleUnitType == RoleType)
+			if (target.Data.DB.RoleUnitType == roleType)
 				return true;
 			return false;
 		}

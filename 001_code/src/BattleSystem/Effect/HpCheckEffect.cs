@@ -27,29 +27,28 @@ namespace BattleSystem
 			hpFactor = HpFactor.Get(Level, PassiveLevel, ExtraEffectLevel,caster.Data.FuseSkill);
 			double hp = target.Data[BattleRoleDef.eRoleProp.Hp];
 			var maxHp = target.Data[BattleRoleDef.eRoleProp.MaxHp];
-			var deadlien = hp / maxHp;
+			var hpRatio = hp / maxHp;
 			if (More)
 			{
-				if (IsEqual == false && deadlien > hpFactor || IsEqual == true && deadlien >= hpFactor)
+				if (IsEqual == false && hpRatio > hpFactor || IsEqual == true && hpRatio >= hpFactor)
 				{} else
 					return ;
 			}
 			else
 			{
-				if (IsEqual == false && deadlien < hpFactor || IsEqual == true && deadlien <= hpFactor)
+				if (IsEqual == false && hpRatio < hpFactor || IsEqual == true && hpRatio <= hpFactor)
 				{} else
 					return ;
 			}
 
 			foreach (var unit in Effects)
 			{
-				var ins = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB);
-				var bue = (ins as BattleEffect);
-				bue.Init(caster);
+				var effect = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB) as BattleEffect;
+				effect.Init(caster);
 				if (NYSelf)
-					caster.AddEffects(bue);
+					caster.AddEffects(effect);
 				else
-					target.AddEffects(bue);
+					target.AddEffects(effect);
 			}
 		}
 	

@@ -26,38 +26,34 @@ namespace BattleSystem
             {
                 var cfg = (this.caster as ConfigurableBullet).Config;
 
-                uint times = (this.caster as Bullet).HitCount;
-                if (times >= cfg.OddsValue.Length)
+                uint hitIndex = (this.caster as Bullet).HitCount;
+                if (hitIndex >= cfg.OddsValue.Length)
                 {
-                    times = (uint)cfg.OddsValue.Length - 1;
+                    hitIndex = (uint)cfg.OddsValue.Length - 1;
                 }
 
                 if (cfg.OddsValue.Length > 0)
                 {
-                    this.odds = cfg.OddsValue[times];
+                    this.odds = cfg.OddsValue[hitIndex];
                 }
             }
 
-            RandomEx r = target.Scene.Random;
+            uint roll = (uint)target.Scene.Random.NextInt(1, 101);
 
-            uint oddsValue = (uint)r.NextInt(1, 101);
-
-            if (oddsValue <= this.odds * 100)
+            if (roll <= this.odds * 100)
             {
-                foreach (var item in this.Effects)
+                foreach (var effectConfig in this.Effects)
                 {
-                    BattleEffectConfig node = item;
-                    BattleEffect effect = node.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
+                    BattleEffect effect = effectConfig.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
                     effect.Init(this.caster);
                     target.AddEffects(effect);
                 }
             }
             else
             {
-                foreach (var item in this.DefaultEffects)
+                foreach (var effectConfig in this.DefaultEffects)
                 {
-                    BattleEffectConfig node = item;
-                    BattleEffect effect = node.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
+                    BattleEffect effect = effectConfig.CreateInstance(this.Level, this.PassiveLevel, this.ExtraEffectLevel, this.SkillDB) as BattleEffect;
                     effect.Init(this.caster);
                     target.AddEffects(effect);
                 }

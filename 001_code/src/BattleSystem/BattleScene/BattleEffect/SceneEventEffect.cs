@@ -9,7 +9,7 @@ namespace BattleSystem
         private List<BattleAvatar> _queryCache;
         private BattleAvatar _role;
         private uint _triggerCount;
-        private uint _maxTriggerCount;
+        private uint _remainingTriggerCount;
         public LevelVar<uint> MaxTriggerCount = LevelVar<uint>.ZERO;
         public List<BattleEffectConfig> Effects = new List<BattleEffectConfig>();
         public string Param;
@@ -34,7 +34,7 @@ namespace BattleSystem
             this.hpScale = this.HpScale.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
 
             this._role = target;
-            this._maxTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
+            this._remainingTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
             this.maxTriggerCount = this.MaxTriggerCount.Get(this.Level, this.PassiveLevel, this.ExtraEffectLevel, caster.Data.FuseSkill);
 
             switch (EventType)
@@ -161,9 +161,7 @@ namespace BattleSystem
         private void OnCheckAlliesRemain(object[] args)
         {
             ((BattleRole)_role).GetInteractiveAvatars(BattleRoleDef.eRoleRelationType.Allies, this._queryCache);
-            var lessMin = 0;
-            lessMin = _countForAlliesRemain;
-            if (lessMin >= this._queryCache.Count)
+            if (_countForAlliesRemain >= this._queryCache.Count)
             {
                 _triggerCount++;
             }
@@ -231,7 +229,7 @@ namespace BattleSystem
             bool result = base.OnEffectTrigger(target, data);
             if (_timeIn > 0)
             {
-                _timeIn -= 0.03333333507180214;
+                _timeIn -= BattleDef.SecondsPerFrame;
                 if (_timeIn <= 0)
                 {
                     target.DispatchEvent(BattleDef.eEvent.IntervalGo);
@@ -248,8 +246,8 @@ namespace BattleSystem
                     target.AddEffects(effect);
                 }
                 _triggerCount--;
-                _maxTriggerCount--;
-                if (this.maxTriggerCount != 0 && _maxTriggerCount == 0)
+                _remainingTriggerCount--;
+                if (this.maxTriggerCount != 0 && _remainingTriggerCount == 0)
                 {
                     return false;
                 }

@@ -10,24 +10,24 @@ namespace BattleSystem
 
         public List<Condition> OrConditions
         {
-            get { return this.eu; }
-            private set { this.eu = value; }
+            get { return this._orConditions; }
+            private set { this._orConditions = value; }
         }
-        private List<Condition> eu;
+        private List<Condition> _orConditions;
 
         public List<Condition> AndConditions
         {
-            get { return this.ev; }
-            private set { this.ev = value; }
+            get { return this._andConditions; }
+            private set { this._andConditions = value; }
         }
-        private List<Condition> ev;
+        private List<Condition> _andConditions;
 
         public BattleEffectConfig[] AddEffects
         {
-            get { return this.ew; }
-            private set { this.ew = value; }
+            get { return this._addEffects; }
+            private set { this._addEffects = value; }
         }
-        private BattleEffectConfig[] ew;
+        private BattleEffectConfig[] _addEffects;
 
         public EffectTrigger(HashSet<string> assets)
             : base(assets)
@@ -39,8 +39,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {
@@ -71,10 +71,10 @@ namespace BattleSystem
                         var index = 0;
                         foreach (SecurityElement addnode in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(addnode, "id", out back, out isLevel);
-                            AddEffects[index] = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back?true: passive) as BattleEffectConfig;
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(addnode, "id", out passiveLevel, out extraLevel);
+                            AddEffects[index] = ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel?true: passive) as BattleEffectConfig;
                             index++;
                         }
                         break;
@@ -84,13 +84,12 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var inst = new EffectTriggerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            return new EffectTriggerEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
             {
                 AndConditions = this.AndConditions.ToArray(),
                 OrConditions = this.OrConditions.ToArray(),
                 AddEffects = this.AddEffects
             };
-            return inst;
         }
 
         public struct Condition

@@ -66,8 +66,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {
@@ -86,10 +86,10 @@ namespace BattleSystem
                     case "指定ID":
                         foreach (SecurityElement node in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
-                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out passiveLevel, out extraLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel ? true : passive) as BattleEffectConfig);
                         }
                         break;
                 }
@@ -104,9 +104,9 @@ namespace BattleSystem
             inst.HpFactor = inst.HpFactor.Add(_hpFactor);
             inst.Cover = false;
             inst.NYSelf = NySelf;
-            foreach (var effe in Effects)
+            foreach (var effectConfig in Effects)
             {
-                inst.Effects.Add(effe);
+                inst.Effects.Add(effectConfig);
             }
             return inst;
         }

@@ -9,17 +9,17 @@ namespace BattleSystem
 
         public Inmunity.EffectInfo[] Effects
         {
-            get { return this.es; }
-            private set { this.es = value; }
+            get { return this._effects; }
+            private set { this._effects = value; }
         }
-        private Inmunity.EffectInfo[] es;
+        private Inmunity.EffectInfo[] _effects;
 
         public BattleEffectConfig[] AddEffects
         {
-            get { return this.et; }
-            private set { this.et = value; }
+            get { return this._addEffects; }
+            private set { this._addEffects = value; }
         } 
-        private BattleEffectConfig[] et;
+        private BattleEffectConfig[] _addEffects;
 
         public Inmunity(HashSet<string> assets)
             : base(assets)
@@ -29,23 +29,23 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
-                var inde = 0;
+                var index = 0;
                 switch (ele.Tag)
                 {
                     case "全部效果":
                         Effects = new EffectInfo[ele.Children.Count];
                         foreach (SecurityElement node in ele.Children)
                         {
-                            Effects[inde] = new EffectInfo()
+                            Effects[index] = new EffectInfo()
                             {
                                 ScriptName = MonoXmlUtils.ReadString(node, "效果脚本名"),
                                 id = MonoXmlUtils.ReadUint(node, "效果ID"),
                                 roleState= MonoXmlUtils.ReadEnumMask(node, "角色状态", typeof(BattleRole.eRoleStatus))
                             };
-                            inde++;
+                            index++;
                         }
                         break;
                 }
@@ -54,11 +54,10 @@ namespace BattleSystem
 
         public override object CreateInstance(BattleEffectConfig effect, uint level, uint passiveLevel, uint extraLv, ConfigurableBehavior skillDB)
         {
-            var inst = new InmunityEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
+            return new InmunityEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB)
             {
                 Effects = Effects
             };
-            return inst;
         }
 
         public struct EffectInfo

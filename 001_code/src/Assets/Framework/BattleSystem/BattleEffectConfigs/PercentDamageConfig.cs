@@ -72,8 +72,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {
@@ -87,8 +87,7 @@ namespace BattleSystem
                         _type = (BattleRoleDef.eRoleProp)ele.ReadEnum("type",typeof(BattleRoleDef.eRoleProp));
                         break;
                     case "判定忽略":
-                        var ignor = ele.ReadEnumMask("value",typeof(IgnorMasks));
-                        _ignorMask = ignor;
+                        _ignorMask = ele.ReadEnumMask("value",typeof(IgnorMasks));
                         _ignoreDef = ((_ignorMask & (uint)IgnorMasks.Def) == (uint)IgnorMasks.Def);
                         break;
                 }

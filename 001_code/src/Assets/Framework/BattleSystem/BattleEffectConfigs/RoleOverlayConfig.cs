@@ -10,31 +10,31 @@ namespace BattleSystem
 
         public LevelVar<int> MaxCount
         {
-            get { return this.fe; }
-            private set { this.fe = value; }
+            get { return this._maxCount; }
+            private set { this._maxCount = value; }
         }
-        private LevelVar<int> fe;
+        private LevelVar<int> _maxCount;
 
         public BattleRoleDef.eRoleRelationType RelationType
         {
-            get { return this.ff; }
-            protected set { this.ff = value; }
+            get { return this._relationType; }
+            protected set { this._relationType = value; }
         }
-        private BattleRoleDef.eRoleRelationType ff;
+        private BattleRoleDef.eRoleRelationType _relationType;
 
         public LevelVar<double> Radius
         {
-            get { return this.fg; }
-            protected set { this.fg = value; }
+            get { return this._radius; }
+            protected set { this._radius = value; }
         }
-        private LevelVar<double> fg;
+        private LevelVar<double> _radius;
 
         public uint PosMask
         {
-            get { return this.fh; }
-            protected set { this.fh = value; }
+            get { return this._posMask; }
+            protected set { this._posMask = value; }
         }
-        private uint fh;
+        private uint _posMask;
 
 
 
@@ -57,18 +57,18 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {
                     case "指定ID":
                         foreach (SecurityElement node in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
-                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out passiveLevel, out extraLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel ? true : passive) as BattleEffectConfig);
                         }
                         break;
                     case "半径范围":

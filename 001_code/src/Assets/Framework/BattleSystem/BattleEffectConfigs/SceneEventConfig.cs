@@ -9,24 +9,24 @@ namespace BattleSystem
 
         public LevelVar<uint> MaxTriggerCount
         {
-            get { return this.fj; }
-            protected set { this.fj = value; }
+            get { return this._maxTriggerCount; }
+            protected set { this._maxTriggerCount = value; }
         }
-        private LevelVar<uint> fj;
+        private LevelVar<uint> _maxTriggerCount;
 
         public SceneEventEffect.eEventType EventType
         {
-            get { return this.fk; }
-            protected set { this.fk = value; }
+            get { return this._eventType; }
+            protected set { this._eventType = value; }
         }
-        private SceneEventEffect.eEventType fk;
+        private SceneEventEffect.eEventType _eventType;
 
         public string Param
         {
-            get { return this.fl; }
-            private set { this.fl = value; }
+            get { return this._param; }
+            private set { this._param = value; }
         }
-        private string fl;
+        private string _param;
 
         public LevelVar<double> ParamValue
         {
@@ -46,8 +46,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {
@@ -62,10 +62,10 @@ namespace BattleSystem
                     case "触发效果":
                         foreach (SecurityElement node in ele.Children)
                         {
-                            bool back;
-                            bool isLevel;
-                            var id = MonoXmlUtils.ReadID(node, "id", out back, out isLevel);
-                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, back ? true : passive) as BattleEffectConfig);
+                            bool passiveLevel;
+                            bool extraLevel;
+                            var id = MonoXmlUtils.ReadID(node, "id", out passiveLevel, out extraLevel);
+                            Effects.Add(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, id, assets,0, passiveLevel ? true : passive) as BattleEffectConfig);
                         }
                         break;
                 }

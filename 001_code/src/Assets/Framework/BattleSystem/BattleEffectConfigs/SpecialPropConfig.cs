@@ -10,10 +10,10 @@ namespace BattleSystem
 
         public BattleRoleDef.SpecialProp Prop
         {
-            get { return this.fi; }
-            private set { this.fi = value; }
+            get { return this._prop; }
+            private set { this._prop = value; }
         }
-        private BattleRoleDef.SpecialProp fi;
+        private BattleRoleDef.SpecialProp _prop;
 
         public LevelVar<double> SpecialFactorValue
         {
@@ -44,8 +44,8 @@ namespace BattleSystem
         public override void FromScript_mono(object script, bool passive)
         {
             var se = (SecurityElement)script;
-            var effect = se.SearchForChildByTag("脚本参数");
-            foreach (SecurityElement ele in effect.Children)
+            var parameter = se.SearchForChildByTag("脚本参数");
+            foreach (SecurityElement ele in parameter.Children)
             {
                 switch (ele.Tag)
                 {

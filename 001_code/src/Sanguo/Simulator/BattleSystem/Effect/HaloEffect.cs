@@ -21,7 +21,7 @@ namespace BattleSystem
 
 		protected List<BattleAvatar> roleCache = new List<BattleAvatar>();
 		protected Dictionary<string, List<BattleEffect>> effectDic = new Dictionary<string, List<BattleEffect>>();
-		private double _checkInterval = 0;
+		private double _timeSinceCheck = 0;
 
 		public HaloEffect(uint id, uint level, uint passiveLevel, uint extraLv, BattleEffectConfig config, ConfigurableBehavior skillDB)
 			: base(id, level, passiveLevel, extraLv, config, skillDB)
@@ -35,13 +35,13 @@ namespace BattleSystem
 			(target as BattleRole).GetInteractiveAvatars(RelationType, roleCache, IgnorType);
 			if (Interval == 0)
 			{
-				if (_checkInterval < 0.3)
+				if (_timeSinceCheck < 0.3)
 				{
-					_checkInterval += 1f / 30f;
+					_timeSinceCheck += BattleDef.SecondsPerFrame;
 				}
 				else
 				{
-					_checkInterval = 0;
+					_timeSinceCheck = 0;
 					foreach (BattleAvatar item in roleCache)
 					{
 						BattleRole role = (BattleRole)item;
@@ -52,9 +52,8 @@ namespace BattleSystem
 								List<BattleEffect> effectList = new List<BattleEffect>();
 								effectDic.Add(role.Data.Uid, effectList);
 
-								foreach (BattleEffectConfig item2 in Effects)
+								foreach (BattleEffectConfig effectConfig in Effects)
 								{
-									BattleEffectConfig effectConfig = item2;
 									BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 									effect.Init(caster);
 									role.AddEffects(effect);
@@ -67,9 +66,8 @@ namespace BattleSystem
 							List<BattleEffect> effects = null;
 							if (effectDic.TryGetValue(role.Data.Uid, out effects))
 							{
-								foreach (BattleEffect item2 in effects)
+								foreach (BattleEffect e in effects)
 								{
-									BattleEffect e = item2;
 									e.Disperse = true;
 								}
 								effectDic.Remove(role.Data.Uid);
@@ -85,9 +83,8 @@ namespace BattleSystem
 					BattleRole role = (BattleRole)item;
 					if (targetCheck(target as BattleRole, role))
 					{
-						foreach (BattleEffectConfig item2 in Effects)
+						foreach (BattleEffectConfig effectConfig in Effects)
 						{
-							BattleEffectConfig effectConfig = item2;
 							BattleEffect effect = effectConfig.CreateInstance(Level, PassiveLevel, ExtraEffectLevel, SkillDB) as BattleEffect;
 							effect.Init(caster);
 							role.AddEffects(effect);
@@ -112,13 +109,13 @@ namespace BattleSystem
 			base.OnEffectEnd(target, data);
 		}
 
-		protected bool targetCheck(BattleRole caster, BattleRole target)
+		protected bool targetCheck(BattleRole holder, BattleRole target)
 		{
 			if (ConditionRoleId.Count > 0 && !ConditionRoleId.Contains(target.Data.Sid.ToInt()))
 			{
 				return false;
 			}
-			if (radiusSquared != 0 && caster.Pos.DistanceSquared(target.Pos) > radiusSquared)
+			if (radiusSquared != 0 && holder.Pos.DistanceSquared(target.Pos) > radiusSquared)
 			{
 				return false;
 			}

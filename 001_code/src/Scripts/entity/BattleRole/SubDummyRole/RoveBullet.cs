@@ -23,24 +23,24 @@ namespace BattleSystem
             {
                 return true;
             }
-            bool flag;
+            bool stillFlying;
             Vector2f dir = targetPos - Pos;
             double distance = Pos.Distance(targetPos);
             dir /= distance;
             Dir = dir;
 
-            if (distance < Speed * 0.03333333507180214)
+            if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = targetPos;
-                flag = false;
+                stillFlying = false;
             }
             else
             {
-                Pos += dir * Speed * 0.03333333507180214;
-                flag = true;
+                Pos += dir * Speed * BattleDef.SecondsPerFrame;
+                stillFlying = true;
             }
 			
-            return flag & base.Update();
+            return stillFlying & base.Update();
         }
 
         public override void OnDummyRoleStart ()

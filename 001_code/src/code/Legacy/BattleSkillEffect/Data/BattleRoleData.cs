@@ -157,8 +157,7 @@ namespace BattleSystem
 
         public void SetInitValue(string propName, long v)
         {
-            System.Int32 index = (Int32)Enum.Parse(typeof(BattleRoleDef.eRoleProp),propName);
-            this.SetInitValue(index,v);
+            this.SetInitValue((int)Enum.Parse(typeof(BattleRoleDef.eRoleProp), propName), v);
         }
 
         public void SetInitValue(int propIndex, long v)
@@ -185,8 +184,7 @@ namespace BattleSystem
 
         public void MulInitValue(int propIndex, float v)
         {
-            long a = InitProps[propIndex];
-            InitProps[propIndex] = (long)(a * v);
+            InitProps[propIndex] = (long)(InitProps[propIndex] * v);
             NowProps[propIndex] = InitProps[propIndex];
         }
 
@@ -346,26 +344,26 @@ namespace BattleSystem
 
         public static BattleRoleData parseToBattleRoleData(string str)
         {
-            string[] strs = str.Split('$');
+            string[] sections = str.Split('$');
 
             BattleRoleData roleData = new BattleRoleData();
-            roleData.Uid = strs[0];
-            roleData.Sid = strs[1];
+            roleData.Uid = sections[0];
+            roleData.Sid = sections[1];
             roleData.DB = Config.get<BattleRoleConfig>(roleData.Sid);
 
-            string[] proStrs = strs[2].Split(',');
-            for (int i = 0; i < proStrs.Length; i++)
+            string[] propValues = sections[2].Split(',');
+            for (int i = 0; i < propValues.Length; i++)
             {
-                roleData.SetInitValue(i, proStrs[i].ToLong());
+                roleData.SetInitValue(i, propValues[i].ToLong());
             }
 
-            string[] skillsStrs = strs[3].Split('_');
-            roleData.Skills = new SkillBehaviorConfig[skillsStrs.Length];
+            string[] skillEntries = sections[3].Split('_');
+            roleData.Skills = new SkillBehaviorConfig[skillEntries.Length];
 
-            for (int i = 0; i < skillsStrs.Length; i++)
+            for (int i = 0; i < skillEntries.Length; i++)
             {
-                string[] oneSkilStrs = skillsStrs[i].Split(',');
-                SkillBehaviorConfig skillConfig = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, (uint)oneSkilStrs[0].ToInt(), (uint)oneSkilStrs[1].ToInt()) as SkillBehaviorConfig;
+                string[] skillFields = skillEntries[i].Split(',');
+                SkillBehaviorConfig skillConfig = ConfigManager.Instance.Get(ConfigManager.eConfigType.SkillBehaviorConfig, (uint)skillFields[0].ToInt(), (uint)skillFields[1].ToInt()) as SkillBehaviorConfig;
                 roleData.Skills[i] = skillConfig;
             }
 

@@ -180,8 +180,8 @@ namespace BattleSystem
             initBuff();
             AddEvent(BattleDef.eBattleAvatarEvent.BehaviorEnd, (args) =>
             {
-                BattleBehavior bh = args[1] as BattleBehavior;
-                if (bh.Duration != 0)
+                BattleBehavior behavior = args[1] as BattleBehavior;
+                if (behavior.Duration != 0)
                 {
                     aiUpdateNeeded = true;
                 }
@@ -189,8 +189,8 @@ namespace BattleSystem
 
             AddEvent(BattleDef.eBattleAvatarEvent.BehaviorStart, (args) =>
             {
-                BattleBehavior bh = args[1] as BattleBehavior;
-                if (bh.Duration != 0)
+                BattleBehavior behavior = args[1] as BattleBehavior;
+                if (behavior.Duration != 0)
                 {
                     aiUpdateNeeded = false;
                 }
@@ -226,9 +226,9 @@ namespace BattleSystem
 
             CheckDragonSkillUse();
 
-            AITriggerPassed += 0.03333333507180214;
-            AggroTriggerPassed += 0.03333333507180214;
-            CollisionTriggerPassed += 0.03333333507180214;
+            AITriggerPassed += BattleDef.SecondsPerFrame;
+            AggroTriggerPassed += BattleDef.SecondsPerFrame;
+            CollisionTriggerPassed += BattleDef.SecondsPerFrame;
 
             if (AggroTriggerPassed > AggroTriggerInterval)
             {
@@ -276,7 +276,7 @@ namespace BattleSystem
                     foreach (var kv in HulaoOffSceneSkill)
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
-                        uint count = (uint)role.Data.GetUserData(key);
+                        uint count = role.Data.GetUserData(key);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {
@@ -337,7 +337,7 @@ namespace BattleSystem
                     foreach (var kv in DragonSceneSkill)
                     {
                         string key = string.Format("dragon_cast_{0}_count", kv.Value.Skill.Config.ID);
-                        uint count = (uint)role.Data.GetUserData(key);
+                        uint count = role.Data.GetUserData(key);
 
                         if (kv.Value.UseLimit > 0 && count >= kv.Value.UseLimit)
                         {
@@ -394,14 +394,14 @@ namespace BattleSystem
         /// 清理BattleEffect
         /// </summary>
         /// <param name="excludeDeath">是否排除死亡技能</param> 
-        public void ClearEffects(bool excludeDeath = true, bool idDisper = false, uint disperMask = 0)
+        public void ClearEffects(bool excludeDeath = true, bool isDisper = false, uint disperMask = 0)
         {
 
             foreach (KeyValuePair<uint, LinkedList<BattleEffect>> kv in effects)
             {
                 foreach (var effect in kv.Value)
                 {
-                    if (!idDisper)
+                    if (!isDisper)
                     {
                         if (!excludeDeath || (!(effect is DeadEffect) && !(effect is SceneEventEffect)))
                         {
@@ -467,8 +467,8 @@ namespace BattleSystem
                 }
             }
 
-            BattleBehavior bh = BattleBehaviors[eBehaviorType.SuperSkill];
-            bool isSuperSkill = CurrentBehavior != null && bh != null && CurrentBehavior.ID == bh.ID;
+            BattleBehavior superSkill = BattleBehaviors[eBehaviorType.SuperSkill];
+            bool isSuperSkill = CurrentBehavior != null && superSkill != null && CurrentBehavior.ID == superSkill.ID;
             if (isSuperSkill)
             {
                 return;
@@ -484,7 +484,7 @@ namespace BattleSystem
                     return;
                 }
 
-                if (CurrentBehavior.ID != 3u)
+                if (CurrentBehavior.ID != (uint)BattleRoleDef.eBehaviorType.Death)
                 {
                     ClearEffects();
                     DoBehavior(BattleBehaviors[BehaviorType.Death], true);
@@ -521,7 +521,7 @@ namespace BattleSystem
                 }
                 else
                 {
-                    if (CurrentBehavior.ID == 3u ||
+                    if (CurrentBehavior.ID == (uint)BattleRoleDef.eBehaviorType.Death ||
                         CurrentBehavior.ID == 5u ||
                         CurrentBehavior.ID == 6u ||
                         CurrentBehavior.ID == 8u)
@@ -530,7 +530,7 @@ namespace BattleSystem
                     }
                 }
             }
-            else if (CurrentBehavior.ID == 3u ||
+            else if (CurrentBehavior.ID == (uint)BattleRoleDef.eBehaviorType.Death ||
                 CurrentBehavior.ID == 5u ||
                 CurrentBehavior.ID == 6u ||
                 CurrentBehavior.ID == 8u)
@@ -549,9 +549,9 @@ namespace BattleSystem
             AI = ai;
         }
 
-        public void SetAIEnable(bool b)
+        public void SetAIEnable(bool enable)
         {
-            aiEnable = b;
+            aiEnable = enable;
         }
 
         /// <summary>
@@ -661,8 +661,8 @@ namespace BattleSystem
 
         public override bool DoBehavior(BattleBehavior behavior, bool forceInterrupt = false)
         {
-            BattleBehavior ability, skill, superSkill;
-            BattleRole trole = null;
+            BattleBehavior attack, skill, superSkill;
+            BattleRole nextSuperSkillRole = null;
 
             if (behavior == null)
             {
@@ -671,11 +671,11 @@ namespace BattleSystem
 
             var isSuperSkill = BattleBehaviors.TryGetValue(eBehaviorType.SuperSkill, out superSkill) && superSkill != null && behavior.ID == superSkill.ID;
             var isSkill = BattleBehaviors.TryGetValue(eBehaviorType.Skill, out skill) && skill != null && behavior.ID == skill.ID;
-            var isAttack = BattleBehaviors.TryGetValue(eBehaviorType.Attack, out ability) && ability != null && behavior.ID == ability.ID;
+            var isAttack = BattleBehaviors.TryGetValue(eBehaviorType.Attack, out attack) && attack != null && behavior.ID == attack.ID;
 
             if (isSuperSkill || isSkill || isAttack)
             {
-                if ((CurrentBehavior.ID > 9 && CurrentBehavior.ID != ability.ID) || DisposableSkills.Count > 0)
+                if ((CurrentBehavior.ID > 9 && CurrentBehavior.ID != attack.ID) || DisposableSkills.Count > 0)
                 {
                     return false;
                 }
@@ -683,12 +683,12 @@ namespace BattleSystem
 
             if (Scene.SuperSkillOrder.Count > 0)
             {
-                trole = Scene.GetOrderFirst();
+                nextSuperSkillRole = Scene.GetOrderFirst();
 
             }
             if (Scene.AutoFight && isSuperSkill)
             {
-                if (AI != null && aiEnable && trole != null && trole.data.DB.id != data.DB.id)
+                if (AI != null && aiEnable && nextSuperSkillRole != null && nextSuperSkillRole.data.DB.id != data.DB.id)
                     return false;
             }
 
@@ -714,8 +714,8 @@ namespace BattleSystem
 
                 if (Scene.AutoFight && isSuperSkill)
                 {
-                    if (AI != null && aiEnable && trole != null)
-                        Scene.SuperSkillOrder.Remove(trole);
+                    if (AI != null && aiEnable && nextSuperSkillRole != null)
+                        Scene.SuperSkillOrder.Remove(nextSuperSkillRole);
                 }
             }
 
@@ -808,11 +808,11 @@ namespace BattleSystem
 
         public uint[] GetScenePosMask()
         {
-            uint fromRoleFormationIdx = 1, enemyRoleFormationIdx = 5;
+            uint camp0MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Allies, camp1MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Enemy;
             if (Faction == 1)
             {
-                fromRoleFormationIdx = 5;
-                enemyRoleFormationIdx = 1;
+                camp0MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Enemy;
+                camp1MaskIndex = (uint)BattleRoleDef.eRoleRelationType.Allies;
             }
 
             uint[] posMask = new uint[6];
@@ -823,24 +823,24 @@ namespace BattleSystem
                 {
                     if (!role.StatusCheck((uint) eRoleStatus.Death))
                     {
-                        posMask[3] |= role.Data.DB.PosTypeMask();
+                        posMask[(int)BattleRoleDef.eRoleRelationType.All] |= role.Data.DB.PosTypeMask();
                         if (role.data.Sid != data.Sid)
                         {
-                            posMask[4] |= role.Data.DB.PosTypeMask();
+                            posMask[(int)BattleRoleDef.eRoleRelationType.AllExceptSelf] |= role.Data.DB.PosTypeMask();
                         }
                         else
                         {
-                            posMask[0] |= role.Data.DB.PosTypeMask();
+                            posMask[(int)BattleRoleDef.eRoleRelationType.Self] |= role.Data.DB.PosTypeMask();
                         }
 
                         if (i == 0)
                         {
-                            posMask[fromRoleFormationIdx] |= role.Data.DB.PosTypeMask();
+                            posMask[camp0MaskIndex] |= role.Data.DB.PosTypeMask();
                             if (Faction == 0)
                             {
                                 if (role.data.Sid != data.Sid)
                                 {
-                                    posMask[2] |= role.Data.DB.PosTypeMask();
+                                    posMask[(int)BattleRoleDef.eRoleRelationType.AlliesExceptSelf] |= role.Data.DB.PosTypeMask();
                                 }
                             }
                         }
@@ -850,11 +850,11 @@ namespace BattleSystem
                             {
                                 if (role.data.Sid != data.Sid)
                                 {
-                                    posMask[2] |= role.Data.DB.PosTypeMask();
+                                    posMask[(int)BattleRoleDef.eRoleRelationType.AlliesExceptSelf] |= role.Data.DB.PosTypeMask();
                                 }
                             }
 
-                            posMask[enemyRoleFormationIdx] |= role.Data.DB.PosTypeMask();
+                            posMask[camp1MaskIndex] |= role.Data.DB.PosTypeMask();
                         }
                     }
                 }

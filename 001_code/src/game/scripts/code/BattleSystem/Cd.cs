@@ -8,11 +8,11 @@ namespace BattleSystem {
         private class CDInfo {
             public double CD;
 
-            public CDInfo(double v) {
-                this.CD = v;
+            public CDInfo(double cd) {
+                this.CD = cd;
             }
-            public void Set(double v) {
-                this.CD = v;
+            public void Set(double cd) {
+                this.CD = cd;
             }
         }
 
@@ -44,7 +44,7 @@ namespace BattleSystem {
             behaviorCDMap.Foreach(
               (uint key, CDInfo info) => { 
                 if (info.CD != 0) {
-                    info.CD -= 0.03333333507180214;
+                    info.CD -= BattleDef.SecondsPerFrame;
                     info.CD = Math.Max(0d, info.CD);
                 }
             

@@ -32,25 +32,25 @@ namespace BattleSystem
                 return true;
             }
             
-            Vector2f tarPos = directivityTarget.Pos - Pos;
+            Vector2f toTarget = directivityTarget.Pos - Pos;
 
-            double dis = Pos.Distance(directivityTarget.Pos);
-            if (dis > 0)
+            double distance = Pos.Distance(directivityTarget.Pos);
+            if (distance > 0)
             {
-                tarPos /= dis;
+                toTarget /= distance;
 
-                Dir = tarPos;
+                Dir = toTarget;
             }
 
             bool moving;
-            if (dis < Speed * BattleDef.SecondsPerFrame)
+            if (distance < Speed * BattleDef.SecondsPerFrame)
             {
                 Pos = directivityTarget.Pos;
                 moving = false;
             }
             else
             {
-                Pos += tarPos * Speed * BattleDef.SecondsPerFrame;
+                Pos += toTarget * Speed * BattleDef.SecondsPerFrame;
                 moving = true;
             }
 
@@ -60,7 +60,7 @@ namespace BattleSystem
         protected override void OnBulletEnd()
         {
             //自带一个技能目标子弹抵达的目标
-            foreach (var skill in this.bulletSkills[2])
+            foreach (var skill in this.bulletSkills[(int)Bullet.eBulletEvent.End])
             {
                 if (skill is IDirectivityAble)
                 {

@@ -115,12 +115,12 @@ namespace BattleSystem.Tests
             var farAway = Role(10, 3);
 
             var targets = new List<BattleAvatar> { near, far, farAway };
-            BattleUtils.BattleTargetFliter(caster, targets, 9, 4u, 1u | 4u);
+            BattleUtils.BattleTargetFilter(caster, targets, 9, 4u, 1u | 4u);
             Assert.Equal(new List<BattleAvatar> { far }, targets);
 
             // 场上没有远程角色时不再限制; 范围 0 即不限制
             targets = new List<BattleAvatar> { near, farAway };
-            BattleUtils.BattleTargetFliter(caster, targets, 0, 4u, 1u);
+            BattleUtils.BattleTargetFilter(caster, targets, 0, 4u, 1u);
             Assert.Equal(new List<BattleAvatar> { near, farAway }, targets);
         }
 

@@ -37,7 +37,7 @@ namespace BattleSystem
         /// <param name="attackRange">攻击范围</param>
         /// <param name="relationType">对象类型</param>
         /// <param name="effectInterval">效果间隔</param>
-        public void InitSharePor(LevelVar<double> attackRange, BattleRoleDef.eRoleRelationType relationType
+        public void InitShareProps(LevelVar<double> attackRange, BattleRoleDef.eRoleRelationType relationType
                                         , LevelVar<double> effectProbability, LevelVar<uint> maxCapture
             , uint targetPosLimit, LevelVar<double> effectInterval, uint ignoreTypes)
         {

@@ -38,7 +38,7 @@ namespace BattleSystem
 
                     double distance = Config.DirectivityConditions.Distance.Get(Level, PassiveLevel, ExtraEffectLevel, avatar.Data.FuseSkill);
 
-                    BattleUtils.BattleTargetFliter(avatar, interactiveAvatars,
+                    BattleUtils.BattleTargetFilter(avatar, interactiveAvatars,
                         distance * distance,
                         Config.DirectivityConditions.PosLimitMask,
                         ((avatar as BattleRole)).GetScenePosMask()[

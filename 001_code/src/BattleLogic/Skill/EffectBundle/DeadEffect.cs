@@ -4,7 +4,7 @@ namespace BattleSystem
 {
     class DeadEffect : ConfigurableEffect
     {
-        public LevelVar<double> AttackRang = LevelVar<double>.ZERO;
+        public LevelVar<double> AttackRange = LevelVar<double>.ZERO;
         public BattleRoleDef.eRoleRelationType RelationType = BattleRoleDef.eRoleRelationType.Allies;
         private double attackRange;
         public List<BattleEffectConfig> Effects = new List<BattleEffectConfig> ();
@@ -17,7 +17,7 @@ namespace BattleSystem
         public override void OnEffectStart (BattleAvatar target, BattleRoleData data)
         {
             base.OnEffectStart (target, data);
-            attackRange = AttackRang.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
+            attackRange = AttackRange.Get(Level, PassiveLevel, ExtraEffectLevel, caster.Data.FuseSkill);
         }
 
         public override bool OnEffectTrigger (BattleAvatar target, BattleRoleData data)

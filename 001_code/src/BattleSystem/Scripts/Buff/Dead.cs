@@ -21,7 +21,7 @@ namespace BattleSystem
             get { return _relationType; }
         }
 
-        public LevelVar<double> AttackRang
+        public LevelVar<double> AttackRange
         {
             get { return _attackRange; }
         }
@@ -69,7 +69,7 @@ namespace BattleSystem
         {
             DeadEffect dead = new DeadEffect(effect.ID, level, passiveLevel, extraLv, effect, skillDB);
             dead.RelationType = RelationType;
-            dead.AttackRang = dead.AttackRang.Add(this.AttackRang);
+            dead.AttackRange = dead.AttackRange.Add(this.AttackRange);
             dead.Cover = false;
             foreach (var e in Effects)
             {

@@ -105,7 +105,7 @@ namespace BattleSystem
                 for (i = Scene.EnemyRoles[CompanyIndex][0].Length; i < 5; i++)
                 {
                     if (this.AddBenchRole(1))
-                        Scene.EnemyRolesCOunt++;
+                        Scene.EnemyRolesCount++;
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace BattleSystem
 
         protected virtual void fire(bool newCompany)
         {
-            this.Scene.EnemyRolesCOunt = 0;
+            this.Scene.EnemyRolesCount = 0;
             BattleTeam enemyTeam = new BattleTeam(true);
             enemyTeam.Pos = new Vector2f(Scene.DB.birthPoint[CompanyIndex + 1], 0d);
             int i = 0;
@@ -191,7 +191,7 @@ namespace BattleSystem
             {
                 role = Scene.EnemyRoles[CompanyIndex][TeamIndex][i];
                 BattleRole battleRole  = this.Scene.AddRole(role, 1, enemyTeam.GetTeamPos(role.Uid));
-                this.Scene.EnemyRolesCOunt++;
+                this.Scene.EnemyRolesCount++;
                 battleRole.AddEvent(BattleDef.eEvent.RoleDeath, onRoleDeath);
             }
 

@@ -154,7 +154,7 @@ namespace BattleSystem
                     }
                 }
             }
-            skill.InitSharePor(attackRange, effectTo, judgementOdds, maxCatch, posConstraintMask, effectDelay, effectMask);
+            skill.InitShareProps(attackRange, effectTo, judgementOdds, maxCatch, posConstraintMask, effectDelay, effectMask);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace BattleSystem
 					this.hitChecker.Add(directivityTarget.Data.Uid);
 					
 					(Caster as BattleRole).GetInteractiveAvatars(HitRelationType, avatarCache, IgnoreType);
-					BattleUtils.BattleTargetFliter(this, avatarCache, jumpDistanceSquared, PosLimitMask, SkillPosMask[(uint)HitRelationType]);
+					BattleUtils.BattleTargetFilter(this, avatarCache, jumpDistanceSquared, PosLimitMask, SkillPosMask[(uint)HitRelationType]);
 										
 					BattleUtils.BattleTargetSort(this, avatarCache, BattleRoleDef.eTargetSelectType.Random, BattleRoleDef.eSortType.HightToLow);
 					avatarCache.RemoveAll((avatar => hitChecker.Contains(avatar.Data.Uid)));

@@ -380,11 +380,11 @@ namespace BattleSystem
 					break;
 				case 1:
 					RoleCount = caster.Scene.RolesDic[BattleDef.eAvatarCamp.Enemy].Count;
-					campCount = caster.Scene.EnemyRolesCOunt;
+					campCount = caster.Scene.EnemyRolesCount;
 					break;
 				case 2:
 					RoleCount = caster.Scene.RolesDic[BattleDef.eAvatarCamp.Self].Count + caster.Scene.RolesDic[BattleDef.eAvatarCamp.Enemy].Count;
-					campCount = caster.Scene.MyRolesCount + caster.Scene.EnemyRolesCOunt;
+					campCount = caster.Scene.MyRolesCount + caster.Scene.EnemyRolesCount;
 					break;
 			}
 			RoleCount -= (int)_ADBRIgnore;

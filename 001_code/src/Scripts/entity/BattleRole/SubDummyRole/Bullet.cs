@@ -144,7 +144,7 @@ namespace BattleSystem
 			{
 				var hitTargets = (Caster as BattleRole).GetInteractiveAvatars(HitRelationType, targetCache, IgnoreType);
 				
-				BattleUtils.BattleTargetFliter(this, hitTargets, 0, PosLimitMask, SkillPosMask[(uint)HitRelationType]);
+				BattleUtils.BattleTargetFilter(this, hitTargets, 0, PosLimitMask, SkillPosMask[(uint)HitRelationType]);
 				
 				foreach (var avatar in hitTargets)
 				{

@@ -87,7 +87,7 @@ namespace BattleSystem
             // 刷新攻击距离限制
             base.Cast(caster, skillDB);
             (caster as BattleRole).GetInteractiveAvatars(RelationType, cache, IgnoreType, true, 1);
-            BattleUtils.BattleTargetFliter(caster, cache, attackRangeSquared, TargetPosLimit, (caster as BattleRole).SkillPosMask[(int)RelationType]);
+            BattleUtils.BattleTargetFilter(caster, cache, attackRangeSquared, TargetPosLimit, (caster as BattleRole).SkillPosMask[(int)RelationType]);
             TargetCheck(caster, cache);
             if (HideOtherRole)
             {

@@ -29,7 +29,7 @@ namespace BattleSystem
         public bool SuperSkillActiveAI;
 
         public int MyRolesCount;
-        public int EnemyRolesCOunt;
+        public int EnemyRolesCount;
 
         public RandomEx Random;
 

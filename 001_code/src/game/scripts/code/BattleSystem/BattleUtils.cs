@@ -182,7 +182,7 @@ namespace BattleSystem
         /// 去掉距离平方超过 rangeSquared (不大于0不限距离) 和站位不符的目标;
         /// 限定站位 posLimitMask 在场上已无角色(与 skillPosMask 无交集)时不再限定站位
         /// </summary>
-        public static void BattleTargetFliter(BattleAvatar avatar, List<BattleAvatar> targets, double rangeSquared, uint posLimitMask, uint skillPosMask)
+        public static void BattleTargetFilter(BattleAvatar avatar, List<BattleAvatar> targets, double rangeSquared, uint posLimitMask, uint skillPosMask)
         {
             uint posMask = (posLimitMask & skillPosMask) != 0 ? posLimitMask : uint.MaxValue;
             targets.RemoveAll(target => (rangeSquared > 0 && avatar.Pos.DistanceSquared(target.Pos) > rangeSquared)
@@ -250,7 +250,7 @@ namespace BattleSystem
 
             var targets = role.GetInteractiveAvatars(skillPos == BattleRoleDef.eNonDirectivityFaceType.AlliesCenter
                 ? BattleRoleDef.eRoleRelationType.Allies : BattleRoleDef.eRoleRelationType.Enemy);
-            BattleTargetFliter(caster, targets, 0, posLimit, skillPosMask);
+            BattleTargetFilter(caster, targets, 0, posLimit, skillPosMask);
             if (targets.Count == 0)
             {
                 return none;

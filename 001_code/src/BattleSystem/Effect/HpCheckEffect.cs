@@ -8,7 +8,7 @@ namespace BattleSystem
 	public class HpCheckEffect : ConfigurableEffect
 	{
 		private double hpFactor;
-		public bool NYSelf = false;
+		public bool ToSelf = false;
 		public LevelVar<double> HpFactor = LevelVar<double>.ZERO;
 		public bool More = false;
 		public bool IsEqual = false;
@@ -45,7 +45,7 @@ namespace BattleSystem
 			{
 				var effect = unit.CreateInstance(Level, PassiveLevel, ExtraEffectLevel,SkillDB) as BattleEffect;
 				effect.Init(caster);
-				if (NYSelf)
+				if (ToSelf)
 					caster.AddEffects(effect);
 				else
 					target.AddEffects(effect);

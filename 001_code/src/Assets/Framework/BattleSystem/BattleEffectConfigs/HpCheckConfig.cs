@@ -11,9 +11,9 @@ namespace BattleSystem
         /// <summary>
         /// 只能检查自己
         /// </summary>
-        public bool NySelf
+        public bool ToSelf
         {
-            get { return _nySelf; }
+            get { return _toSelf; }
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace BattleSystem
 
         private LevelVar<double> _hpFactor = LevelVar<double>.ZERO;
 
-        private bool _nySelf = false;
+        private bool _toSelf = false;
 
         private bool _isEqual = false;
 
@@ -81,7 +81,7 @@ namespace BattleSystem
                         _isEqual = MonoXmlUtils.ReadBool(ele, "value");
                         break;
                     case "效果对象":
-                        _nySelf = MonoXmlUtils.ReadBool(ele, "value");
+                        _toSelf = MonoXmlUtils.ReadBool(ele, "value");
                         break;
                     case "指定ID":
                         foreach (SecurityElement node in ele.Children)
@@ -103,7 +103,7 @@ namespace BattleSystem
             inst.IsEqual = Equal;
             inst.HpFactor = inst.HpFactor.Add(_hpFactor);
             inst.Cover = false;
-            inst.NYSelf = NySelf;
+            inst.ToSelf = ToSelf;
             foreach (var effectConfig in Effects)
             {
                 inst.Effects.Add(effectConfig);

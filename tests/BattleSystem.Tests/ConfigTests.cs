@@ -42,7 +42,7 @@ namespace BattleSystem.Tests {
         [Fact]
         public void Xml_RecordParsedByItsTypeWithLevelTable() {
             var config = (BattleEffectConfig)ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 1017);
-            Damage damage = Assert.IsType<Damage>(config.AEffect);
+            Damage damage = Assert.IsType<Damage>(config.SubConfig);
             Assert.Equal(1.1, damage.AtkFactor.Get(3), 6);   // #9001: List 1 + (lv-1)*0.05
             Assert.Equal(20, damage.FixDamage.Get(3));
             Assert.Null(ConfigManager.Instance.Get(ConfigManager.eConfigType.BattleEffectConfig, 999999));

@@ -167,7 +167,7 @@ namespace BattleSystem
         private string _typeName;
         private string _effectName;
         private bool _cover;
-        private EffectConfigs aEffect;
+        private EffectConfigs _subConfig;
         public Dictionary<double, string> SoundPro { get; private set; }
         public uint MaxCount { get { return _maxCount; } }
         public bool TimeControl { get { return _timeControl; } }
@@ -209,7 +209,7 @@ namespace BattleSystem
         /// 时间加成
         /// </summary>
         public List<LevelVar<double>> DurationFactor { get; private set; }
-        public EffectConfigs AEffect { get { return aEffect; } }
+        public EffectConfigs SubConfig { get { return _subConfig; } }
 
         /// <summary>
         /// 标准脚本入口方式
@@ -220,9 +220,9 @@ namespace BattleSystem
             var cfg = (System.Security.SecurityElement)script;
             _typeName = cfg.Attribute("type");
             _typeName = "BattleSystem." + _typeName.Substring(0, _typeName.LastIndexOf("Effect"));
-            aEffect = Activator.CreateInstance(Type.GetType(_typeName), Assets) as EffectConfigs;
-            aEffect.FromCommonScript_mono(script, this, forcePassive);
-            aEffect.FromScript_mono(script, forcePassive);
+            _subConfig = Activator.CreateInstance(Type.GetType(_typeName), Assets) as EffectConfigs;
+            _subConfig.FromCommonScript_mono(script, this, forcePassive);
+            _subConfig.FromScript_mono(script, forcePassive);
         }
         /// <summary>
         /// 创建实例
@@ -230,7 +230,7 @@ namespace BattleSystem
         /// <returns>Behavior</returns>
         public override object CreateInstance(uint level, uint passiveLevel, uint extraEffectLevel, ConfigurableBehavior skillDB)
         {
-            BattleEffect Effect = aEffect.CreateInstance(this, level, passiveLevel, extraEffectLevel, skillDB) as BattleEffect;
+            BattleEffect Effect = _subConfig.CreateInstance(this, level, passiveLevel, extraEffectLevel, skillDB) as BattleEffect;
 
             Effect.SuperSkillPause = (!_superSkillPause) ? Effect.SuperSkillPause : _superSkillPause;
             Effect.Cover = (!_cover) ? Effect.Cover : _cover;

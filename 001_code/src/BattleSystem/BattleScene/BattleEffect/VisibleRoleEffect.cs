@@ -21,7 +21,7 @@ namespace BattleSystem
             if (LastTriggerPassed == 0 && Interval > 0)
                 return true;
 
-            VisibleRole visibleRole = Config.AEffect as VisibleRole;
+            VisibleRole visibleRole = Config.SubConfig as VisibleRole;
             List<BattleAvatar> targets = new List<BattleAvatar>();
             if (visibleRole.Self)
                 targets.Add(Caster is DummyRole ? (Caster as DummyRole).RootCaster : Caster);

@@ -30,16 +30,16 @@ namespace BattleSystem
 		public override void OnEffectStart(BattleAvatar target, BattleRoleData data)
 		{
 			base.OnEffectStart(target, data);
-			target.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, TestingEffect);
+			target.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, OnEffectCountChange);
 		}
 
 		public override void OnEffectEnd(BattleAvatar target, BattleRoleData data)
 		{
 			base.OnEffectEnd(target, data);
-			target.RemoveEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, TestingEffect);
+			target.RemoveEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, OnEffectCountChange);
 		}
 
-		private void TestingEffect(object[] args)
+		private void OnEffectCountChange(object[] args)
 		{
 			var id = (UInt32)args[1];
 			if (id != TestingId)

@@ -19,7 +19,7 @@ namespace BattleSystem
 		{
 			base.OnEffectStart(target, data);
 
-			target.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, TestingEffect);
+			target.AddEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, OnEffectCountChange);
 		}
 
 		public override void OnEffectEnd(BattleAvatar target, BattleRoleData data)
@@ -28,12 +28,12 @@ namespace BattleSystem
 			
 			if (!target.IsDispose)
 			{
-				target.RemoveEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, TestingEffect);
+				target.RemoveEvent(BattleDef.eBattleAvatarEvent.EffectCountChange, OnEffectCountChange);
 				target.DispatchEvent(BattleDef.eBattleAvatarEvent.ShowEffectChange, "", true);
 			}
 		}
 
-		private void TestingEffect(object[] args)
+		private void OnEffectCountChange(object[] args)
 		{
 			uint id = (uint) args[1];
 
